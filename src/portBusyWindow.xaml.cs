@@ -1,0 +1,25 @@
+using MahApps.Metro.Controls;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace BosonCustomerGUI
+{
+    /// <summary>
+    /// Interaction logic for portBusyWindow.xaml
+    /// </summary>
+    public partial class portBusyWindow : MetroWindow
+    {
+        public portBusyWindow()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Only dismisses the notice. The window holds no state, so closing is all OK does.
+        /// </summary>
+        private void button_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+    }
+}
