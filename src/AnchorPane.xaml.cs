@@ -8,7 +8,6 @@ namespace BosonCustomerGUI
     using System.Windows.Threading;
     using System.Windows.Interop;
     using MahApps.Metro.Controls;
-    using MahApps.Metro.Controls.Dialogs;
 
     public partial class videoSavedWindow : MetroWindow
     {

@@ -142,7 +142,7 @@ namespace BosonCustomerGUI
                     }
                     try
                     {
-                        res = Globals.camera0.colorLutSetControl(Boson.Camera.FLR_ENABLE_E.FLR_ENABLED);
+                        res = Globals.camera0.colorLutSetControl(Boson.Camera.FLR_ENABLE_E.FLR_ENABLE);
                         Globals.checkResultRaiseException("colorLutSetControl", res);
                     }
                     catch (Exception ex)
@@ -156,10 +156,10 @@ namespace BosonCustomerGUI
                     // XAML default for DISCONNECTED.
                     BosonConnectionStatusBackground.Background = new SolidColorBrush(Color.FromArgb(0xff, 0x95, 0xc5, 0x30));
                     comboPortNums.IsEnabled = false;
-                    state = Boson.Camera.FLR_ENABLE_E.FLR_DISABLED;
+                    state = Boson.Camera.FLR_ENABLE_E.FLR_DISABLE;
                     try
                     {
-                        res = Globals.camera0.sysctrlGetFreezeState(ref state);
+                        res = Globals.camera0.sysctrlGetFreezeState(out state);
                         Globals.checkResultRaiseException("sysctrlGetFreezeState", res);
                     }
                     catch (Exception ex)
@@ -167,7 +167,7 @@ namespace BosonCustomerGUI
                         Console.WriteLine("Error: " + res);
                         Globals.DisplayStrings(ex.Message);
                     }
-                    if (state == Boson.Camera.FLR_ENABLE_E.FLR_ENABLED)
+                    if (state == Boson.Camera.FLR_ENABLE_E.FLR_ENABLE)
                         checkBox.IsChecked = true;
                     else
                         checkBox.IsChecked = false;
@@ -899,7 +899,7 @@ namespace BosonCustomerGUI
                 {
                     // Sends the freeze request to the camera. When a port connects, the checkbox
                     // is set from the camera's reported freeze state.
-                    res = Globals.camera0.sysctrlSetFreezeState(Boson.Camera.FLR_ENABLE_E.FLR_ENABLED);
+                    res = Globals.camera0.sysctrlSetFreezeState(Boson.Camera.FLR_ENABLE_E.FLR_ENABLE);
                     Globals.checkResultRaiseException("sysctrlSetFreezeState", res);
                 }
                 catch (Exception ex)
@@ -921,7 +921,7 @@ namespace BosonCustomerGUI
                 Boson.Camera.FLR_RESULT res = Boson.Camera.FLR_RESULT.FLR_GENERIC_NOT_SUPPORTED;
                 try
                 {
-                    res = Globals.camera0.sysctrlSetFreezeState(Boson.Camera.FLR_ENABLE_E.FLR_DISABLED);
+                    res = Globals.camera0.sysctrlSetFreezeState(Boson.Camera.FLR_ENABLE_E.FLR_DISABLE);
                     Globals.checkResultRaiseException("sysctrlSetFreezeState", res);
                 }
                 catch (Exception ex)

@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Boson.Camera;
+using static Boson.Camera;
 using System.Threading;
 using System.ComponentModel;
 

@@ -2,7 +2,7 @@ namespace BosonCustomerGUI
 {
     using Accord.Video;
     using Accord.Video.DirectShow;
-    using Boson.Camera;
+    using static Boson.Camera;
     using MahApps.Metro;
     using MahApps.Metro.Controls;
     using System;
@@ -542,7 +542,7 @@ namespace BosonCustomerGUI
             FLR_RESULT colorResult = (FLR_RESULT)513;
             try
             {
-                colorResult = Globals.camera0.colorLutSetId(FLR_COLORLUT_ID_E.FLR_COLORLUT_WHITE_HOT);
+                colorResult = Globals.camera0.colorLutSetId(FLR_COLORLUT_ID_E.FLR_COLORLUT_WHITEHOT);
                 Globals.checkResultRaiseException("colorLutSetId", colorResult);
                 Globals.imgAppear.currentColor = "WhiteHot";
                 Globals.imgAppear.updateColorLabel();
@@ -558,7 +558,7 @@ namespace BosonCustomerGUI
             FLR_RESULT colorResult = (FLR_RESULT)513;
             try
             {
-                colorResult = Globals.camera0.colorLutSetId(FLR_COLORLUT_ID_E.FLR_COLORLUT_BLACK_HOT);
+                colorResult = Globals.camera0.colorLutSetId(FLR_COLORLUT_ID_E.FLR_COLORLUT_BLACKHOT);
                 Globals.checkResultRaiseException("colorLutSetId", colorResult);
                 Globals.imgAppear.currentColor = "BlackHot";
                 Globals.imgAppear.updateColorLabel();
@@ -607,7 +607,7 @@ namespace BosonCustomerGUI
             FLR_RESULT colorResult = (FLR_RESULT)513;
             try
             {
-                colorResult = Globals.camera0.colorLutSetId(FLR_COLORLUT_ID_E.FLR_COLORLUT_GRADED_FIRE);
+                colorResult = Globals.camera0.colorLutSetId(FLR_COLORLUT_ID_E.FLR_COLORLUT_GRADEDFIRE);
                 Globals.checkResultRaiseException("colorLutSetId", colorResult);
                 Globals.imgAppear.currentColor = "GradedFire";
                 Globals.imgAppear.updateColorLabel();

@@ -53,7 +53,7 @@ namespace BosonCustomerGUI
             try
             {
                 // refresh the averager state
-                rc = Globals.camera0.gaoGetAveragerState(ref avgOnOff);
+                rc = Globals.camera0.gaoGetAveragerState(out avgOnOff);
                 Globals.checkResultRaiseException("gaoGetAveragerState", rc);
 
                 if (avgOnOff == Camera.FLR_ENABLE_E.FLR_ENABLE)

@@ -10,7 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using Boson.Camera;
+using static Boson.Camera;
 using System.Threading;
 using Microsoft.Win32;
 using System.Windows.Forms;
@@ -414,7 +414,7 @@ namespace BosonCustomerGUI
                 FLR_RESULT result = (FLR_RESULT) 513;
                 try
                 {
-                    result = Globals.camera0.bosonGetTableNumber(out tableNumber);
+                    result = Globals.camera0.bosonGetTableNumber(ref tableNumber);
                 }
                 catch (Exception except)
                 {

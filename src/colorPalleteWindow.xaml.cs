@@ -28,7 +28,7 @@ namespace BosonCustomerGUI
         
         private void MetroWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            bosonObject.colorLutGetId(ref currentColor);
+            bosonObject.colorLutGetId(out currentColor);
             // The index order here and in SelectionChanged must match the ComboBoxItem order in
             // the XAML. A palette outside these ten leaves the combo box unselected. Setting
             // SelectedIndex fires comboBox_SelectionChanged, which writes the same palette back.

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Boson.Camera;
+using static Boson.Camera;
 
 namespace BosonCustomerGUI
 {
@@ -250,7 +250,7 @@ namespace BosonCustomerGUI
             // the switch as it was.
             try
             {
-                result = Globals.camera0.agcGetUseEntropy(ref entropyHolder);
+                result = Globals.camera0.agcGetUseEntropy(out entropyHolder);
                 Globals.checkResultRaiseException("agcGetUseEntropy", result);
                 if (entropyHolder == FLR_ENABLE_E.FLR_ENABLE)
                 {

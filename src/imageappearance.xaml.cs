@@ -613,11 +613,11 @@ namespace BosonCustomerGUI
                     {
                         flr_result = Globals.camera0.telemetryGetLocation(out fLR_TELEMETRY_LOC_E);
                         Globals.checkResultRaiseException("telemetryGetLocation", flr_result);
-                        if (fLR_TELEMETRY_LOC_E == Boson.Camera.FLR_TELEMETRY_LOC_E.FLR_TELEMETRY_TOP)
+                        if (fLR_TELEMETRY_LOC_E == Boson.Camera.FLR_TELEMETRY_LOC_E.FLR_TELEMETRY_LOC_TOP)
                         {
                             comboXpTeleMode.SelectedIndex = 1;
                         }
-                        else if (fLR_TELEMETRY_LOC_E == Boson.Camera.FLR_TELEMETRY_LOC_E.FLR_TELEMETRY_BOTTOM)
+                        else if (fLR_TELEMETRY_LOC_E == Boson.Camera.FLR_TELEMETRY_LOC_E.FLR_TELEMETRY_LOC_BOTTOM)
                         {
                             comboXpTeleMode.SelectedIndex = 2;
                         }
@@ -672,13 +672,13 @@ namespace BosonCustomerGUI
             if (Globals.cameraConnected)
             {
 
-                Boson.Camera.FLR_ROI_T fLR_ROI_T;
+                Boson.Camera.FLR_ROI_T fLR_ROI_T = new Boson.Camera.FLR_ROI_T();
 
 
                 flr_result = Boson.Camera.FLR_RESULT.FLR_INITIALIZATION_ERROR;
                 try
                 {
-                    flr_result = Globals.camera0.agcGetROI(out fLR_ROI_T);
+                    flr_result = Globals.camera0.agcGetROI(ref fLR_ROI_T);
                     Globals.checkResultRaiseException("agcGetROI", flr_result);
                     // Nothing yet
                 }
@@ -730,7 +730,7 @@ namespace BosonCustomerGUI
                             case Boson.Camera.FLR_COLORLUT_ID_E.FLR_COLORLUT_BLACKHOT:
                                 lblCurrentColor.Content = "BlackHot";
                                 break;
-                            case Boson.Camera.FLR_COLORLUT_ID_E.FLR_COLORLUT_GLOWBOW:
+                            case Boson.Camera.FLR_COLORLUT_ID_E.FLR_COLORLUT_GLOBOW:
                                 lblCurrentColor.Content = "Glowbow";
                                 break;
                             case Boson.Camera.FLR_COLORLUT_ID_E.FLR_COLORLUT_GRADEDFIRE:
@@ -2084,14 +2084,14 @@ namespace BosonCustomerGUI
                 {
                     flr_result = Globals.camera0.telemetrySetState(Boson.Camera.FLR_ENABLE_E.FLR_ENABLE);
                     Globals.checkResultRaiseException("telemetrySetState", flr_result);
-                    flr_result = Globals.camera0.telemetrySetLocation(Boson.Camera.FLR_TELEMETRY_LOC_E.FLR_TELEMETRY_TOP);
+                    flr_result = Globals.camera0.telemetrySetLocation(Boson.Camera.FLR_TELEMETRY_LOC_E.FLR_TELEMETRY_LOC_TOP);
                     Globals.checkResultRaiseException("telemetrySetLocation", flr_result);
                 }
                 else if (comboXpTeleMode.SelectedIndex == 2)
                 {
                     flr_result = Globals.camera0.telemetrySetState(Boson.Camera.FLR_ENABLE_E.FLR_ENABLE);
                     Globals.checkResultRaiseException("telemetrySetState", flr_result);
-                    flr_result = Globals.camera0.telemetrySetLocation(Boson.Camera.FLR_TELEMETRY_LOC_E.FLR_TELEMETRY_BOTTOM);
+                    flr_result = Globals.camera0.telemetrySetLocation(Boson.Camera.FLR_TELEMETRY_LOC_E.FLR_TELEMETRY_LOC_BOTTOM);
                     Globals.checkResultRaiseException("telemetrySetLocation", flr_result);
                 }
 
@@ -2464,7 +2464,7 @@ namespace BosonCustomerGUI
                 Boson.Camera.FLR_BOSON_FFCMODE_E FffcMode;
                 flr_result = Globals.camera0.bosonGetFFCMode(out FffcMode);
                 Globals.checkResultRaiseException("bosonGetFFCMode", flr_result);
-                if (FffcMode == Boson.Camera.FLR_BOSON_FFCMODE_E.FLR_FFC_EXTERNAL)
+                if (FffcMode == Boson.Camera.FLR_BOSON_FFCMODE_E.FLR_BOSON_EXTERNAL_FFC)
                 {
                     warningWindow warningSffc = new warningWindow();
                     warningSffc.textBlock.Text = "FFC mode is set to external. By turning on Supplemental FFC the image will deteriorate. You can change the FFC mode on the System/FFC Control panel";

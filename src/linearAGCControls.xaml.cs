@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Boson;
-using Boson.Camera;
+using static Boson.Camera;
 using MahApps.Metro;
 using MahApps.Metro.Controls;
 
@@ -32,7 +32,7 @@ namespace BosonCustomerGUI
         /// <summary>
         /// Sent to the camera by both setToLinearMode and refreshLinearMode.
         /// </summary>
-        FLR_ENABLE_E entropyEnable = FLR_ENABLE_E.FLR_DISAB;
+        FLR_ENABLE_E entropyEnable = FLR_ENABLE_E.FLR_DISABLE;
 
         private invalidValueWindow badValPopup;
 

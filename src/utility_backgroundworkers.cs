@@ -160,8 +160,8 @@ namespace BosonCustomerGUI
         private Camera.FLR_ENABLE_E savedTfState;
         private Camera.FLR_ENABLE_E savedSffcState;
         private Camera.FLR_ENABLE_E savedSpnrState;
-        private Camera.FLR_BOSON_FFCMODE_E savedFfcMode = Camera.FLR_BOSON_FFCMODE_E.FLR_BOSON_FFCMODE_MANUAL;
-        private Camera.FLR_BOSON_GAINMODE_E savedGainMode = Camera.FLR_BOSON_GAINMODE_E.FLR_BOSON_GAINMODE_MANUAL;
+        private Camera.FLR_BOSON_FFCMODE_E savedFfcMode = Camera.FLR_BOSON_FFCMODE_E.FLR_BOSON_MANUAL_FFC;
+        private Camera.FLR_BOSON_GAINMODE_E savedGainMode = Camera.FLR_BOSON_GAINMODE_E.FLR_BOSON_MANUAL_GAIN;
         private uint savedNucTable;
 
         // variables to store frames for calculation
@@ -360,16 +360,16 @@ namespace BosonCustomerGUI
             try
             {
                 // get current camera settings before we start the calibration
-                retVal = Globals.camera0.gaoGetGainState(ref savedGainState);
-                retVal = Globals.camera0.gaoGetFfcState(ref savedFFCState);
+                retVal = Globals.camera0.gaoGetGainState(out savedGainState);
+                retVal = Globals.camera0.gaoGetFfcState(out savedFFCState);
                 retVal = Globals.camera0.gaoGetTempCorrectionState(ref savedLagrangeState);
-                retVal = Globals.camera0.gaoGetSffcState(ref savedSffcState);
-                retVal = Globals.camera0.bprGetState(ref savedBPRState);
-                retVal = Globals.camera0.tfGetEnableState(ref savedTfState);
-                retVal = Globals.camera0.scnrGetEnableState(ref savedSCNRState);
-                retVal = Globals.camera0.spnrGetEnableState(ref savedSpnrState);
-                retVal = Globals.camera0.bosonGetFFCMode(ref savedFfcMode);
-                retVal = Globals.camera0.bosonGetGainMode(ref savedGainMode);
+                retVal = Globals.camera0.gaoGetSffcState(out savedSffcState);
+                retVal = Globals.camera0.bprGetState(out savedBPRState);
+                retVal = Globals.camera0.tfGetEnableState(out savedTfState);
+                retVal = Globals.camera0.scnrGetEnableState(out savedSCNRState);
+                retVal = Globals.camera0.spnrGetEnableState(out savedSpnrState);
+                retVal = Globals.camera0.bosonGetFFCMode(out savedFfcMode);
+                retVal = Globals.camera0.bosonGetGainMode(out savedGainMode);
 
                 // enable filters
                 retVal = Globals.camera0.gaoSetGainState(Camera.FLR_ENABLE_E.FLR_ENABLE);
@@ -396,10 +396,10 @@ namespace BosonCustomerGUI
                 retVal = Globals.camera0.tfSetEnableState(Camera.FLR_ENABLE_E.FLR_ENABLE);
                 Globals.checkResultRaiseException("tfSetEnableState", retVal);
 
-                retVal = Globals.camera0.bosonSetFFCMode(Camera.FLR_BOSON_FFCMODE_E.FLR_BOSON_FFCMODE_MANUAL);
+                retVal = Globals.camera0.bosonSetFFCMode(Camera.FLR_BOSON_FFCMODE_E.FLR_BOSON_MANUAL_FFC);
                 Globals.checkResultRaiseException("bosonSetFFCMode", retVal);
 
-                retVal = Globals.camera0.bosonSetGainMode(Camera.FLR_BOSON_GAINMODE_E.FLR_BOSON_GAINMODE_AUTO);
+                retVal = Globals.camera0.bosonSetGainMode(Camera.FLR_BOSON_GAINMODE_E.FLR_BOSON_AUTO_GAIN);
                 Globals.checkResultRaiseException("bosonSetGainMode", retVal);
 
                 retVal = Globals.camera0.bosonRunFFC();
@@ -459,7 +459,7 @@ namespace BosonCustomerGUI
                 Globals.getCaptureFrame(0, out frameAfterInternalFFC, out FrameWidth, out FrameHeight);
 
                 // customize FFC behavior to require external FFC before we are allowed to capture the black body frame
-                retVal = Globals.camera0.bosonSetFFCMode(Camera.FLR_BOSON_FFCMODE_E.FLR_BOSON_FFCMODE_EXTERNAL);
+                retVal = Globals.camera0.bosonSetFFCMode(Camera.FLR_BOSON_FFCMODE_E.FLR_BOSON_EXTERNAL_FFC);
                 Globals.checkResultRaiseException("bosonSetFFCMode", retVal);
                 retVal = Globals.camera0.bosonRunFFC();
                 Globals.checkResultRaiseException("bosonRunFFC", retVal);
