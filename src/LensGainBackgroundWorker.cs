@@ -1,4 +1,4 @@
-using Boson.Camera;
+using static Boson.Camera;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -190,26 +190,26 @@ namespace BosonCustomerGUI
             {
                 // Every setting is read before any is changed, so RestoreCameraState can put back
                 // exactly what the user had.
-                result = Globals.camera0.gaoGetGainState(ref savedGainState);
+                result = Globals.camera0.gaoGetGainState(out savedGainState);
                 Globals.checkResultRaiseException("gaoGetGainStateresult", result);
 
                 lensSettings.SetRestoreLensGainButtonState(false);
                 lensSettings.SetRestoreBadPixelsButtonState(false);
 
                 //get settings
-                result = Globals.camera0.gaoGetFfcState(ref savedFFCState);
+                result = Globals.camera0.gaoGetFfcState(out savedFFCState);
                 Globals.checkResultRaiseException("gaoGetFfcState", result);
                 result = Globals.camera0.gaoGetTempCorrectionState(ref savedLagrangeState);
                 Globals.checkResultRaiseException("gaoGetTempCorrectionState", result);
-                result = Globals.camera0.bprGetState(ref savedBPRState);
+                result = Globals.camera0.bprGetState(out savedBPRState);
                 Globals.checkResultRaiseException("bprGetState", result);
-                result = Globals.camera0.scnrGetEnableState(ref savedSCNRState);
+                result = Globals.camera0.scnrGetEnableState(out savedSCNRState);
                 Globals.checkResultRaiseException("scnrGetEnableState", result);
-                result = Globals.camera0.tfGetEnableState(ref savedTfState);
+                result = Globals.camera0.tfGetEnableState(out savedTfState);
                 Globals.checkResultRaiseException("tfGetEnableState", result);
-                result = Globals.camera0.gaoGetSffcState(ref savedSffcState);
+                result = Globals.camera0.gaoGetSffcState(out savedSffcState);
                 Globals.checkResultRaiseException("gaoGetSffcState", result);
-                result = Globals.camera0.spnrGetEnableState(ref savedSpnrState);
+                result = Globals.camera0.spnrGetEnableState(out savedSpnrState);
                 Globals.checkResultRaiseException("spnrGetEnableState", result);
 
                 //Set settings
@@ -238,9 +238,9 @@ namespace BosonCustomerGUI
                 Globals.checkResultRaiseException("bosonReloadCurrentLensCorrections", result);
 
                 // set FFC and gain modes to allow gain cal to function properly
-                result = Globals.camera0.bosonGetFFCMode(ref savedFfcMode);
+                result = Globals.camera0.bosonGetFFCMode(out savedFfcMode);
                 Globals.checkResultRaiseException("bosonGetFFCMode", result);
-                result = Globals.camera0.bosonGetGainMode(ref savedGainMode);
+                result = Globals.camera0.bosonGetGainMode(out savedGainMode);
                 Globals.checkResultRaiseException("bosonGetGainMode", result);
                 result = Globals.camera0.bosonSetFFCMode(FLR_BOSON_FFCMODE_E.FLR_BOSON_EXTERNAL_FFC);
                 Globals.checkResultRaiseException("bosonSetFFCMode", result);
@@ -446,8 +446,8 @@ namespace BosonCustomerGUI
         {
             lensSettings.UpdateLensGainStatusText("Reading Hot Capture from camera ...");
             ushort numActiveRows, captureCols;
-            // Capture slot 0 holds the hot frame and slot 1 the cold frame; the DLL takes them in
-            // that order.
+            // Capture slot 0 holds the hot frame and slot 1 the cold frame; CalculateLensGain takes
+            // them in that order.
             Globals.getCaptureFrame(0, out hotFrame, out numActiveRows, out captureCols);
 
             lensSettings.UpdateLensGainStatusText("Reading Cold Capture from camera ...");
@@ -456,12 +456,9 @@ namespace BosonCustomerGUI
             lensSettings.UpdateLensGainStatusText("Calculating lens gain ...");
             try
             {
-                // The DLL fills this buffer and does not allocate it, so it must hold rows × cols
-                // elements before the call.
-                lensGain = new ushort[numActiveRows * (uint)captureCols];
                 // numActiveRows is passed both as the active row count and as the capture row
                 // count.
-                CalculateLensGain(hotFrame, coldFrame, hotSceneTemp, coldSceneTemp, numActiveRows, numActiveRows, captureCols, lensGain, reponsivityMultiplier, useCenterROI);
+                LensGainUtils.CalculateLensGain(ref hotFrame, ref coldFrame, hotSceneTemp, coldSceneTemp, numActiveRows, numActiveRows, captureCols, out lensGain, reponsivityMultiplier, useCenterROI);
             }
             catch (Exception ex)
             {

@@ -200,7 +200,7 @@ namespace BosonCustomerGUI
                             // the array are skipped, so pixels near the top and bottom use fewer
                             // samples.
                             jBackward = jj - (radialIndex * numOfCols);
-                            if (jBackward >= 0 && jBackward <= (framePitchBytes - 2))
+                            if (jBackward >= 0 && jBackward <= (framePitchBytes - 1))
                             {
                                 if (badPixelMap != null)
                                     if (badPixelMap[jBackward] == 1)
@@ -213,7 +213,7 @@ namespace BosonCustomerGUI
                             }
 
                             jForward = jj + (radialIndex * numOfCols);
-                            if (jForward >= 0 && jForward <= (framePitchBytes - 2))
+                            if (jForward >= 0 && jForward <= (framePitchBytes - 1))
                             {
                                 if (badPixelMap != null)
                                     if (badPixelMap[jForward] == 1)
@@ -402,7 +402,7 @@ namespace BosonCustomerGUI
                             jBackward = jj - (radialIndex);
                             // The row bounds keep the window inside row i, so it never wraps onto
                             // the end of the previous row or the start of the next one.
-                            if (jBackward >= 0 && jBackward <= (framePitchBytes - 2) && jBackward >= i * numOfCols)
+                            if (jBackward >= 0 && jBackward <= (framePitchBytes - 1) && jBackward >= i * numOfCols)
                             {
                                 if (badPixelMap != null)
                                     if (badPixelMap[jBackward] == 1)
@@ -415,7 +415,7 @@ namespace BosonCustomerGUI
                             }
                             jForward = jj + radialIndex;
 
-                            if (jForward >= 0 && jForward <= (framePitchBytes - 2) && jForward < (i + 1) * numOfCols)
+                            if (jForward >= 0 && jForward <= (framePitchBytes - 1) && jForward < (i + 1) * numOfCols)
                             {
                                 if (badPixelMap != null)
                                     if (badPixelMap[jForward] == 1)
@@ -673,7 +673,6 @@ namespace BosonCustomerGUI
         /// </summary>
         public static double ComputeLensGainResponsivityAverage(ref ushort[] hotFrame, ref ushort[] coldFrame, double hotSceneTemp, double coldSceneTemp, double responsivityMultiplier)
         {
-            int framePitch = hotFrame.Length; 
             double sum = 0;
             double avg = 0;
 
@@ -681,6 +680,7 @@ namespace BosonCustomerGUI
             {
                 throw new ArgumentException("ComputeLensGainResponsivityAverage: One or more parameters is invalid.");
             }
+            int framePitch = hotFrame.Length; 
 
             for (int j = 0; j < framePitch; j++)
             {
@@ -705,14 +705,14 @@ namespace BosonCustomerGUI
         /// </summary>
         public static void ComputeLensGainCorrectiveMap(ref ushort[] hotFrame, ref ushort[] coldFrame, double hotSceneTemp, double coldSceneTemp, double respAvg, out ushort[] lensGain)
         {
-            int framePitch = hotFrame.Length;
-            lensGain = new ushort[framePitch];
             double currResp;
 
             if (hotFrame == null || coldFrame == null || hotFrame.Length != coldFrame.Length)
             {
-                throw new ArgumentException("ComputeLensGainResponsivityAverage: One or more parameters is invalid.");
+                throw new ArgumentException("ComputeLensGainCorrectiveMap: One or more parameters is invalid.");
             }
+            int framePitch = hotFrame.Length;
+            lensGain = new ushort[framePitch];
 
             for (int j = 0; j < framePitch; j++)
             {
