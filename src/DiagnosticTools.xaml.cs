@@ -717,6 +717,10 @@ namespace BosonCustomerGUI
                         return;
                     }
                 }
+                else
+                {
+                    worker.ReportProgress((int)FlashStatus.wrongFileChosen);
+                }
             }
         }
 

@@ -1037,6 +1037,7 @@ namespace BosonCustomerGUI
                 configReportWorker.DoWork += createReport;
                 configReportWorker.WorkerSupportsCancellation = true;
                 configReportWorker.WorkerReportsProgress = true;
+                configReportWorker.ProgressChanged += ConfigReportWorker_ProgressChanged;
                 configReportWorker.RunWorkerAsync();
 
             }
