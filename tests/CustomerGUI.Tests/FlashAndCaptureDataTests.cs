@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using BosonCustomerGUI;
+using Xunit;
+
+namespace CustomerGUI.Tests
+{
+    /// <summary>
+    /// The data that goes to and from the camera's flash and captures, and the files it is kept in.
+    /// </summary>
+    public class FlashAndCaptureDataTests
+    {
+        [Fact]
+        public void WordsTravelToAndFromFlashBytesLowByteFirst()
+        {
+            ushort[] words = { 0x1234, 0xABCD };
+            byte[] bytes = new byte[4];
+
+            Globals.ConvertushortArrayLittleEndianToByteArray(bytes, words);
+            Assert.Equal(new byte[] { 0x34, 0x12, 0xCD, 0xAB }, bytes);
+
+            ushort[] back = new ushort[2];
+            Globals.ConvertByteArrayToushortArrayLittleEndian(bytes, back);
+            Assert.Equal(words, back);
+        }
+
+        [Fact]
+        public void RegionOfInterestTakesBothBoundsInclusively()
+        {
+            ushort[] frame = new ushort[4 * 10];
+            for (int i = 0; i < frame.Length; i++) frame[i] = (ushort)i;
+
+            ushort[] roi;
+            Globals.GetROI(ref frame, 2, 3, 1, 2, 10, out roi);
+
+            Assert.Equal(new ushort[] { 21, 22, 31, 32 }, roi);
+        }
+
+        [Fact]
+        public void ImageFilenameCarriesSerialNumberTypeAndDate()
+        {
+            string name = Globals.CreateImageFilename("raw", 1234);
+
+            Assert.Matches(@"^SN1234_raw_\d{1,2}-\d{1,2}-\d{4}_\d{4}\.tiff$", name);
+        }
+
+        [Fact]
+        public void LensGainBackupReadsBackTheSameMap()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tiff");
+            ushort[] map = new ushort[3 * 5];
+            for (int i = 0; i < map.Length; i++) map[i] = (ushort)(0x2000 + 1000 * i);
+            try
+            {
+                Globals.SaveTiffFile(path, map, 3, 5);
+
+                ushort[] read;
+                short rows = 0, cols = 0;
+                Globals.ReadTiffFile(path, out read, ref rows, ref cols);
+
+                Assert.Equal(3, rows);
+                Assert.Equal(5, cols);
+                Assert.Equal(map, read);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void FloatTiffLoadsAsAGainMap()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tiff");
+            TIFFfile<float> tiff = new TIFFfile<float>();
+            tiff.Rows = 2;
+            tiff.Columns = 3;
+            tiff.Images.Add(new float[] { 8192, 4096, 16384, 1, 2, 65535 });
+            try
+            {
+                tiff.SaveFile(path);
+
+                ushort[] read;
+                short rows = 0, cols = 0;
+                Globals.ReadTiffFile(path, out read, ref rows, ref cols);
+
+                Assert.Equal(2, rows);
+                Assert.Equal(3, cols);
+                Assert.Equal(new ushort[] { 8192, 4096, 16384, 1, 2, 65535 }, read);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
