@@ -1324,10 +1324,10 @@ namespace BosonCustomerGUI
         bool symZpos_Validate(TextBox textbox, out byte symZpos)
         {
             int rval;
-            if (!ValidInt(textbox.Text, -1 * (SYM_ROWS - 1), SYM_ROWS - 1, out rval))
+            if (!ValidInt(textbox.Text, 0, 255, out rval))
             {
                 symZpos = 0;
-                textbox.Text = string.Format("Y=[0:{0}]", SYM_ROWS - 1);
+                textbox.Text = "Z=[0:255]";
                 textbox.Select(0, textbox.Text.Length);
                 return false;
             }

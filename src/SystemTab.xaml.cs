@@ -902,7 +902,7 @@ namespace BosonCustomerGUI
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void expImageStatsCtrls_Expanded(object sender, RoutedEventArgs e) {
-            txtCfgCtrls.Foreground = Brushes.White;
+            txtImageStatsCtrls.Foreground = Brushes.White;
             expFfcControls.IsExpanded = false;
             expDynRangeCtrls.IsExpanded = false;
             expCfgCtrls.IsExpanded = false;
