@@ -538,11 +538,17 @@ namespace Boson
             return copy;
         }
 
-        private FLR_RESULT FindSymbol(byte id, out Symbol symbol)
+        // Applies a change to the symbol kept under id; an unknown id fails.
+        private FLR_RESULT ChangeSymbol(byte id, Action<Symbol> change)
         {
-            symbol = null;
-            if (!open) return FLR_RESULT.FLR_CAMERA_NOT_CONNECTED;
-            return symbols.TryGetValue(id, out symbol) ? FLR_RESULT.FLR_OK : FLR_RESULT.FLR_FAILED;
+            lock (sync)
+            {
+                if (!open) return FLR_RESULT.FLR_CAMERA_NOT_CONNECTED;
+                Symbol symbol;
+                if (!symbols.TryGetValue(id, out symbol)) return FLR_RESULT.FLR_FAILED;
+                change(symbol);
+                return FLR_RESULT.FLR_OK;
+            }
         }
 
         #endregion
@@ -1163,77 +1169,41 @@ namespace Boson
         /// </summary>
         public FLR_RESULT symbologySendData(byte id, ushort len, byte[] data)
         {
-            lock (sync)
+            return ChangeSymbol(id, symbol =>
             {
-                Symbol symbol;
-                FLR_RESULT result = FindSymbol(id, out symbol);
-                if (result == FLR_RESULT.FLR_OK)
-                {
-                    byte[] joined = new byte[symbol.data.Length + len];
-                    Array.Copy(symbol.data, joined, symbol.data.Length);
-                    Array.Copy(data, 0, joined, symbol.data.Length, len);
-                    symbol.data = joined;
-                }
-                return result;
-            }
+                byte[] joined = new byte[symbol.data.Length + len];
+                Array.Copy(symbol.data, joined, symbol.data.Length);
+                Array.Copy(data, 0, joined, symbol.data.Length, len);
+                symbol.data = joined;
+            });
         }
 
         public FLR_RESULT symbologyMoveByOffset(byte id, short xOffset, short yOffset)
         {
-            lock (sync)
+            return ChangeSymbol(id, symbol =>
             {
-                Symbol symbol;
-                FLR_RESULT result = FindSymbol(id, out symbol);
-                if (result == FLR_RESULT.FLR_OK)
-                {
-                    symbol.x += xOffset;
-                    symbol.y += yOffset;
-                }
-                return result;
-            }
+                symbol.x += xOffset;
+                symbol.y += yOffset;
+            });
         }
 
         public FLR_RESULT symbologyMoveSprite(byte id, short x, short y)
         {
-            lock (sync)
+            return ChangeSymbol(id, symbol =>
             {
-                Symbol symbol;
-                FLR_RESULT result = FindSymbol(id, out symbol);
-                if (result == FLR_RESULT.FLR_OK)
-                {
-                    symbol.x = x;
-                    symbol.y = y;
-                }
-                return result;
-            }
+                symbol.x = x;
+                symbol.y = y;
+            });
         }
 
         public FLR_RESULT symbologySetZorder(byte id, byte zorder)
         {
-            lock (sync)
-            {
-                Symbol symbol;
-                FLR_RESULT result = FindSymbol(id, out symbol);
-                if (result == FLR_RESULT.FLR_OK)
-                {
-                    symbol.zorder = zorder;
-                }
-                return result;
-            }
+            return ChangeSymbol(id, symbol => symbol.zorder = zorder);
         }
 
         public FLR_RESULT symbologyUpdateAndShow(byte id, byte show)
         {
-            lock (sync)
-            {
-                Symbol symbol;
-                FLR_RESULT result = FindSymbol(id, out symbol);
-                if (result == FLR_RESULT.FLR_OK)
-                {
-                    symbol.shown = show != 0;
-                }
-                return result;
-            }
+            return ChangeSymbol(id, symbol => symbol.shown = show != 0);
         }
 
         public FLR_RESULT symbologyDelete(byte id)
