@@ -393,10 +393,16 @@ namespace Boson
 
         private FLR_RESULT Set(string key, object value)
         {
+            return Command(() => settings[key] = value);
+        }
+
+        // Carries out a command on the open camera.
+        private FLR_RESULT Command(Action action)
+        {
             lock (sync)
             {
                 if (!open) return FLR_RESULT.FLR_CAMERA_NOT_CONNECTED;
-                settings[key] = value;
+                action();
                 return FLR_RESULT.FLR_OK;
             }
         }
@@ -683,22 +689,12 @@ namespace Boson
         /// </summary>
         public FLR_RESULT bosonSetBadPixelLocation(uint row, uint col)
         {
-            lock (sync)
-            {
-                if (!open) return FLR_RESULT.FLR_CAMERA_NOT_CONNECTED;
-                badPixels.Add(Tuple.Create(row, col));
-                return FLR_RESULT.FLR_OK;
-            }
+            return Command(() => badPixels.Add(Tuple.Create(row, col)));
         }
 
         public FLR_RESULT bosonWriteBadPixelsToFlash()
         {
-            lock (sync)
-            {
-                if (!open) return FLR_RESULT.FLR_CAMERA_NOT_CONNECTED;
-                savedBadPixels = new HashSet<Tuple<uint, uint>>(badPixels);
-                return FLR_RESULT.FLR_OK;
-            }
+            return Command(() => savedBadPixels = new HashSet<Tuple<uint, uint>>(badPixels));
         }
 
         /// <summary>
@@ -711,32 +707,17 @@ namespace Boson
 
         public FLR_RESULT bosonWriteDynamicHeaderToFlash()
         {
-            lock (sync)
-            {
-                if (!open) return FLR_RESULT.FLR_CAMERA_NOT_CONNECTED;
-                dynamicHeader = new Dictionary<string, object>(settings);
-                return FLR_RESULT.FLR_OK;
-            }
+            return Command(() => dynamicHeader = new Dictionary<string, object>(settings));
         }
 
         public FLR_RESULT bosonReadDynamicHeaderFromFlash()
         {
-            lock (sync)
-            {
-                if (!open) return FLR_RESULT.FLR_CAMERA_NOT_CONNECTED;
-                settings = new Dictionary<string, object>(dynamicHeader);
-                return FLR_RESULT.FLR_OK;
-            }
+            return Command(() => settings = new Dictionary<string, object>(dynamicHeader));
         }
 
         public FLR_RESULT bosonRestoreFactoryDefaultsFromFlash()
         {
-            lock (sync)
-            {
-                if (!open) return FLR_RESULT.FLR_CAMERA_NOT_CONNECTED;
-                settings = PowerOnSettings();
-                return FLR_RESULT.FLR_OK;
-            }
+            return Command(() => settings = PowerOnSettings());
         }
 
         /// <summary>
@@ -744,33 +725,21 @@ namespace Boson
         /// </summary>
         public FLR_RESULT bosonReboot()
         {
-            lock (sync)
+            return Command(() =>
             {
-                if (!open) return FLR_RESULT.FLR_CAMERA_NOT_CONNECTED;
                 open = false;
                 Boot();
-                return FLR_RESULT.FLR_OK;
-            }
+            });
         }
 
         public FLR_RESULT bosonReloadCurrentLensCorrections()
         {
-            lock (sync)
-            {
-                if (!open) return FLR_RESULT.FLR_CAMERA_NOT_CONNECTED;
-                LoadLensCorrections();
-                return FLR_RESULT.FLR_OK;
-            }
+            return Command(() => LoadLensCorrections());
         }
 
         public FLR_RESULT bosonRunFFC()
         {
-            lock (sync)
-            {
-                if (!open) return FLR_RESULT.FLR_CAMERA_NOT_CONNECTED;
-                RunFfc();
-                return FLR_RESULT.FLR_OK;
-            }
+            return Command(() => RunFfc());
         }
 
         /// <summary>
@@ -779,13 +748,11 @@ namespace Boson
         /// </summary>
         public FLR_RESULT bosonWriteLensNvFfcToFlash()
         {
-            lock (sync)
+            return Command(() =>
             {
-                if (!open) return FLR_RESULT.FLR_CAMERA_NOT_CONNECTED;
                 byte[] reference = Frame(FLR_CAPTURE_SRC_E.FLR_CAPTURE_SOURCE_BLACKBODY, ffcTempC);
                 Array.Copy(reference, Flash(FLR_MEM_LOCATION_E.FLR_MEM_LOCATION_LENS_NVFFC, (byte)(uint)settings["bosonLensNumber"]), FrameBytes);
-                return FLR_RESULT.FLR_OK;
-            }
+            });
         }
 
         #endregion
@@ -1004,9 +971,8 @@ namespace Boson
 
         public FLR_RESULT memEraseFlash(FLR_MEM_LOCATION_E location, byte index)
         {
-            lock (sync)
+            return Command(() =>
             {
-                if (!open) return FLR_RESULT.FLR_CAMERA_NOT_CONNECTED;
                 byte[] store = Flash(location, index);
                 for (int i = 0; i < store.Length; i++) store[i] = 0xFF;
                 if (location == FLR_MEM_LOCATION_E.FLR_MEM_16BIT_IMAGE_FLASH_1)
@@ -1015,8 +981,7 @@ namespace Boson
                     openFiles.Clear();
                     jffs2State = FLR_JFFS2_STATE_E.FLR_JFFS2_STATE_FORMATTED;
                 }
-                return FLR_RESULT.FLR_OK;
-            }
+            });
         }
 
         public FLR_RESULT memWriteFlash(FLR_MEM_LOCATION_E location, byte index, uint offset, ushort len, byte[] data)
@@ -1130,25 +1095,22 @@ namespace Boson
 
         public FLR_RESULT symbologyCreateBitmap(byte id, short x, short y, short width, short height)
         {
-            lock (sync)
+            return Command(() =>
             {
-                if (!open) return FLR_RESULT.FLR_CAMERA_NOT_CONNECTED;
                 Symbol symbol = new Symbol();
                 symbol.x = x;
                 symbol.y = y;
                 symbol.width = width;
                 symbol.height = height;
                 symbols[id] = symbol;
-                return FLR_RESULT.FLR_OK;
-            }
+            });
         }
 
         public FLR_RESULT symbologyCreateText(byte id, short x, short y, short width, short height, sbyte fontId, short size,
             FLR_SYMBOLOGY_TEXT_ALIGNMENT_E alignment, uint color, byte[] text)
         {
-            lock (sync)
+            return Command(() =>
             {
-                if (!open) return FLR_RESULT.FLR_CAMERA_NOT_CONNECTED;
                 Symbol symbol = new Symbol();
                 symbol.x = x;
                 symbol.y = y;
@@ -1160,8 +1122,7 @@ namespace Boson
                 symbol.color = color;
                 symbol.text = Text(text);
                 symbols[id] = symbol;
-                return FLR_RESULT.FLR_OK;
-            }
+            });
         }
 
         /// <summary>
@@ -1221,22 +1182,12 @@ namespace Boson
         /// </summary>
         public FLR_RESULT symbologySaveConfiguration()
         {
-            lock (sync)
-            {
-                if (!open) return FLR_RESULT.FLR_CAMERA_NOT_CONNECTED;
-                savedSymbols = CopySymbols(symbols);
-                return FLR_RESULT.FLR_OK;
-            }
+            return Command(() => savedSymbols = CopySymbols(symbols));
         }
 
         public FLR_RESULT symbologyReloadConfiguration()
         {
-            lock (sync)
-            {
-                if (!open) return FLR_RESULT.FLR_CAMERA_NOT_CONNECTED;
-                symbols = CopySymbols(savedSymbols);
-                return FLR_RESULT.FLR_OK;
-            }
+            return Command(() => symbols = CopySymbols(savedSymbols));
         }
 
         #endregion
