@@ -462,13 +462,13 @@ namespace BosonCustomerGUI
             // updating while recording and each frame is handled once.
             Globals.imgAppear.LocalWebCam.NewFrame -= Globals.imgAppear.Cam_NewFrame;
             Globals.imgAppear.LocalWebCam.NewFrame += Cam_RecordFilm;
+            frameQueue = new Queue<System.Drawing.Bitmap>();
             // Cam_AddFrame is attached on each start. stopUVCVideoDump removes it only while the
             // worker is busy.
             videoAddFramer.DoWork += Cam_AddFrame;
             videoAddFramer.WorkerSupportsCancellation = true;
             videoAddFramer.WorkerReportsProgress = true;
             videoAddFramer.RunWorkerAsync();
-            frameQueue = new Queue<System.Drawing.Bitmap>();
             startVideoCapture = false;
             txtVidCapture.Text = "STOP Video \nCapture";
         }
@@ -828,7 +828,7 @@ namespace BosonCustomerGUI
         private void txtZoomValue_LostFocus(object sender, RoutedEventArgs e)
         {
             // Typed zoom is limited to 0–48.
-            errorCheck("test", txtZoomValue, 0, 48, sliderZoom);
+            errorCheck(globalZoomVal.ToString(), txtZoomValue, 0, 48, sliderZoom);
         }
 
         private void txtZoomValue_TextChanged(object sender, TextChangedEventArgs e)

@@ -525,7 +525,7 @@ namespace BosonCustomerGUI
             // The lens corrections are reloaded so that the camera applies the newly written map.
             result = Globals.camera0.bosonReloadCurrentLensCorrections();
             Thread.Sleep(1000);
-            Globals.camera0.bosonSetLensNumber(1);
+            Globals.camera0.bosonSetLensNumber(lensNumber);
             lensSettings.UpdateLensGainStatusText("Saved lens gain table has been restored.");
         }
     }

@@ -226,7 +226,7 @@ namespace BosonCustomerGUI
 
 
         /// <summary>
-        /// Same flow as column start, with bounds 0 to 319, changing colStop only.
+        /// Same flow as column start, with bounds 0 to 639, changing colStop only.
         /// </summary>
         private void txtImageStatsColEnd_LostFocus(object sender, RoutedEventArgs e)
         {
@@ -234,7 +234,7 @@ namespace BosonCustomerGUI
             Boson.Camera.FLR_ROI_T ROI = new Boson.Camera.FLR_ROI_T();
 
             //if value typed is valid
-            if (!errorCheck(txtCurrImageStatsColEnd, txtImageStatsColEnd, 0, 319))
+            if (!errorCheck(txtCurrImageStatsColEnd, txtImageStatsColEnd, 0, 639))
             {
                 rc = Camera.FLR_RESULT.FLR_COMM_FAIL;
                 try
@@ -262,7 +262,7 @@ namespace BosonCustomerGUI
         private void txtImageStatsRowEnd_LostFocus(object sender, RoutedEventArgs e)
         {
             //if value typed is valid
-            if (!errorCheck(txtCurrImageStatsRowEnd, txtImageStatsRowEnd, 0, 255))
+            if (!errorCheck(txtCurrImageStatsRowEnd, txtImageStatsRowEnd, 0, 511))
             {
                 Camera.FLR_RESULT rc = Camera.FLR_RESULT.FLR_COMM_FAIL;
                 Boson.Camera.FLR_ROI_T ROI = new Boson.Camera.FLR_ROI_T();

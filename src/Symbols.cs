@@ -738,13 +738,13 @@ namespace BosonCustomerGUI
             // Font IDs sent are 1-based: combo index 0 sends font 1. With nothing selected the
             // index is -1, which sends 0.
             sbyte symFontId = Convert.ToSByte(this.comboTextFontID.SelectedIndex + 1);
-            // The color box holds hex without a prefix. Text that is not hex throws here, before
-            // the try below.
-            uint RGB_Color = UInt32.Parse(this.symTextColor.Text, System.Globalization.NumberStyles.HexNumber);
 
             //SEND COMMAND
             try
             {
+                // The color box holds hex without a prefix. Text that is not hex, or none, throws
+                // here, and the catch below reports it before anything is sent.
+                uint RGB_Color = UInt32.Parse(this.symTextColor.Text, System.Globalization.NumberStyles.HexNumber);
                 if (Globals.cameraConnected)
                 {
                     // The alignment argument combines the left and middle flags. The color is

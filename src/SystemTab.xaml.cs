@@ -1912,8 +1912,8 @@ namespace BosonCustomerGUI
                 //Declare our types of return variables
                 string fileToRead = "";
                 DialogResult result;
-                // isCancelSelected is set only when a file was picked with OK. The dialog reopens
-                // until the chosen path contains "BosonConfigReport" or Cancel is pressed.
+                // isCancelSelected is set when a file is picked with OK and cleared on Cancel. The
+                // dialog reopens until the chosen path contains "BosonConfigReport" or Cancel is pressed.
                 bool isCancelSelected = false;
 
                 //Create our file browser
@@ -1931,7 +1931,7 @@ namespace BosonCustomerGUI
 
                     if (result == System.Windows.Forms.DialogResult.Cancel)
                     {
-
+                        isCancelSelected = false;
                         break;
 
                     }

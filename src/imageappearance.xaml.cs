@@ -2511,6 +2511,13 @@ namespace BosonCustomerGUI
             {
                 loadCommandEnableState(Globals.camera0.gaoGetFfcState, switchAdvancedFFC);
                 loadCommandEnableState(Globals.camera0.gaoGetGainState, switchAdvancedGain);
+                // gaoGetTempCorrectionState takes its argument by ref, so it is not a method group
+                // of MyFunctionForLoadingEnables.
+                loadCommandEnableState((out Boson.Camera.FLR_ENABLE_E state) =>
+                {
+                    state = default(Boson.Camera.FLR_ENABLE_E);
+                    return Globals.camera0.gaoGetTempCorrectionState(ref state);
+                }, switchAdvancedLagrange);
                 loadCommandEnableState(Globals.camera0.bprGetState, switchAdvancedBpr);
                 loadCommandEnableState(Globals.camera0.scnrGetEnableState, switchAdvancedScnr);
                 loadCommandEnableState(Globals.camera0.tfGetEnableState, switchAdvancedTf);

@@ -221,9 +221,9 @@ namespace BosonCustomerGUI
         private void txtAgcColEnd_LostFocus(object sender, System.Windows.RoutedEventArgs e)
         {
             //check to see if value is valid or not
-            if (!errorCheck(txtCurrAgcColEnd, txtAgcColEnd, 0, 320-1))
+            if (!errorCheck(txtCurrAgcColEnd, txtAgcColEnd, 0, 640-1))
             {
-                // Column end accepts 0 to 319.
+                // Column end accepts 0 to 639.
                 Boson.Camera.FLR_RESULT result = Boson.Camera.FLR_RESULT.NOT_INITIALIZED;
                 Boson.Camera.FLR_ROI_T agroRoi = new Boson.Camera.FLR_ROI_T();
                 try
@@ -248,9 +248,9 @@ namespace BosonCustomerGUI
         private void txtAgcRowEnd_LostFocus(object sender, System.Windows.RoutedEventArgs e)
         {
             //check to see if value is valid or not
-            if (!errorCheck(txtCurrAgcRowEnd, txtAgcRowEnd, 0, 256-1))
+            if (!errorCheck(txtCurrAgcRowEnd, txtAgcRowEnd, 0, 512-1))
             {
-                // Row end accepts 0 to 255.
+                // Row end accepts 0 to 511.
                 Boson.Camera.FLR_RESULT result = Boson.Camera.FLR_RESULT.NOT_INITIALIZED;
                 Boson.Camera.FLR_ROI_T agroRoi = new Boson.Camera.FLR_ROI_T();
                 try

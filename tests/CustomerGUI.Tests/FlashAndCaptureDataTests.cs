@@ -69,6 +69,19 @@ namespace CustomerGUI.Tests
         }
 
         [Fact]
+        public void Jffs2FormatImageIsOneCleanMarkerInErasedFlash()
+        {
+            // Format JFFS2 writes this file; WriteData skips all-0xFF chunks, so an image with no
+            // clean marker would write nothing and the camera would never mount it.
+            byte[] image = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "BosonR2_JFFS2_image.bin"));
+            byte[] cleanMarker = { 0x85, 0x19, 0x03, 0x20, 0x0C, 0x00, 0x00, 0x00, 0xB1, 0xB0, 0x1E, 0xE4 };
+
+            Assert.Equal(64 * 1024, image.Length);
+            Assert.Equal(cleanMarker, image[..12]);
+            Assert.All(image[12..], b => Assert.Equal(0xFF, b));
+        }
+
+        [Fact]
         public void FloatTiffLoadsAsAGainMap()
         {
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tiff");
