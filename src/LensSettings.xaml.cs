@@ -388,6 +388,25 @@ namespace BosonCustomerGUI
 
         private void btnRestoreFactoryBadPixels_Click(object sender, RoutedEventArgs e)
             {
+            Boson.Camera.FLR_RESULT ret = Boson.Camera.FLR_RESULT.FLR_RES_E;
+            if (Globals.cameraConnected)
+                {
+                try
+                    {
+                    ret = Globals.camera0.bosonRestoreFactoryBadPixelsFromFlash();
+                    Globals.checkResultRaiseException("bosonRestoreFactoryBadPixelsFromFlash", ret);
+                    Globals.DisplayStrings("Factory bad pixels restored.");
+                    }
+                catch (Exception exc)
+                    {
+                    Console.WriteLine("Error:" + exc.ToString());
+                    Globals.DisplayStrings(exc.Message);
+                    }
+                }
+            else
+                {
+                Globals.DisplayStrings("Camera not connected!");
+                }
             }
 
         /// <summary>

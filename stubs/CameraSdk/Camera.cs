@@ -698,6 +698,18 @@ namespace Boson
         }
 
         /// <summary>
+        /// The factory list is the one the unit had at power-on before any kill: empty.
+        /// </summary>
+        public FLR_RESULT bosonRestoreFactoryBadPixelsFromFlash()
+        {
+            return Command(() =>
+            {
+                badPixels = new HashSet<Tuple<uint, uint>>();
+                savedBadPixels = new HashSet<Tuple<uint, uint>>();
+            });
+        }
+
+        /// <summary>
         /// The simulated scene never saturates, so the camera never asks to switch tables.
         /// </summary>
         public FLR_RESULT bosonCheckForTableSwitch()
