@@ -10,8 +10,7 @@ namespace BosonCustomerGUI
     {
         /// <summary>
         /// Makes the accent colour and brush resources from the given colour and, when
-        /// changeImmediately is true, merges them into the application's resources in place of an
-        /// accent merged before.
+        /// changeImmediately is true, merges them into the application's resources.
         /// </summary>
         public static void CreateAppStyleBy(Color color, bool changeImmediately)
         {
@@ -20,15 +19,7 @@ namespace BosonCustomerGUI
             accent["AccentColorBrush"] = new SolidColorBrush(color);
             if (changeImmediately)
             {
-                var merged = Application.Current.Resources.MergedDictionaries;
-                for (int i = merged.Count - 1; i >= 0; i--)
-                {
-                    if (merged[i].Contains("AccentColor"))
-                    {
-                        merged.RemoveAt(i);
-                    }
-                }
-                merged.Add(accent);
+                Application.Current.Resources.MergedDictionaries.Add(accent);
             }
         }
     }

@@ -11,7 +11,9 @@ namespace Boson
     /// A simulated camera. Settings are kept by name in a dictionary: setters store, getters
     /// return what was stored, starting from the power-on values. Flash, capture buffers, the
     /// /jffs2 files, symbols and bad pixels are kept in memory. Every call returns FLR_OK, or
-    /// FLR_CAMERA_NOT_CONNECTED while the camera is not open.
+    /// FLR_CAMERA_NOT_CONNECTED while the camera is not open; file operations that find no mounted
+    /// /jffs2 or no such file, symbol edits on an unknown id, flash and capture accesses past the
+    /// end of their store and reads of a capture buffer never filled return FLR_FAILED.
     /// </summary>
     public class Camera
     {
