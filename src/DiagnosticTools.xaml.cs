@@ -38,7 +38,7 @@ namespace BosonCustomerGUI
         /// Handshake flag. The UI thread sets it after a modal dialog closes, and the worker spins
         /// on it and then clears it.
         /// </summary>
-        bool progressComplete = false;
+        volatile bool progressComplete = false;
         writeFailedWindow wFailWindow;
         invalidFileWindow invalidFileW;
         readonly JFFS2BackgroundWorker jffs2worker = new JFFS2BackgroundWorker();
@@ -378,6 +378,7 @@ namespace BosonCustomerGUI
                         }
                         if (result == System.Windows.Forms.DialogResult.Cancel)
                         {
+                            resultOK = false;
                             break;
                         }
                     }
@@ -391,6 +392,7 @@ namespace BosonCustomerGUI
                         Globals.flashSuccessLock = false;
                         Globals.firmwareConfirmationLock = false;
 
+                        worker.DoWork -= loadNewFlash;
                         worker.DoWork += loadNewFlash;
 
                         worker.WorkerSupportsCancellation = true;
@@ -398,7 +400,9 @@ namespace BosonCustomerGUI
 
                         worker.RunWorkerAsync(filePath);
 
+                        worker.ProgressChanged -= Worker_ProgressChanged;
                         worker.ProgressChanged += Worker_ProgressChanged;
+                        worker.RunWorkerCompleted -= Worker_RunWorkerComplete;
                         worker.RunWorkerCompleted += Worker_RunWorkerComplete;
                     }
                 }
@@ -556,9 +560,9 @@ namespace BosonCustomerGUI
                 firmwareFileSize = info.Length;
 
                 #region Check valid file
-                // A file exactly the size of the flash is accepted. If memGetFlashSize failed,
-                // totalFlashSize is still 0, so only an empty file passes.
-                if (info.Length <= totalFlashSize)
+                // A file exactly the size of the flash is accepted, an empty file is not. If
+                // memGetFlashSize failed, totalFlashSize is still 0, so no file passes.
+                if (info.Length > 0 && info.Length <= totalFlashSize)
                 {
                     properFile = true;
                 }
@@ -576,7 +580,7 @@ namespace BosonCustomerGUI
                     // Spins on the worker thread until the UI thread sets progressComplete after
                     // the confirmation dialog closes. userConfirmation is read only after this
                     // point.
-                    while (!progressComplete) { }
+                    while (!progressComplete) { Thread.Sleep(10); }
 
                     // Reset flag for future use.
                     progressComplete = false;
@@ -590,7 +594,7 @@ namespace BosonCustomerGUI
                         result = FLR_RESULT.FLR_GENERAL_FAILURE;
 
                         // Tries the erase up to five times, 2 s apart, and stops at the first
-                        // attempt that does not throw.
+                        // attempt that does not throw. If all five fail, nothing is written.
                         for (int j = 0; j < 5; j++)
                         {
                             try
@@ -614,21 +618,28 @@ namespace BosonCustomerGUI
                             }
                             break;
                         }
+                        if (result != FLR_RESULT.FLR_OK)
+                        {
+                            worker.ReportProgress((int)FlashStatus.endFlash);
+                            worker.ReportProgress((int)FlashStatus.writeFail);
+                            return;
+                        }
                         //read the file into the byte[]
                         fileStream.Read(dataToWrite, 0, Convert.ToInt32(info.Length));
 
                         fileStream.Close();
+                        sr.Close();
 
                         //WRITING TO FLASH
                         ushort maxchunksize = Globals.camera0.MaxMemoryChunk;
 
-                        // The division is integer division, so the 0.5 is added to an already
-                        // truncated quotient. For example, 10000 / 256 gives 39, then 39.5, which
-                        // casts to 39.
-                        uint numberOfChunks = (uint)(totalFlashSize / Globals.camera0.MaxMemoryChunk + 0.5);
+                        // Rounded up, so the chunks cover the whole flash. For example, 10000 / 256
+                        // gives 40 chunks, the last one 16 bytes.
+                        uint numberOfChunks = (uint)((totalFlashSize + maxchunksize - 1) / maxchunksize);
                         int dataToWriteLen = Convert.ToInt32(info.Length);
 
-                        int lastChunkIndex = 0;
+                        // Stays numberOfChunks when the file reaches into the last chunk.
+                        int lastChunkIndex = (int)numberOfChunks;
 
                         byte[][] chunkArray = new byte[numberOfChunks][];
 
@@ -691,8 +702,9 @@ namespace BosonCustomerGUI
                             }
                             catch
                             {
-                                // Any failed chunk ends the worker here. endFlash, flashSuccess
-                                // and rebootCamera are not reported on this path.
+                                // Any failed chunk ends the worker here. flashSuccess and
+                                // rebootCamera are not reported on this path.
+                                worker.ReportProgress((int)FlashStatus.endFlash);
                                 worker.ReportProgress((int)FlashStatus.writeFail);
                                 return;
                             }
@@ -703,7 +715,7 @@ namespace BosonCustomerGUI
 
                         #region Reboot Camera
                         // Use a bool lock to make backgroundworker wait for response from MainWindow thread.
-                        while (!progressComplete) { }
+                        while (!progressComplete) { Thread.Sleep(10); }
 
                         // Reset flag for future use.
                         progressComplete = false;
