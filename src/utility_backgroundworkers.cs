@@ -36,7 +36,8 @@ namespace BosonCustomerGUI
                 retVal = Globals.camera0.memEraseFlash(memLocation, locationIndex);
 
                 // Only NACK-while-waiting and BUSY results are retried, 500 ms apart. Any other
-                // failure goes to checkResultRaiseException, which lands in the catch below.
+                // failure, or one left after the last retry, goes to checkResultRaiseException,
+                // which lands in the catch below.
                 for (int i = 0; i < 3; i++)
                 {
                     if (retVal == Camera.FLR_RESULT.FLR_OK)
@@ -60,6 +61,7 @@ namespace BosonCustomerGUI
                         cUpgradeWindow.UpdateProgressValue(progressVal);
                     }
                 }
+                Globals.checkResultRaiseException("memEraseFlash", retVal);
 
                 if (cUpgradeWindow != null)
                 {
@@ -118,6 +120,7 @@ namespace BosonCustomerGUI
                         Globals.checkResultRaiseException("memEraseFlash", retVal);
                     }
                 }
+                Globals.checkResultRaiseException("memEraseFlash", retVal);
 
                 Globals.WriteData(memLocation, locationIndex, (uint)formatImageArraySize, ref formatImageBytes, ref this.cUpgradeWindow);
 
@@ -201,7 +204,7 @@ namespace BosonCustomerGUI
 
         /// <summary>
         /// Returns true if the wait was aborted or timed out; both paths restore the camera state
-        /// first. Returns false once the camera has settled or an error was logged.
+        /// first. Returns false once the camera has settled. An error is logged and rethrown.
         /// </summary>
         public bool WaitForCameraToSettle()
         {
@@ -285,6 +288,7 @@ namespace BosonCustomerGUI
             catch (Exception ex)
             {
                 Console.WriteLine("Error: " + ex.ToString());
+                throw;
             }
 
             return false;
@@ -360,6 +364,7 @@ namespace BosonCustomerGUI
             try
             {
                 // get current camera settings before we start the calibration
+                retVal = Globals.camera0.bosonGetTableNumber(ref savedNucTable);
                 retVal = Globals.camera0.gaoGetGainState(out savedGainState);
                 retVal = Globals.camera0.gaoGetFfcState(out savedFFCState);
                 retVal = Globals.camera0.gaoGetTempCorrectionState(ref savedLagrangeState);
@@ -428,6 +433,10 @@ namespace BosonCustomerGUI
             catch (Exception ex)
             {
                 Console.WriteLine("Error: " + ex.ToString());
+                Globals.DisplayStrings(ex.Message);
+                lensSettings.SetSFFCAbortButtonState(false);
+                lensSettings.SetPerformSFFCCalButtonState(true);
+                RestoreCameraState();
             }
         }
 
@@ -504,6 +513,7 @@ namespace BosonCustomerGUI
                         Globals.checkResultRaiseException("memEraseFlash", retVal);
                     }
                 }
+                Globals.checkResultRaiseException("memEraseFlash", retVal);
 
                 // write SFFC
                 Globals.WriteData(memLocation, lensNumber, NumReadWords, ref outputMap);
@@ -525,6 +535,11 @@ namespace BosonCustomerGUI
             catch (Exception ex)
             {
                 Console.WriteLine("Error: " + ex.ToString());
+                Globals.DisplayStrings(ex.Message);
+                lensSettings.SetSFFCAbortButtonState(false);
+                lensSettings.SetPerformSFFCCalButtonState(true);
+                lensSettings.UpdateSFFCButtonContent("Calibrate SFFC");
+                RestoreCameraState();
             }
         }
     }
