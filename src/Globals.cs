@@ -1138,10 +1138,12 @@ namespace BosonCustomerGUI
             catch (System.Exception ex)
             {
 
-                // Failures are reported only through the console and status text. The caller gets
-                // no exception, and the progress dialog stays open.
+                // Failures are reported through the console and status text, the file is closed
+                // and the exception goes on to the caller. The progress dialog stays open.
                 System.Console.WriteLine(ex.ToString());
                 DisplayStrings(ex.Message);
+                camera0.fileOpsFclose(fileNum);
+                throw;
             }
         }
 

@@ -621,7 +621,7 @@ namespace BosonCustomerGUI
 
                 Globals.WriteFileBytes(ref combinedFile, combinedFileSize, pFileId, ref this.cUpgradeWindow);
 
-                // The handle is only closed if the write returns normally.
+                // A failed write has already closed the handle and skips this close.
                 retVal = Globals.camera0.fileOpsFclose(pFileId);
                 Globals.checkResultRaiseException("fileOpsFclose", retVal);
             }
