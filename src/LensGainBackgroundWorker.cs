@@ -177,6 +177,12 @@ namespace BosonCustomerGUI
             }
             catch (Exception ex)
             {
+                // A failed temperature read ends the wait like a timeout: the camera state and the
+                // buttons are put back, and StartLensGain disables the abort button.
+                RestoreCameraState();
+                lensSettings.SetStartGainCalButtonState(true);
+                lensSettings.SetRestoreLensGainButtonState(true);
+                lensSettings.SetRestoreBadPixelsButtonState(true);
                 Console.WriteLine("Error: " + ex.ToString());
                 Globals.DisplayStrings(ex.Message);
             }
@@ -323,11 +329,15 @@ namespace BosonCustomerGUI
                     else
                         Globals.checkResultRaiseException("memEraseFlash", result);
                 }
+                Globals.checkResultRaiseException("memEraseFlash", result);
             }
             catch (Exception ex)
             {
                 Console.WriteLine("Error: " + result);
                 Globals.DisplayStrings(ex.Message);
+                // Rethrown so that StartLensGain stops: without a saved copy and an erased slot
+                // the new map must not be written.
+                throw;
             }
 
         }
@@ -353,7 +363,7 @@ namespace BosonCustomerGUI
                     {
                         // Counting continues past the limit, so the status message below reports
                         // the full total even when locations are no longer sent.
-                        if (numBadPixels <= maxBadPixels)
+                        if (numBadPixels < maxBadPixels)
                         {
                             // A failure is caught per pixel, so one rejected location does not
                             // stop the remaining pixels from being reported.
@@ -491,7 +501,15 @@ namespace BosonCustomerGUI
             short height = 0;
             short width = 0;
             FLR_RESULT result = 0;
-            Globals.ReadTiffFile(localLensGainFilename, out lensGain, ref height, ref width);
+            try
+            {
+                Globals.ReadTiffFile(localLensGainFilename, out lensGain, ref height, ref width);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("Error: " + ex.ToString());
+                lensGain = null;
+            }
             // A file that cannot be read, or one with a zero dimension, is rejected before
             // anything in flash is erased.
             if ((lensGain == null) || (height == 0) || (width == 0))
@@ -516,6 +534,13 @@ namespace BosonCustomerGUI
                 }
                 else
                     Globals.checkResultRaiseException("memEraseFlash", result);
+            }
+            // An erase that still times out after the last retry stops the restore before the
+            // map is written onto the unerased slot.
+            if (result != FLR_RESULT.FLR_OK)
+            {
+                lensSettings.UpdateLensGainStatusText("Unable to erase existing lens gain map!");
+                return;
             }
             Thread.Sleep(500);
 

@@ -701,7 +701,7 @@ namespace BosonCustomerGUI
         /// <summary>
         /// Per-pixel gain is 0x2000 * respAvg / pixel responsivity. A pixel matching respAvg gets
         /// 0x2000, and a more responsive pixel gets less: respAvg 40 with a pixel at 50 gives
-        /// 6553.6, truncated to 6553.
+        /// 6553.6, truncated to 6553. A gain above 65535 is held at 65535.
         /// </summary>
         public static void ComputeLensGainCorrectiveMap(ref ushort[] hotFrame, ref ushort[] coldFrame, double hotSceneTemp, double coldSceneTemp, double respAvg, out ushort[] lensGain)
         {
@@ -724,7 +724,7 @@ namespace BosonCustomerGUI
                 if (currResp <= 0 || currResp >= UInt16.MaxValue)
                     lensGain[j] = 0x2000;
                 else
-                    lensGain[j] = (ushort)(0x2000 * (respAvg / currResp));
+                    lensGain[j] = (ushort)Math.Min(0x2000 * (respAvg / currResp), UInt16.MaxValue);
             }
         }
 

@@ -228,10 +228,12 @@ namespace BosonCustomerGUI
                 try
                     {
                     ret = Globals.camera0.bosonWriteLensNvFfcToFlash();
+                    Globals.checkResultRaiseException("bosonWriteLensNvFfcToFlash", ret);
                     }
-                catch
+                catch (Exception exc)
                     {
                     Console.WriteLine("Error:" + ret);
+                    Globals.DisplayStrings(exc.Message);
                     }
                 }
             else
@@ -254,8 +256,7 @@ namespace BosonCustomerGUI
                     ret = Globals.camera0.memEraseFlash(Camera.FLR_MEM_LOCATION_E.FLR_MEM_LOCATION_LENS_NVFFC, (byte)lensNum);
                     // At most three retries, 500 ms apart, and only for memEraseRetryResult. That
                     // is up to four erase calls and 1.5 s of waiting. If the retry result is still
-                    // returned after the third retry, the loop ends without reaching
-                    // checkResultRaiseException.
+                    // returned after the third retry, the check after the loop reports it.
                     for (int attempt = 0; attempt < 3; attempt++)
                         {
                         if (ret == Camera.FLR_RESULT.FLR_OK)
@@ -272,6 +273,7 @@ namespace BosonCustomerGUI
                             Globals.checkResultRaiseException("memEraseFlash", ret);
                             }
                         }
+                    Globals.checkResultRaiseException("memEraseFlash", ret);
                     }
                 catch (Exception exc)
                     {
@@ -362,8 +364,18 @@ namespace BosonCustomerGUI
             openfile.Filter = lensFilter;
             openfile.Title = lensTitle;
             // Opens in the per-camera folder from GetDirectoryName, which queries the camera
-            // before the dialog is shown.
-            openfile.InitialDirectory = GetDirectoryName();
+            // before the dialog is shown. If the query fails, the error is shown and nothing is
+            // restored.
+            try
+                {
+                openfile.InitialDirectory = GetDirectoryName();
+                }
+            catch (Exception exc)
+                {
+                Console.WriteLine("Error:" + exc.ToString());
+                Globals.DisplayStrings(exc.Message);
+                return;
+                }
 
             if (openfile.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
