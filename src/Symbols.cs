@@ -763,7 +763,7 @@ namespace BosonCustomerGUI
                     );
                     if (result != FLR_RESULT.FLR_OK)
                     {
-                        this.symTextText.Text.Insert(0, string.Format("{0}:", result.ToString()));
+                        this.symTextText.Text = this.symTextText.Text.Insert(0, string.Format("{0}:", result.ToString()));
                     }
                     return result;
                 }
@@ -897,14 +897,14 @@ namespace BosonCustomerGUI
         }
         /// <summary>
         /// The ID is validated against 0..254 before showID parses it. On failure the box is
-        /// replaced with the range hint.
+        /// replaced with the range hint, marked "InvalidID:".
         /// </summary>
         private void btnSymModifyShow_Click(object sender, RoutedEventArgs e)//Show 
         {
             {
                 if (!Globals.cameraConnected)
                 {
-                    symModifyID.Text.Insert(0, "NotConnected:");
+                    symModifyID.Text = symModifyID.Text.Insert(0, "NotConnected:");
                     return;
                 }
                 byte id;
@@ -914,7 +914,7 @@ namespace BosonCustomerGUI
                 }
                 else
                 {
-                    symModifyID.Text.Insert(0, "InvalidID:");
+                    symModifyID.Text = symModifyID.Text.Insert(0, "InvalidID:");
                 }
             }
         }
@@ -929,7 +929,7 @@ namespace BosonCustomerGUI
             {
                 if (!Globals.cameraConnected)
                 {
-                    symModifyID.Text.Insert(0, "NotConnected:");
+                    symModifyID.Text = symModifyID.Text.Insert(0, "NotConnected:");
                     return;
                 }
                 byte id;
@@ -944,7 +944,7 @@ namespace BosonCustomerGUI
                 }
                 else
                 {
-                    symModifyID.Text.Insert(0, "InvalidID:");
+                    symModifyID.Text = symModifyID.Text.Insert(0, "InvalidID:");
                 }
 
             }
@@ -962,23 +962,31 @@ namespace BosonCustomerGUI
         {
             if (!Globals.cameraConnected)
             {
-                symModifyID.Text.Insert(0, "NotConnected:");
+                symModifyID.Text = symModifyID.Text.Insert(0, "NotConnected:");
             }
             else
             {
-                byte id;
-                byte Zpos;
-                if (symID_Validate(symModifyID, out id) && symZpos_Validate(symModifyZpos, out Zpos))
+                try
                 {
-                    FLR_RESULT result = Globals.camera0.symbologySetZorder(id, Zpos);
-                    Globals.checkResultRaiseException("symbologySetZorder", result);
-
-                    if (result != FLR_RESULT.FLR_OK)
+                    byte id;
+                    byte Zpos;
+                    if (symID_Validate(symModifyID, out id) && symZpos_Validate(symModifyZpos, out Zpos))
                     {
-                        symModifyID.Text.Insert(0, string.Format("{0}:", result.ToString()));
+                        FLR_RESULT result = Globals.camera0.symbologySetZorder(id, Zpos);
+                        Globals.checkResultRaiseException("symbologySetZorder", result);
+
+                        if (result != FLR_RESULT.FLR_OK)
+                        {
+                            symModifyID.Text.Insert(0, string.Format("{0}:", result.ToString()));
+                        }
+                        else
+                            showID(symModifyID);
                     }
-                    else
-                        showID(symModifyID);
+                }
+                catch (Exception error)
+                {
+                    Console.WriteLine(error.Message);
+                    Globals.DisplayStrings(error.Message);
                 }
             }
         }
@@ -1018,7 +1026,7 @@ namespace BosonCustomerGUI
             }
             else
             {
-                symModifyID.Text.Insert(0, "NotConnected:");
+                symModifyID.Text = symModifyID.Text.Insert(0, "NotConnected:");
                 Globals.DisplayStrings("Camera not connected!");
             }
         }
@@ -1042,7 +1050,7 @@ namespace BosonCustomerGUI
 
                         if (result != FLR_RESULT.FLR_OK)
                         {
-                            symModifyID.Text.Insert(0, string.Format("{0}:", result.ToString()));
+                            symModifyID.Text = symModifyID.Text.Insert(0, string.Format("{0}:", result.ToString()));
                             return;
                         }
 
@@ -1058,7 +1066,7 @@ namespace BosonCustomerGUI
             }
             else
             {
-                symModifyID.Text.Insert(0, "NotConnected:");
+                symModifyID.Text = symModifyID.Text.Insert(0, "NotConnected:");
                 Globals.DisplayStrings("Camera not connected!");
             }
         }
@@ -1096,7 +1104,7 @@ namespace BosonCustomerGUI
             }
             else
             {
-                symModifyID.Text.Insert(0, "NotConnected:");
+                symModifyID.Text = symModifyID.Text.Insert(0, "NotConnected:");
                 Globals.DisplayStrings("Camera not connected!");
             }
         }
