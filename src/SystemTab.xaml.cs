@@ -72,7 +72,7 @@ namespace BosonCustomerGUI
         //Count for Config Report
         int lineNumber = 0;
 
-        private readonly BackgroundWorker gainModeWorker = new BackgroundWorker();
+        private BackgroundWorker gainModeWorker = new BackgroundWorker();
         /// <summary>
         /// This counts refreshFfcControls calls made before the first real refresh; see
         /// refreshFfcControls.
@@ -379,7 +379,11 @@ namespace BosonCustomerGUI
         private void check_gain_mode()
         {
             // The worker polls the active table every 400 ms until stop_check_gain_mode cancels
-            // it, and reports progress codes 1 and 2 rather than percentages.
+            // it, and reports progress codes 1 and 2 rather than percentages. A poll stopped a
+            // moment ago may still be in its sleep, and a busy worker cannot start again, so a new
+            // worker takes over and the old one ends after that sleep.
+            if (gainModeWorker.CancellationPending)
+                gainModeWorker = new BackgroundWorker();
             gainModeWorker.DoWork += pollGainMode;
             gainModeWorker.WorkerSupportsCancellation = true;
             gainModeWorker.WorkerReportsProgress = true;
@@ -406,7 +410,8 @@ namespace BosonCustomerGUI
         /// <param name="e"></param>
         private void pollGainMode(object sender, DoWorkEventArgs e)
         {
-            while (!gainModeWorker.CancellationPending)
+            BackgroundWorker worker = (BackgroundWorker) sender;
+            while (!worker.CancellationPending)
             {
                 // The poll interval sets how quickly the label follows an automatic table change.
                 Thread.Sleep(400);
@@ -425,11 +430,11 @@ namespace BosonCustomerGUI
                 // on this rule.
                 if (tableNumber != 0)
                 {
-                    gainModeWorker.ReportProgress(1);
+                    worker.ReportProgress(1);
                 }
                 else
                 {
-                    gainModeWorker.ReportProgress(2);
+                    worker.ReportProgress(2);
                 }
             }
         }
@@ -473,8 +478,9 @@ namespace BosonCustomerGUI
             {
                 Console.WriteLine("Error: " + result);
                 Globals.DisplayStrings(except.Message);
+                return;
             }
-            // The set step runs even if the read step above failed.
+            // The set step runs only when the read step above succeeded.
             result = (FLR_RESULT)513;
             try
             {
@@ -518,8 +524,11 @@ namespace BosonCustomerGUI
                 Globals.checkResultRaiseException("bosonGetGainSwitchParams", result);
                 
             }
-            catch{
+            catch (Exception except)
+            {
                 Console.WriteLine("Error: " + result);
+                Globals.DisplayStrings(except.Message);
+                return;
             }
             result = (FLR_RESULT)513; 
             try
@@ -563,11 +572,13 @@ namespace BosonCustomerGUI
             try
             {
                 result = Globals.camera0.bosonGetGainSwitchParams(out gainSwitchParams);
+                Globals.checkResultRaiseException("bosonGetGainSwitchParams", result);
             }
             catch (Exception except)
             {
                 Console.WriteLine("Error: " + result);
                 Globals.DisplayStrings(except.Message);
+                return;
             }
             result = (FLR_RESULT)513;
             try
@@ -2012,6 +2023,7 @@ namespace BosonCustomerGUI
             loadCommandReturnUshort(new MyFunctionForLoadingUShorts(Globals.camera0.scnrSetThColSumSafe), sr);
             loadCommandReturnUshort(new MyFunctionForLoadingUShorts(Globals.camera0.scnrSetThPixelSafe), sr);
             loadCommandReturnUshort(new MyFunctionForLoadingUShorts(Globals.camera0.scnrSetMaxCorrSafe), sr);
+            sr.Close();
 
 
 
