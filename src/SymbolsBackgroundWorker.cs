@@ -40,9 +40,10 @@ namespace BosonCustomerGUI
         public bool showafter;
         public void OpenAndSendBitmapData()
         {
-            Bitmap bmp = new Bitmap(inputFilename, false);
+            Bitmap bmp = null;
             try
             {
+                bmp = new Bitmap(inputFilename, false);
                 // The image must fit inside SYM_COLS by SYM_ROWS measured from its position, not
                 // just by its own size.
                 if (posx + bmp.Width > Symbols.SYM_COLS)
@@ -104,6 +105,11 @@ namespace BosonCustomerGUI
             {
                 Console.WriteLine(exc.ToString());
                 Globals.DisplayStrings(exc.Message);
+            }
+            finally
+            {
+                if (bmp != null)
+                    bmp.Dispose();
             }
         }
 
