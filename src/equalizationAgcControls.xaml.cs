@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -75,7 +76,7 @@ namespace BosonCustomerGUI
             // reported and the remaining settings are still sent.
             try
             {
-                Double gammaVal = Convert.ToDouble(txtCurrGamma);
+                Double gammaVal = Convert.ToDouble(txtCurrGamma, CultureInfo.InvariantCulture);
                 result = Globals.camera0.agcSetGamma(gammaVal);
                 Globals.checkResultRaiseException("agcSetGamma", result);
             }
@@ -88,7 +89,7 @@ namespace BosonCustomerGUI
             result = FLR_RESULT.R_SDK_API_NOT_DEFINED;
             try
             {
-                Double linearPercentageVal = Convert.ToDouble(txtCurrLinearPercentage);
+                Double linearPercentageVal = Convert.ToDouble(txtCurrLinearPercentage, CultureInfo.InvariantCulture);
                 result = Globals.camera0.agcSetLinearPercent(linearPercentageVal);
                 Globals.checkResultRaiseException("agcSetLinearPercent", result);
             }
@@ -101,7 +102,7 @@ namespace BosonCustomerGUI
             result = FLR_RESULT.R_SDK_API_NOT_DEFINED;
             try
             {
-                Double maxGainVal = Convert.ToDouble(txtCurrMaximumGain);
+                Double maxGainVal = Convert.ToDouble(txtCurrMaximumGain, CultureInfo.InvariantCulture);
                 result = Globals.camera0.agcSetMaxGain(maxGainVal);
                 Globals.checkResultRaiseException("agcSetMaxGain", result);
             }
@@ -114,7 +115,7 @@ namespace BosonCustomerGUI
             result = FLR_RESULT.R_SDK_API_NOT_DEFINED;
             try
             {
-                Double dampingFactorVal = Convert.ToDouble(txtCurrDampingFactor);
+                Double dampingFactorVal = Convert.ToDouble(txtCurrDampingFactor, CultureInfo.InvariantCulture);
                 result = Globals.camera0.agcSetdf(dampingFactorVal);
                 Globals.checkResultRaiseException("agcSetdf", result);
             }
@@ -127,7 +128,7 @@ namespace BosonCustomerGUI
             result = FLR_RESULT.R_SDK_API_NOT_DEFINED;
             try
             {
-                Double percentPerBinVal = Convert.ToDouble(txtCurrPercentPerBin);
+                Double percentPerBinVal = Convert.ToDouble(txtCurrPercentPerBin, CultureInfo.InvariantCulture);
                 result = Globals.camera0.agcSetPercentPerBin(percentPerBinVal);
                 Globals.checkResultRaiseException("agcSetPercentPerBin", result);
             }
@@ -140,7 +141,7 @@ namespace BosonCustomerGUI
             result = FLR_RESULT.R_SDK_API_NOT_DEFINED;
             try
             {
-                Double detailHeadroomVal = Convert.ToDouble(txtCurrDetailHeadRoom);
+                Double detailHeadroomVal = Convert.ToDouble(txtCurrDetailHeadRoom, CultureInfo.InvariantCulture);
                 result = Globals.camera0.agcSetDetailHeadroom(detailHeadroomVal);
                 Globals.checkResultRaiseException("agcSetDetailHeadroom", result);
             }
@@ -153,7 +154,7 @@ namespace BosonCustomerGUI
             result = FLR_RESULT.R_SDK_API_NOT_DEFINED;
             try
             {
-                Double d2brVal = Convert.ToDouble(txtCurrD2br);
+                Double d2brVal = Convert.ToDouble(txtCurrD2br, CultureInfo.InvariantCulture);
                 result = Globals.camera0.agcSetd2br(d2brVal);
                 Globals.checkResultRaiseException("agcSetd2br", result);
             }
@@ -166,7 +167,7 @@ namespace BosonCustomerGUI
             result = FLR_RESULT.R_SDK_API_NOT_DEFINED;
             try
             {
-                Double sigmaRVal = Convert.ToDouble(txtCurrSigmaR);
+                Double sigmaRVal = Convert.ToDouble(txtCurrSigmaR, CultureInfo.InvariantCulture);
                 result = Globals.camera0.agcSetSigmaR(sigmaRVal);
                 Globals.checkResultRaiseException("agcSetSigmaR", result);
             }
@@ -179,7 +180,7 @@ namespace BosonCustomerGUI
             result = FLR_RESULT.R_SDK_API_NOT_DEFINED;
             try
             {
-                Double outlierCutVal = Convert.ToDouble(txtCurrOutlierCut);
+                Double outlierCutVal = Convert.ToDouble(txtCurrOutlierCut, CultureInfo.InvariantCulture);
                 result = Globals.camera0.agcSetOutlierCut(outlierCutVal);
                 Globals.checkResultRaiseException("agcSetOutlierCut", result);
             }
@@ -287,7 +288,7 @@ namespace BosonCustomerGUI
                     // This assignment raises the slider's ValueChanged event, which sends the
                     // value to the camera and rewrites the text box with the rounded value. The
                     // clamp checks below then read that rewritten text.
-                    currSlider.Value = Convert.ToDouble(regularText.Text);
+                    currSlider.Value = Convert.ToDouble(regularText.Text, CultureInfo.InvariantCulture);
                     currText = regularText.Text;
                 }
                 else
@@ -303,13 +304,13 @@ namespace BosonCustomerGUI
                     // only afterwards.
                     badValPopup.ShowDialog();
                 }
-                if (Convert.ToDouble(regularText.Text) > maxParam)
+                if (Convert.ToDouble(regularText.Text, CultureInfo.InvariantCulture) > maxParam)
                 {
-                    regularText.Text = maxParam.ToString();
+                    regularText.Text = maxParam.ToString(CultureInfo.InvariantCulture);
                 }
-                if (Convert.ToDouble(regularText.Text) < minParam)
+                if (Convert.ToDouble(regularText.Text, CultureInfo.InvariantCulture) < minParam)
                 {
-                    regularText.Text = minParam.ToString();
+                    regularText.Text = minParam.ToString(CultureInfo.InvariantCulture);
                 }
             }
             catch (Exception error)
@@ -343,13 +344,13 @@ namespace BosonCustomerGUI
                     badValPopup.Left = ((MainWindow)Application.Current.MainWindow).Left + 420;
                     badValPopup.ShowDialog();
                 }
-                if (Convert.ToDouble(regularText.Text) > maxParam)
+                if (Convert.ToDouble(regularText.Text, CultureInfo.InvariantCulture) > maxParam)
                 {
-                    regularText.Text = maxParam.ToString();
+                    regularText.Text = maxParam.ToString(CultureInfo.InvariantCulture);
                 }
-                if (Convert.ToDouble(regularText.Text) < minParam)
+                if (Convert.ToDouble(regularText.Text, CultureInfo.InvariantCulture) < minParam)
                 {
-                    regularText.Text = minParam.ToString();
+                    regularText.Text = minParam.ToString(CultureInfo.InvariantCulture);
                 }
             }
             catch (Exception error)
@@ -370,7 +371,7 @@ namespace BosonCustomerGUI
                 result = Globals.camera0.agcSetGamma(sliderGamma.Value);
                 Globals.checkResultRaiseException("agcSetGamma", result);
                 //Change the value of the text to reflect the slider and round it to the second decimal place for the UI	
-                txtGamma.Text = (Math.Round(Convert.ToDouble(sliderGamma.Value), 2)).ToString();
+                txtGamma.Text = (Math.Round(Convert.ToDouble(sliderGamma.Value), 2)).ToString(CultureInfo.InvariantCulture);
                 // Saved only after the camera accepted the value. If the call fails, the slider
                 // has moved but the text box and txtCurrGamma keep their old values.
                 txtCurrGamma = txtGamma.Text;
@@ -419,7 +420,7 @@ namespace BosonCustomerGUI
                 result = Globals.camera0.agcSetOutlierCut(sliderOutlierCut.Value);
                 Globals.checkResultRaiseException("agcSetOutlierCut", result);
                 //Change the value of the text to reflect the slider and round it to a whole number for the UI	
-                txtOutlierCut.Text = (Math.Round(Convert.ToDouble(sliderOutlierCut.Value), 0)).ToString();
+                txtOutlierCut.Text = (Math.Round(Convert.ToDouble(sliderOutlierCut.Value), 0)).ToString(CultureInfo.InvariantCulture);
                 txtCurrOutlierCut = txtOutlierCut.Text;
             }
             catch (Exception error)
@@ -460,7 +461,7 @@ namespace BosonCustomerGUI
                 result = Globals.camera0.agcSetMaxGain(sliderMaxGain.Value);
                 Globals.checkResultRaiseException("agcSetMaxGain", result);
                 // Max gain, gamma and d2br are displayed to two decimal places.
-                txtMaxGain.Text = (Math.Round(Convert.ToDouble(sliderMaxGain.Value), 2)).ToString();
+                txtMaxGain.Text = (Math.Round(Convert.ToDouble(sliderMaxGain.Value), 2)).ToString(CultureInfo.InvariantCulture);
                 txtCurrMaximumGain = txtMaxGain.Text;
             }
             catch (Exception error)
@@ -500,7 +501,7 @@ namespace BosonCustomerGUI
             {
                 result = Globals.camera0.agcSetdf(sliderDampingFactor.Value);
                 Globals.checkResultRaiseException("agcSetdf", result);
-                txtDampingFactor.Text = (Math.Round(Convert.ToDouble(sliderDampingFactor.Value), 0)).ToString();
+                txtDampingFactor.Text = (Math.Round(Convert.ToDouble(sliderDampingFactor.Value), 0)).ToString(CultureInfo.InvariantCulture);
                 txtCurrDampingFactor = txtDampingFactor.Text;
             }
             catch (Exception error)
@@ -541,7 +542,7 @@ namespace BosonCustomerGUI
             {
                 result = Globals.camera0.agcSetPercentPerBin(sliderPercentPerBin.Value);
                 Globals.checkResultRaiseException("agcSetPercentPerBin", result);
-                txtPercentPerBin.Text = (Math.Round(Convert.ToDouble(sliderPercentPerBin.Value), 0)).ToString();
+                txtPercentPerBin.Text = (Math.Round(Convert.ToDouble(sliderPercentPerBin.Value), 0)).ToString(CultureInfo.InvariantCulture);
                 txtCurrPercentPerBin = txtPercentPerBin.Text;
             }
             catch (Exception error)
@@ -580,7 +581,7 @@ namespace BosonCustomerGUI
             {
                 result = Globals.camera0.agcSetLinearPercent(sliderLinearPercent.Value);
                 Globals.checkResultRaiseException("agcSetLinearPercent", result);
-                txtLinearPercent.Text = (Math.Round(Convert.ToDouble(sliderLinearPercent.Value), 0)).ToString();
+                txtLinearPercent.Text = (Math.Round(Convert.ToDouble(sliderLinearPercent.Value), 0)).ToString(CultureInfo.InvariantCulture);
                 txtCurrLinearPercentage = txtLinearPercent.Text;
             }
             catch (Exception error)
@@ -619,7 +620,7 @@ namespace BosonCustomerGUI
             {
                 result = Globals.camera0.agcSetDetailHeadroom(sliderDetailHeadroom.Value);
                 Globals.checkResultRaiseException("agcSetDetailHeadroom", result);
-                txtDetailHeadroom.Text = (Math.Round(Convert.ToDouble(sliderDetailHeadroom.Value), 0)).ToString();
+                txtDetailHeadroom.Text = (Math.Round(Convert.ToDouble(sliderDetailHeadroom.Value), 0)).ToString(CultureInfo.InvariantCulture);
                 txtCurrDetailHeadRoom = txtDetailHeadroom.Text;
             }
             catch (Exception error)
@@ -659,7 +660,7 @@ namespace BosonCustomerGUI
             {
                 result = Globals.camera0.agcSetd2br(sliderD2br.Value);
                 Globals.checkResultRaiseException("agcSetd2br", result);
-                txtD2br.Text = (Math.Round(Convert.ToDouble(sliderD2br.Value), 2)).ToString();
+                txtD2br.Text = (Math.Round(Convert.ToDouble(sliderD2br.Value), 2)).ToString(CultureInfo.InvariantCulture);
                 txtCurrD2br = txtD2br.Text;
             }
             catch (Exception error)
@@ -698,7 +699,7 @@ namespace BosonCustomerGUI
             {
                 result = Globals.camera0.agcSetSigmaR(sliderSigmaR.Value);
                 Globals.checkResultRaiseException("agcSetSigmaR", result);
-                txtSigmaR.Text = (Math.Round(Convert.ToDouble(sliderSigmaR.Value), 0)).ToString();
+                txtSigmaR.Text = (Math.Round(Convert.ToDouble(sliderSigmaR.Value), 0)).ToString(CultureInfo.InvariantCulture);
                 txtCurrSigmaR = txtSigmaR.Text;
             }
             catch (Exception error)
@@ -771,15 +772,15 @@ namespace BosonCustomerGUI
 
         private void btnDefaultValues_Click(object sender, RoutedEventArgs e)
         {
-            sliderLinearPercent.Value = Convert.ToDouble(defaultLinearPercentage);
-            sliderMaxGain.Value = Convert.ToDouble(defaultMaximumGain);
-            sliderDampingFactor.Value = Convert.ToDouble(defaultDampingFactor);
-            sliderGamma.Value = Convert.ToDouble(defaultGamma);
-            sliderPercentPerBin.Value = Convert.ToDouble(defaultPercentPerBin);
-            sliderDetailHeadroom.Value = Convert.ToDouble(defaultDetailHeadRoom);
-            sliderD2br.Value = Convert.ToDouble(defaultD2br);
-            sliderSigmaR.Value = Convert.ToDouble(defaultSigmaR);
-            sliderOutlierCut.Value = Convert.ToDouble(defaultOutlierCut);
+            sliderLinearPercent.Value = Convert.ToDouble(defaultLinearPercentage, CultureInfo.InvariantCulture);
+            sliderMaxGain.Value = Convert.ToDouble(defaultMaximumGain, CultureInfo.InvariantCulture);
+            sliderDampingFactor.Value = Convert.ToDouble(defaultDampingFactor, CultureInfo.InvariantCulture);
+            sliderGamma.Value = Convert.ToDouble(defaultGamma, CultureInfo.InvariantCulture);
+            sliderPercentPerBin.Value = Convert.ToDouble(defaultPercentPerBin, CultureInfo.InvariantCulture);
+            sliderDetailHeadroom.Value = Convert.ToDouble(defaultDetailHeadRoom, CultureInfo.InvariantCulture);
+            sliderD2br.Value = Convert.ToDouble(defaultD2br, CultureInfo.InvariantCulture);
+            sliderSigmaR.Value = Convert.ToDouble(defaultSigmaR, CultureInfo.InvariantCulture);
+            sliderOutlierCut.Value = Convert.ToDouble(defaultOutlierCut, CultureInfo.InvariantCulture);
             // Raises Checked, and so agcSetUseEntropy, only if the switch is currently off.
             switchEntropy.IsChecked = true;
         }

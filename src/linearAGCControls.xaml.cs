@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -108,15 +109,15 @@ namespace BosonCustomerGUI
             // handlers send each value to the camera and fill the text boxes.
             if (setDefaultValues)
             {
-                sliderLinearPercent.Value = Convert.ToDouble(txtCurrLinearPercentage);
-                sliderMaxGain.Value = Convert.ToDouble(txtCurrMaximumGain);
-                sliderDampingFactor.Value = Convert.ToDouble(txtCurrDampingFactor);
-                sliderGamma.Value = Convert.ToDouble(txtCurrGamma);
-                sliderPercentPerBin.Value = Convert.ToDouble(txtCurrPercentPerBin);
-                sliderDetailHeadroom.Value = Convert.ToDouble(txtCurrDetailHeadRoom);
-                sliderD2br.Value = Convert.ToDouble(txtCurrD2br);
-                sliderSigmaR.Value = Convert.ToDouble(txtCurrSigmaR);
-                sliderOutlierCut.Value = Convert.ToDouble(txtCurrOutlierCut);
+                sliderLinearPercent.Value = Convert.ToDouble(txtCurrLinearPercentage, CultureInfo.InvariantCulture);
+                sliderMaxGain.Value = Convert.ToDouble(txtCurrMaximumGain, CultureInfo.InvariantCulture);
+                sliderDampingFactor.Value = Convert.ToDouble(txtCurrDampingFactor, CultureInfo.InvariantCulture);
+                sliderGamma.Value = Convert.ToDouble(txtCurrGamma, CultureInfo.InvariantCulture);
+                sliderPercentPerBin.Value = Convert.ToDouble(txtCurrPercentPerBin, CultureInfo.InvariantCulture);
+                sliderDetailHeadroom.Value = Convert.ToDouble(txtCurrDetailHeadRoom, CultureInfo.InvariantCulture);
+                sliderD2br.Value = Convert.ToDouble(txtCurrD2br, CultureInfo.InvariantCulture);
+                sliderSigmaR.Value = Convert.ToDouble(txtCurrSigmaR, CultureInfo.InvariantCulture);
+                sliderOutlierCut.Value = Convert.ToDouble(txtCurrOutlierCut, CultureInfo.InvariantCulture);
 
                 // From the second call on, values go straight to the camera below. Assigning a
                 // slider the value it already holds raises no ValueChanged, so going through the
@@ -127,7 +128,7 @@ namespace BosonCustomerGUI
             {
                 try
                 {
-                    double gammaVal = Convert.ToDouble(txtCurrGamma);
+                    double gammaVal = Convert.ToDouble(txtCurrGamma, CultureInfo.InvariantCulture);
                     result = Globals.camera0.agcSetGamma(gammaVal);
                     Globals.checkResultRaiseException("agcSetGamma", result);
                 
@@ -142,7 +143,7 @@ namespace BosonCustomerGUI
                 try
                 {
                     //set linear percent
-                    double currentLinearPercent = Convert.ToDouble(txtCurrLinearPercentage);
+                    double currentLinearPercent = Convert.ToDouble(txtCurrLinearPercentage, CultureInfo.InvariantCulture);
                     result = Globals.camera0.agcSetLinearPercent(currentLinearPercent);
                     Globals.checkResultRaiseException("agcSetLinearPercent", result);
                 }
@@ -155,7 +156,7 @@ namespace BosonCustomerGUI
                 result = FLR_RESULT.FLR_UNKNOWN_ERROR;
                 try
                 {
-                    double maxGainValue = Convert.ToDouble(txtCurrMaximumGain);
+                    double maxGainValue = Convert.ToDouble(txtCurrMaximumGain, CultureInfo.InvariantCulture);
                     result = Globals.camera0.agcSetMaxGain(maxGainValue);
                     Globals.checkResultRaiseException("agcSetMaxGain", result);
                 }
@@ -168,7 +169,7 @@ namespace BosonCustomerGUI
                 result = FLR_RESULT.FLR_UNKNOWN_ERROR;
                 try
                 {
-                    double dampingFactorValue = Convert.ToDouble(txtCurrDampingFactor);
+                    double dampingFactorValue = Convert.ToDouble(txtCurrDampingFactor, CultureInfo.InvariantCulture);
                     result = Globals.camera0.agcSetdf(dampingFactorValue);
                     Globals.checkResultRaiseException("agcSetdf", result);
                 }
@@ -181,7 +182,7 @@ namespace BosonCustomerGUI
                 result = FLR_RESULT.FLR_UNKNOWN_ERROR;
                 try
                 {
-                    double percentPerBinVal = Convert.ToDouble(txtCurrPercentPerBin);
+                    double percentPerBinVal = Convert.ToDouble(txtCurrPercentPerBin, CultureInfo.InvariantCulture);
                     result = Globals.camera0.agcSetPercentPerBin(percentPerBinVal);
                     Globals.checkResultRaiseException("agcSetPercentPerBin", result);
                 }
@@ -194,7 +195,7 @@ namespace BosonCustomerGUI
                 result = FLR_RESULT.FLR_UNKNOWN_ERROR;
                 try
                 {
-                    double detailHeadroomVal = Convert.ToDouble(txtCurrDetailHeadRoom);
+                    double detailHeadroomVal = Convert.ToDouble(txtCurrDetailHeadRoom, CultureInfo.InvariantCulture);
                     result = Globals.camera0.agcSetDetailHeadroom(detailHeadroomVal);
                     Globals.checkResultRaiseException("agcSetDetailHeadroom", result);
                 }
@@ -207,7 +208,7 @@ namespace BosonCustomerGUI
                 result = FLR_RESULT.FLR_UNKNOWN_ERROR;
                 try
                 {
-                    double d2brVal = Convert.ToDouble(txtCurrD2br);
+                    double d2brVal = Convert.ToDouble(txtCurrD2br, CultureInfo.InvariantCulture);
                     result = Globals.camera0.agcSetd2br(d2brVal);
                     Globals.checkResultRaiseException("agcSetd2br", result);
                 }
@@ -220,7 +221,7 @@ namespace BosonCustomerGUI
                 result = FLR_RESULT.FLR_UNKNOWN_ERROR;
                 try
                 {
-                    double sigmaRval = Convert.ToDouble(txtCurrSigmaR);
+                    double sigmaRval = Convert.ToDouble(txtCurrSigmaR, CultureInfo.InvariantCulture);
                     result = Globals.camera0.agcSetSigmaR(sigmaRval);
                     Globals.checkResultRaiseException("agcSetSigmaR", result);
                 }
@@ -233,7 +234,7 @@ namespace BosonCustomerGUI
                 result = FLR_RESULT.FLR_UNKNOWN_ERROR;
                 try
                 {
-                    double outlierCutValue = Convert.ToDouble(txtCurrOutlierCut);
+                    double outlierCutValue = Convert.ToDouble(txtCurrOutlierCut, CultureInfo.InvariantCulture);
                     result = Globals.camera0.agcSetOutlierCut(outlierCutValue);
                     Globals.checkResultRaiseException("agcSetOutlierCut", result);
                 }
@@ -275,12 +276,12 @@ namespace BosonCustomerGUI
 
             //remaining values updated when Linear control is selected.
 
-            sliderLinearPercent.Value = Convert.ToDouble(txtCurrLinearPercentage);
-            sliderPercentPerBin.Value = Convert.ToDouble(txtCurrPercentPerBin);
-            sliderLinearPercent.Value = Convert.ToDouble(txtCurrLinearPercentage);
-            sliderDetailHeadroom.Value = Convert.ToDouble(txtCurrDetailHeadRoom);
-            sliderD2br.Value = Convert.ToDouble(txtCurrD2br);
-            sliderSigmaR.Value = Convert.ToDouble(txtCurrSigmaR);
+            sliderLinearPercent.Value = Convert.ToDouble(txtCurrLinearPercentage, CultureInfo.InvariantCulture);
+            sliderPercentPerBin.Value = Convert.ToDouble(txtCurrPercentPerBin, CultureInfo.InvariantCulture);
+            sliderLinearPercent.Value = Convert.ToDouble(txtCurrLinearPercentage, CultureInfo.InvariantCulture);
+            sliderDetailHeadroom.Value = Convert.ToDouble(txtCurrDetailHeadRoom, CultureInfo.InvariantCulture);
+            sliderD2br.Value = Convert.ToDouble(txtCurrD2br, CultureInfo.InvariantCulture);
+            sliderSigmaR.Value = Convert.ToDouble(txtCurrSigmaR, CultureInfo.InvariantCulture);
 
             FLR_RESULT result = FLR_RESULT.FLR_UNKNOWN_ERROR;
             try
@@ -313,7 +314,7 @@ namespace BosonCustomerGUI
                 if (isAllowed)
                 {
                     //Assign the currentText and run the function for moving the sliders.
-                    currSlider.Value = Convert.ToDouble(regularText.Text);
+                    currSlider.Value = Convert.ToDouble(regularText.Text, CultureInfo.InvariantCulture);
                     currText = regularText.Text;
                 }
                 else
@@ -334,17 +335,17 @@ namespace BosonCustomerGUI
 
                 //Express difference from MaxValues here.
 
-                if (Convert.ToDouble(regularText.Text) > maxParam)
+                if (Convert.ToDouble(regularText.Text, CultureInfo.InvariantCulture) > maxParam)
                 {
                     // The slider already coerces its Value into range. If it was already at the
                     // limit, no ValueChanged fires and the text would keep the typed number.
                     // Example: gamma is at 5 and 12 is typed; the slider stays at 5, so the text
                     // is reset to "5" here.
-                    regularText.Text = maxParam.ToString();
+                    regularText.Text = maxParam.ToString(CultureInfo.InvariantCulture);
                 }
-                if (Convert.ToDouble(regularText.Text) < minParam)
+                if (Convert.ToDouble(regularText.Text, CultureInfo.InvariantCulture) < minParam)
                 {
-                    regularText.Text = minParam.ToString();
+                    regularText.Text = minParam.ToString(CultureInfo.InvariantCulture);
                 }
             }
             catch
@@ -383,13 +384,13 @@ namespace BosonCustomerGUI
 
                 //Express difference from MaxValues here.
 
-                if (Convert.ToDouble(regularText.Text) > maxParam)
+                if (Convert.ToDouble(regularText.Text, CultureInfo.InvariantCulture) > maxParam)
                 {
-                    regularText.Text = maxParam.ToString();
+                    regularText.Text = maxParam.ToString(CultureInfo.InvariantCulture);
                 }
-                if (Convert.ToDouble(regularText.Text) < minParam)
+                if (Convert.ToDouble(regularText.Text, CultureInfo.InvariantCulture) < minParam)
                 {
-                    regularText.Text = minParam.ToString();
+                    regularText.Text = minParam.ToString(CultureInfo.InvariantCulture);
                 }
             }
             catch
@@ -410,7 +411,7 @@ namespace BosonCustomerGUI
             {
                 result = (Globals.camera0.agcSetGamma(sliderGamma.Value));
                 Globals.checkResultRaiseException("agcSetGamma", result);
-                txtGamma.Text = Math.Round(Convert.ToDouble(sliderGamma.Value), 2).ToString();
+                txtGamma.Text = Math.Round(Convert.ToDouble(sliderGamma.Value), 2).ToString(CultureInfo.InvariantCulture);
                 txtCurrGamma = txtGamma.Text;
             }
             catch
@@ -457,7 +458,7 @@ namespace BosonCustomerGUI
             {
                 result = (Globals.camera0.agcSetOutlierCut(sliderOutlierCut.Value));
                 Globals.checkResultRaiseException("agcSetOutlierCut", result);
-                txtOutlierCut.Text = Math.Round(Convert.ToDouble(sliderOutlierCut.Value), 2).ToString();
+                txtOutlierCut.Text = Math.Round(Convert.ToDouble(sliderOutlierCut.Value), 2).ToString(CultureInfo.InvariantCulture);
                 txtCurrOutlierCut = txtOutlierCut.Text;
             }
             catch
@@ -494,7 +495,7 @@ namespace BosonCustomerGUI
             {
                 result = (Globals.camera0.agcSetMaxGain(sliderMaxGain.Value));
                 Globals.checkResultRaiseException("agcSetMaxGain", result);
-                txtMaxGain.Text = Math.Round(Convert.ToDouble(sliderMaxGain.Value), 2).ToString();
+                txtMaxGain.Text = Math.Round(Convert.ToDouble(sliderMaxGain.Value), 2).ToString(CultureInfo.InvariantCulture);
                 txtCurrMaximumGain = txtMaxGain.Text;
             }
             catch
@@ -530,7 +531,7 @@ namespace BosonCustomerGUI
             {
                 result = (Globals.camera0.agcSetdf(sliderDampingFactor.Value));
                 Globals.checkResultRaiseException("agcSetdf", result);
-                txtDampingFactor.Text = Math.Round(Convert.ToDouble(sliderDampingFactor.Value), 2).ToString();
+                txtDampingFactor.Text = Math.Round(Convert.ToDouble(sliderDampingFactor.Value), 2).ToString(CultureInfo.InvariantCulture);
                 txtCurrDampingFactor = txtDampingFactor.Text;
             }
             catch
@@ -566,7 +567,7 @@ namespace BosonCustomerGUI
             {
                 result = (Globals.camera0.agcSetPercentPerBin(sliderPercentPerBin.Value));
                 Globals.checkResultRaiseException("agcSetPercentPerBin", result);
-                txtPercentPerBin.Text = Math.Round(Convert.ToDouble(sliderPercentPerBin.Value), 2).ToString();
+                txtPercentPerBin.Text = Math.Round(Convert.ToDouble(sliderPercentPerBin.Value), 2).ToString(CultureInfo.InvariantCulture);
                 txtCurrPercentPerBin = txtPercentPerBin.Text;
             }
             catch
@@ -593,7 +594,7 @@ namespace BosonCustomerGUI
 
                 result = (Globals.camera0.agcSetLinearPercent(sliderLinearPercent.Value));
                 Globals.checkResultRaiseException("agcSetLinearPercent", result);
-                txtLinearPercent.Text = Math.Round(Convert.ToDouble(sliderLinearPercent.Value), 2).ToString();
+                txtLinearPercent.Text = Math.Round(Convert.ToDouble(sliderLinearPercent.Value), 2).ToString(CultureInfo.InvariantCulture);
                 txtCurrLinearPercentage = txtLinearPercent.Text;
             }
             catch
@@ -619,7 +620,7 @@ namespace BosonCustomerGUI
             {
                 result = (Globals.camera0.agcSetDetailHeadroom(sliderDetailHeadroom.Value));
                 Globals.checkResultRaiseException("agcSetDetailHeadroom", result);
-                txtDetailHeadroom.Text = Math.Round(Convert.ToDouble(sliderDetailHeadroom.Value), 2).ToString();
+                txtDetailHeadroom.Text = Math.Round(Convert.ToDouble(sliderDetailHeadroom.Value), 2).ToString(CultureInfo.InvariantCulture);
             }
             catch
             {
@@ -644,7 +645,7 @@ namespace BosonCustomerGUI
             {
                 result = (Globals.camera0.agcSetd2br(sliderD2br.Value));
                 Globals.checkResultRaiseException("agcSetd2br", result);
-                txtD2br.Text = Math.Round(Convert.ToDouble(sliderD2br.Value), 2).ToString();
+                txtD2br.Text = Math.Round(Convert.ToDouble(sliderD2br.Value), 2).ToString(CultureInfo.InvariantCulture);
             }
             catch
             {
@@ -670,7 +671,7 @@ namespace BosonCustomerGUI
             {
                 result = (Globals.camera0.agcSetSigmaR(sliderSigmaR.Value));
                 Globals.checkResultRaiseException("agcSetSigmaR", result);
-                txtSigmaR.Text = Math.Round(Convert.ToDouble(sliderSigmaR.Value), 2).ToString();
+                txtSigmaR.Text = Math.Round(Convert.ToDouble(sliderSigmaR.Value), 2).ToString(CultureInfo.InvariantCulture);
             }
             catch
             {
@@ -694,10 +695,10 @@ namespace BosonCustomerGUI
         /// </summary>
         private void btnDefaultValues_Click(object sender, RoutedEventArgs e)
         {
-            sliderOutlierCut.Value = Convert.ToDouble(defaultOutlierCut);
-            sliderMaxGain.Value = Convert.ToDouble(defaultMaximumGain);
-            sliderDampingFactor.Value = Convert.ToDouble(defaultDampingFactor);
-            sliderGamma.Value = Convert.ToDouble(defaultGamma);
+            sliderOutlierCut.Value = Convert.ToDouble(defaultOutlierCut, CultureInfo.InvariantCulture);
+            sliderMaxGain.Value = Convert.ToDouble(defaultMaximumGain, CultureInfo.InvariantCulture);
+            sliderDampingFactor.Value = Convert.ToDouble(defaultDampingFactor, CultureInfo.InvariantCulture);
+            sliderGamma.Value = Convert.ToDouble(defaultGamma, CultureInfo.InvariantCulture);
         }
     }
 }
