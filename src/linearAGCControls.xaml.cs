@@ -77,8 +77,8 @@ namespace BosonCustomerGUI
         /// <summary>
         /// Reads one value from the camera and shows it on a slider. The assignment fires that
         /// slider's ValueChanged, which writes the rounded value back to the camera. Example: a
-        /// read of 1.6049 is shown and sent as 1.6. If the getter throws, the slider stays where it
-        /// was.
+        /// read of 1.6049 is shown and sent as 1.6. If the getter throws or returns an error, the
+        /// slider stays where it was.
         /// </summary>
         public void loadCommandReturnValue(myFunctionForLoadingValues f, Slider s)
         {
@@ -86,6 +86,7 @@ namespace BosonCustomerGUI
             try
             {
                 result = f(out double dataValue);
+                Globals.checkResultRaiseException(f.Method.Name, result);
                 // The slider coerces an out-of-range value to its Minimum or Maximum before
                 // ValueChanged runs.
                 s.Value = Math.Round(dataValue, 2);
@@ -299,7 +300,7 @@ namespace BosonCustomerGUI
         /// <summary>
         /// Runs on LostFocus: validates the text, applies it through the slider, then clamps the
         /// shown text to minParam..maxParam. currText is the text to fall back to on rejected
-        /// characters.
+        /// characters or text that is not a number.
         /// </summary>
         private void errorCheck(string currText, TextBox regularText, double minParam, double maxParam, Slider currSlider)
         {
@@ -350,7 +351,11 @@ namespace BosonCustomerGUI
             }
             catch
             {
+                // Text of allowed characters that is not a number, such as "" or "-", goes back
+                // to currText too.
+                regularText.Text = currText;
                 Console.WriteLine("Error: Entered invalid value.");
+                Globals.DisplayStrings("Error: Entered invalid value.");
             }
         }
 
@@ -621,6 +626,7 @@ namespace BosonCustomerGUI
                 result = (Globals.camera0.agcSetDetailHeadroom(sliderDetailHeadroom.Value));
                 Globals.checkResultRaiseException("agcSetDetailHeadroom", result);
                 txtDetailHeadroom.Text = Math.Round(Convert.ToDouble(sliderDetailHeadroom.Value), 2).ToString(CultureInfo.InvariantCulture);
+                txtCurrDetailHeadRoom = txtDetailHeadroom.Text;
             }
             catch
             {
@@ -646,6 +652,7 @@ namespace BosonCustomerGUI
                 result = (Globals.camera0.agcSetd2br(sliderD2br.Value));
                 Globals.checkResultRaiseException("agcSetd2br", result);
                 txtD2br.Text = Math.Round(Convert.ToDouble(sliderD2br.Value), 2).ToString(CultureInfo.InvariantCulture);
+                txtCurrD2br = txtD2br.Text;
             }
             catch
             {
@@ -672,6 +679,7 @@ namespace BosonCustomerGUI
                 result = (Globals.camera0.agcSetSigmaR(sliderSigmaR.Value));
                 Globals.checkResultRaiseException("agcSetSigmaR", result);
                 txtSigmaR.Text = Math.Round(Convert.ToDouble(sliderSigmaR.Value), 2).ToString(CultureInfo.InvariantCulture);
+                txtCurrSigmaR = txtSigmaR.Text;
             }
             catch
             {
