@@ -214,6 +214,7 @@ namespace BosonCustomerGUI
             {
                 double agcHolder;
                 result = f(out agcHolder);
+                Globals.checkResultRaiseException(f.Method.Name, result);
                 // Rounded to two places before assignment, so a camera value of 0.256 lands on the
                 // slider as 0.26, and 0.26 is what gets sent back. If the rounded value equals the
                 // slider's current value, ValueChanged does not fire and the text box keeps its
@@ -316,7 +317,8 @@ namespace BosonCustomerGUI
             catch (Exception error)
             {
                 // Reached when the text has only allowed characters but still does not parse, such
-                // as "1.2.3", "-" or an empty box. The text box keeps what was typed.
+                // as "1.2.3", "-" or an empty box. The text box goes back to currText.
+                regularText.Text = currText;
                 Console.WriteLine("Error: Entered invalid value.");
                 Globals.DisplayStrings(error.Message);
             }
@@ -711,7 +713,7 @@ namespace BosonCustomerGUI
 
         private void txtSigmaR_LostFocus(object sender, RoutedEventArgs e)
         {
-            errorCheck(txtCurrSigmaR, txtSigmaR, 0, 8, sliderSigmaR);
+            errorCheck(txtCurrSigmaR, txtSigmaR, 0, 8191, sliderSigmaR);
         }
 
         private void txtSigmaR_GotFocus(object sender, RoutedEventArgs e)
