@@ -22,7 +22,8 @@ namespace BosonCustomerGUI
         invalidValueWindow badValPopup;
 
         /// <summary>
-        /// Set only by OK. While false, Closing writes the ROI saved at load back to the camera.
+        /// Set by OK, or when the ROI could not be read at load. While false, Closing writes the ROI
+        /// saved at load back to the camera.
         /// </summary>
         bool noChange = false;
         /// <summary>
@@ -60,6 +61,7 @@ namespace BosonCustomerGUI
             try
             {
                 rc = Globals.camera0.imageStatsGetROI(ref ROI);
+                Globals.checkResultRaiseException("imageStatsGetROI", rc);
 
                 // populate boxes
                 txtImageStatsColStart.Text = ROI.colStart.ToString();
@@ -75,6 +77,8 @@ namespace BosonCustomerGUI
             }
             catch (Exception ex)
             {
+                // Nothing was saved to restore, so closing must not write the zeroed defaults.
+                noChange = true;
                 Console.WriteLine("Error: " + rc);
                 Globals.DisplayStrings(ex.Message);
             }
@@ -88,6 +92,8 @@ namespace BosonCustomerGUI
 
         private bool errorCheck(string currText, TextBox regularText, double minParam, double maxParam)
         {
+            // currText is overwritten below before the number conversion, so keep it for the catch.
+            string savedText = currText;
             try
             {
                 //check if input is valid number
@@ -126,6 +132,9 @@ namespace BosonCustomerGUI
             }
             catch (Exception ex)
             {
+                // Allowed characters that do not make a number, such as "" or "-", also leave
+                // the box as before.
+                regularText.Text = savedText;
                 Console.WriteLine("Error: Entered invalid value.");
                 Globals.DisplayStrings(ex.Message);
                 return true;
@@ -200,8 +209,10 @@ namespace BosonCustomerGUI
                 try
                 {
                     rc = Globals.camera0.imageStatsGetROI(ref ROI);
+                    Globals.checkResultRaiseException("imageStatsGetROI", rc);
                     ROI.rowStart = System.Convert.ToUInt16(txtImageStatsRowStart.Text);
                     rc = Globals.camera0.imageStatsSetROI(ROI);
+                    Globals.checkResultRaiseException("imageStatsSetROI", rc);
                 }
                 catch (Exception ex)
                 {
@@ -269,8 +280,10 @@ namespace BosonCustomerGUI
                 try
                 {
                     rc = Globals.camera0.imageStatsGetROI(ref ROI);
+                    Globals.checkResultRaiseException("imageStatsGetROI", rc);
                     ROI.rowStop = System.Convert.ToUInt16(txtImageStatsRowEnd.Text);
                     rc = Globals.camera0.imageStatsSetROI(ROI);
+                    Globals.checkResultRaiseException("imageStatsSetROI", rc);
                 }
                 catch (Exception ex)
                 {
@@ -303,7 +316,7 @@ namespace BosonCustomerGUI
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             // Closing then skips MoveFocus and restores the saved ROI, because noChange stays
-            // false.
+            // false unless the ROI could not be read at load.
             canceled = true;
             this.Close();
         }
@@ -352,6 +365,7 @@ namespace BosonCustomerGUI
                     ROI.rowStart = defaultRowStart;
                     ROI.rowStop = defaultRowEnd;
                     rc = Globals.camera0.imageStatsSetROI(ROI);
+                    Globals.checkResultRaiseException("imageStatsSetROI", rc);
                 }
                 catch (Exception ex)
                 {

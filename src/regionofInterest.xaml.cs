@@ -9,7 +9,8 @@ namespace BosonCustomerGUI
     public partial class regionOfInterest
     {
 
-        // variable to control if the user hit the okay button
+        // variable to control if the user hit the okay button; also set when the starting ROI
+        // could not be read, so that closing does not write an unknown ROI back
         private bool noChange = false;
 
         private invalidValueWindow badValPopup;
@@ -52,7 +53,7 @@ namespace BosonCustomerGUI
                 txtAgcRowEnd.Text = agroRoi.rowStop.ToString();
 
                 // The defaults are only set when the read and its check both succeed. Otherwise
-                // they stay 0, and closing without OK writes zeros to the camera.
+                // they stay 0, and the catch sets noChange so closing does not write them.
                 defaultColStart = agroRoi.colStart;
                 defaultColEnd = agroRoi.colStop;
                 defaultRowStart = agroRoi.rowStart;
@@ -61,6 +62,7 @@ namespace BosonCustomerGUI
             }
             catch (Exception exc)
             {
+                noChange = true;
                 System.Console.WriteLine("Error: " + result);
                 Globals.DisplayStrings(exc.Message);
             }
@@ -83,6 +85,8 @@ namespace BosonCustomerGUI
             // Returns true only when the text is rejected. In-range and clamped values return
             // false, so the caller writes them; for example, 700 against a max of 639 becomes
             // "639" and that value is sent to the camera.
+            // currText is overwritten below before the number conversion, so keep it for the catch.
+            string savedText = currText;
             try
             {
                 // if the text is only a number then we can then check if it is in the max and min range
@@ -118,6 +122,7 @@ namespace BosonCustomerGUI
                 }
             }catch
             {
+                regularText.Text = savedText;
                 Console.WriteLine("Error: Entered invalid value.");
                 Globals.DisplayStrings("Error: Entered invalid value.");
                 return true;
@@ -148,6 +153,7 @@ namespace BosonCustomerGUI
                 try
                 {
                     result = Globals.camera0.agcGetROI(ref agroRoi);
+                    Globals.checkResultRaiseException("agcGetROI", result);
                     // A fractional value such as "1.5" passes errorCheck but throws
                     // FormatException here, so nothing is written.
                     agroRoi.colStart = Convert.ToUInt16(txtAgcColStart.Text);
@@ -229,8 +235,10 @@ namespace BosonCustomerGUI
                 try
                 {
                     result = Globals.camera0.agcGetROI(ref agroRoi);
+                    Globals.checkResultRaiseException("agcGetROI", result);
                     agroRoi.colStop = Convert.ToUInt16(txtAgcColEnd.Text);
                     result = Globals.camera0.agcSetROI(agroRoi);
+                    Globals.checkResultRaiseException("agcSetROI", result);
                 }
                 catch (Exception exc)
                 {
@@ -338,7 +346,8 @@ namespace BosonCustomerGUI
             {
 
                 // Any close other than OK, including the window's own close button, restores the
-                // starting rectangle. A failure here is only logged and the window still closes.
+                // starting rectangle. A failure here is shown on the status bar and the window
+                // still closes.
                 Boson.Camera.FLR_RESULT result = Boson.Camera.FLR_RESULT.NOT_INITIALIZED;
                 Boson.Camera.FLR_ROI_T agroRoi = new Boson.Camera.FLR_ROI_T();
                 try
@@ -351,10 +360,12 @@ namespace BosonCustomerGUI
                     agroRoi.rowStart = defaultRowStart;
                     agroRoi.rowStop = defaultRowEnd;
                     result = Globals.camera0.agcSetROI(agroRoi);
+                    Globals.checkResultRaiseException("agcSetROI", result);
                 }
-                catch
+                catch (Exception exc)
                 {
                     System.Console.WriteLine("Error: " + result);
+                    Globals.DisplayStrings(exc.Message);
                 }
             }
         }
