@@ -1953,6 +1953,7 @@ namespace BosonCustomerGUI
                 if (isCancelSelected)
                 {
 
+                    configReportLoaderWorker.DoWork -= loadInReport;
                     configReportLoaderWorker.DoWork += loadInReport;
                     configReportLoaderWorker.WorkerSupportsCancellation = true;
                     configReportLoaderWorker.WorkerReportsProgress = true;
