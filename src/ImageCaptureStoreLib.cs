@@ -2,7 +2,7 @@ using Accord.Video;
 namespace BosonCustomerGUI {
     internal enum TiffByteOrder : int {
         tfboLittle = 0x4949,
-        tfboBig = 0x4C4C
+        tfboBig = 0x4D4D
     }
 
     /// <summary>

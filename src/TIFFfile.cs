@@ -229,6 +229,12 @@ namespace BosonCustomerGUI
                     Entry[ii].ifdFieldType = Read16(little, reader.ReadUInt16());
                     Entry[ii].ifdCount = Read32(little, reader.ReadUInt32());
                     Entry[ii].ifdValueOffset = Read32(little, reader.ReadUInt32());
+                    // A single SHORT sits in the field's first two bytes, which a big-endian
+                    // file puts in the high half once swapped.
+                    if (!little && Entry[ii].ifdFieldType == 3 && Entry[ii].ifdCount == 1)
+                    {
+                        Entry[ii].ifdValueOffset >>= 16;
+                    }
                 }
 
                 // Taken now, before the strip lists and pixel reads move fs.Position, so the next
@@ -322,16 +328,17 @@ namespace BosonCustomerGUI
                 } // for (int ii = 0; ii < tagNumber)
 
                 // Decides whether the StripOffsets and StripByteCounts fields hold the value
-                // itself (true) or point to a list (false). PlanarConfiguration (284) equal to 1
-                // means inline. If 284 is absent, RowsPerStrip decides below, and with neither tag
-                // the fields are read as inline values. The writers here always set 284 to 1.
+                // itself (true) or point to a list (false). As TIFF stores a value in the field
+                // only when it fits, a StripOffsets count of 1 means inline and a larger count a
+                // list. If 273 is absent, RowsPerStrip decides below, and with neither tag the
+                // fields are read as inline values. The writers here always write one strip.
                 bool chunkIndicated = true;
                 bool notindicatedchunk = false;
                 for (int ii = 0; ii < tagNumber; ii++)
                 {
-                    if (Entry[ii].ifdTag == 284)
+                    if (Entry[ii].ifdTag == 273)
                     {
-                        if (Entry[ii].ifdValueOffset == 1)
+                        if (Entry[ii].ifdCount == 1)
                         {
                             chunkIndicated = true;
                         }
@@ -391,7 +398,7 @@ namespace BosonCustomerGUI
                             fs.Position = chunkOffsetList;
                             for (int jj = 0; jj < numberOfChunks; jj++)
                             {
-                                stripOffset[jj] = reader.ReadInt32();
+                                stripOffset[jj] = Read32(little, reader.ReadUInt32());
                             }
                         }
                     }
@@ -416,7 +423,7 @@ namespace BosonCustomerGUI
                             fs.Position = chunkLengthList;
                             for (int jj = 0; jj < numberOfChunks; jj++)
                             {
-                                stripByteCount[jj] = reader.ReadInt32();
+                                stripByteCount[jj] = Read32(little, reader.ReadUInt32());
                             }
                         }
                     }
@@ -470,7 +477,8 @@ namespace BosonCustomerGUI
                             {
                                 throw new Exception("Pixel data exceeds the frame size.");
                             }
-                            float x = reader.ReadSingle();
+                            // Swapped as a UInt32 first, so big-endian floats read right too.
+                            float x = BitConverter.ToSingle(BitConverter.GetBytes(Read32(little, reader.ReadUInt32())), 0);
                             // For an integer T, Convert.ChangeType rounds to nearest and throws
                             // OverflowException outside that type's range.
                             Data[cc] = (T)Convert.ChangeType(x, typeof(T));
@@ -787,8 +795,8 @@ namespace BosonCustomerGUI
             Ifd[13].ifdTag = 284; // PlanarConfiguration
             Ifd[13].ifdFieldType = 3;
             Ifd[13].ifdCount = 1;
-            // The reader treats 1 here as inline strip offset and byte count, which is how it
-            // finds this frame's single strip.
+            // 1 means chunky samples. The reader finds this frame's single strip because the
+            // strip offset and byte count each have a count of 1, so they are held inline.
             Ifd[13].ifdValueOffset = 1;
 
             Ifd[14].ifdTag = 296; // ResolutionUnit

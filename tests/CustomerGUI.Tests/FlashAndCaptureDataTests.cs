@@ -1,4 +1,5 @@
 using System;
+using System.Buffers.Binary;
 using System.IO;
 using BosonCustomerGUI;
 using Xunit;
@@ -92,6 +93,54 @@ namespace CustomerGUI.Tests
             try
             {
                 tiff.SaveFile(path);
+
+                ushort[] read;
+                short rows = 0, cols = 0;
+                Globals.ReadTiffFile(path, out read, ref rows, ref cols);
+
+                Assert.Equal(2, rows);
+                Assert.Equal(3, cols);
+                Assert.Equal(new ushort[] { 8192, 4096, 16384, 1, 2, 65535 }, read);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void BigEndianTiffWithListedStripsLoadsAsAGainMap()
+        {
+            // As other tools write it: "MM" byte order, SHORT width, length and sample size, and
+            // two one-row strips of floats whose offsets and byte counts are stored as lists.
+            // Layout: header, IFD of 8 entries at 8, the two lists at 110 and 118, strips at 126.
+            byte[] file = new byte[150];
+            void Put16(int at, int v) => BinaryPrimitives.WriteUInt16BigEndian(file.AsSpan(at), (ushort)v);
+            void Put32(int at, int v) => BinaryPrimitives.WriteUInt32BigEndian(file.AsSpan(at), (uint)v);
+            file[0] = file[1] = (byte)'M';
+            Assert.Equal((int)TiffByteOrder.tfboBig, file[0] << 8 | file[1]);
+            Put16(2, 42);
+            Put32(4, 8);
+            int[,] entries = { { 256, 3, 1, 3 }, { 257, 3, 1, 2 }, { 258, 3, 1, 32 }, { 273, 4, 2, 110 },
+                               { 278, 3, 1, 1 }, { 279, 4, 2, 118 }, { 284, 3, 1, 1 }, { 339, 3, 1, 3 } };
+            Put16(8, 8);
+            for (int i = 0; i < 8; i++)
+            {
+                Put16(10 + 12 * i, entries[i, 0]);
+                Put16(12 + 12 * i, entries[i, 1]);
+                Put32(14 + 12 * i, entries[i, 2]);
+                if (entries[i, 1] == 3) Put16(18 + 12 * i, entries[i, 3]); else Put32(18 + 12 * i, entries[i, 3]);
+            }
+            Put32(110, 126);
+            Put32(114, 138);
+            Put32(118, 12);
+            Put32(122, 12);
+            float[] pixels = { 8192, 4096, 16384, 1, 2, 65535 };
+            for (int i = 0; i < pixels.Length; i++) BinaryPrimitives.WriteSingleBigEndian(file.AsSpan(126 + 4 * i), pixels[i]);
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tiff");
+            try
+            {
+                File.WriteAllBytes(path, file);
 
                 ushort[] read;
                 short rows = 0, cols = 0;
