@@ -286,7 +286,7 @@ namespace BosonCustomerGUI
             {
                 comboPortNums.IsEnabled = true;
             }
-            comboPortNums.SelectedIndex = 1;
+            comboPortNums.SelectedIndex = -1;
 
             BosonConnectionStatus.Text = "DISCONNECTED";
             BosonConnectionStatusBackground.Background = new SolidColorBrush(Color.FromArgb(0xff, 0xf7, 0xa5, 0x00));
@@ -306,8 +306,11 @@ namespace BosonCustomerGUI
             // A GDI+ Bitmap built from a stream needs that stream for its lifetime. The copy
             // returned below does not depend on the MemoryStream.
             Bitmap bitmap = new Bitmap(ms);
+            Bitmap copy = new Bitmap(bitmap);
+            bitmap.Dispose();
+            ms.Dispose();
 
-            return new Bitmap(bitmap);
+            return copy;
         }
 
         private void btnStartVideoCapture_Click(object sender, RoutedEventArgs e)
@@ -456,6 +459,11 @@ namespace BosonCustomerGUI
             {
                 Console.WriteLine("Error: " + ex);
                 Globals.DisplayStrings(ex.Message);
+                // A failed open leaves the state idle, records nothing and frees webcam selection.
+                Globals.imgAppear.switchUSBVideoEnabled.IsEnabled = true;
+                Globals.imgAppear.LockIR16vsUVC = false;
+                Globals.imgAppear.comboDeviceList.IsEnabled = true;
+                return;
             }
             // The preview handler is swapped for Cam_RecordFilm rather than kept alongside it,
             // because Cam_RecordFilm also pushes each frame to imgVideo. The preview keeps
@@ -488,7 +496,11 @@ namespace BosonCustomerGUI
             while (frameQueue.Count > 0)
             {
             }
-            writer.Close();
+            // The lock waits for the worker's last AddFrame before the writer is closed.
+            lock (frameQueue)
+            {
+                writer.Close();
+            }
             Globals.imgAppear.LocalWebCam.NewFrame += Globals.imgAppear.Cam_NewFrame;
             //Make Video Save PopUp window
             vsWindow = new videoSavedWindow();
@@ -509,6 +521,7 @@ namespace BosonCustomerGUI
                 System.Drawing.Image bmp = (Bitmap)eventArgs.Frame.Clone();
                 MemoryStream strm = new MemoryStream();
                 bmp.Save(strm, ImageFormat.Bmp);
+                bmp.Dispose();
                 strm.Seek(0, SeekOrigin.Begin);
                 BitmapImage bi = new BitmapImage();
                 bi.BeginInit();
@@ -524,7 +537,10 @@ namespace BosonCustomerGUI
                 {
                     try
                     {
-                        frameQueue.Enqueue(bittyMappy);
+                        lock (frameQueue)
+                        {
+                            frameQueue.Enqueue(bittyMappy);
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -554,8 +570,9 @@ namespace BosonCustomerGUI
         }
 
         /// <summary>
-        /// Runs until cancellation is requested and writes queued frames to the AVI in the order
-        /// they were enqueued.
+        /// Runs until cancellation is requested and the queue is empty, and writes queued frames
+        /// to the AVI in the order they were enqueued. Queue and writer are used under a lock on
+        /// frameQueue.
         /// </summary>
         private void Cam_AddFrame(object sender, DoWorkEventArgs e)
         {
@@ -563,7 +580,7 @@ namespace BosonCustomerGUI
             while (true)
             {
 
-                if (videoAddFramer.CancellationPending)
+                if (videoAddFramer.CancellationPending && frameQueue.Count == 0)
                 {
                     return;
                 }
@@ -571,10 +588,16 @@ namespace BosonCustomerGUI
                 {
                     try
                     {
-                        if (frameQueue.Count > 0)
+                        lock (frameQueue)
                         {
-                            // Add the frame to the AVI file
-                            writer.AddFrame(frameQueue.Dequeue());
+                            if (frameQueue.Count > 0)
+                            {
+                                // Add the frame to the AVI file
+                                using (Bitmap frame = frameQueue.Dequeue())
+                                {
+                                    writer.AddFrame(frame);
+                                }
+                            }
                         }
                     }
                     catch (Exception ex)
@@ -677,6 +700,7 @@ namespace BosonCustomerGUI
 
                     snapshotWorker.ReportProgress(1);
                 }
+                saveIMage.Dispose();
             }
             snapThreadFlag = 0;
         }

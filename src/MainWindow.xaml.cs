@@ -454,8 +454,21 @@ namespace BosonCustomerGUI
         private void imgVideo_MouseWheel(object sender, MouseWheelEventArgs e)
         {
             FLR_RESULT ZOOMRESULT = (FLR_RESULT)513;
-            ZOOMRESULT = Globals.camera0.scalerGetZoom(ref zoomParams);
-            Globals.checkResultRaiseException("scalerGetZoom", ZOOMRESULT);
+            if (!Globals.cameraConnected)
+            {
+                return;
+            }
+            try
+            {
+                ZOOMRESULT = Globals.camera0.scalerGetZoom(ref zoomParams);
+                Globals.checkResultRaiseException("scalerGetZoom", ZOOMRESULT);
+            }
+            catch
+            {
+                // Without the current zoom there is no level to step from, so nothing is sent.
+                Console.WriteLine("Error: " + ZOOMRESULT);
+                return;
+            }
             Point point = e.GetPosition(imgVideo);
 
             zoomParams.xCenter = Convert.ToUInt32(point.X / 2);

@@ -225,6 +225,7 @@ namespace BosonCustomerGUI
             try
             {
                 rc = Globals.camera0.gaoSetAveragerState(EnableAvergerState);
+                Globals.checkResultRaiseException("gaoSetAveragerState", rc);
             }
             catch
             {

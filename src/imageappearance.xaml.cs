@@ -284,6 +284,7 @@ namespace BosonCustomerGUI
 
                 MemoryStream ms = new MemoryStream();
                 img.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+                img.Dispose();
                 // Save leaves the stream at its end, and BitmapImage reads StreamSource from the
                 // current position. The rewind lets the decoder see the whole BMP.
                 ms.Seek(0, System.IO.SeekOrigin.Begin);
@@ -305,9 +306,14 @@ namespace BosonCustomerGUI
                        {
                            try
                            {
-                               MainWindow mainWindow = (MainWindow)Application.Current.MainWindow;
+                               // As in IR16_NewFrame, a frame queued before the switch was turned
+                               // off sees the -1 selection and does not repaint the cleared image.
+                               if (comboDeviceList.SelectedIndex != -1)
+                               {
+                                   MainWindow mainWindow = (MainWindow)Application.Current.MainWindow;
 
-                               mainWindow.imgVideo.Source = bi;
+                                   mainWindow.imgVideo.Source = bi;
+                               }
 
                            }
                            catch (Exception e)
@@ -440,14 +446,14 @@ namespace BosonCustomerGUI
                 startIR16Preview();
             }
 
-            // Turn off RAW settings
-            if (Globals.medSettings.radioQualityRaw.IsEnabled)
+            // Turn off RAW settings, unless a failed IR16 start has fallen back to UVC
+            if (isIR16 && Globals.medSettings.radioQualityRaw.IsEnabled)
             {
                 // While IR16 is active, the Raw and High quality radios stay disabled.
                 // radioUsbVideoClass_Checked turns them back on.
                 Globals.medSettings.radioQualityRaw.IsEnabled = false;
             }
-            if (Globals.medSettings.radioQualityHigh.IsEnabled)
+            if (isIR16 && Globals.medSettings.radioQualityHigh.IsEnabled)
             {
                 Globals.medSettings.radioQualityHigh.IsEnabled = false;
 
@@ -495,7 +501,12 @@ namespace BosonCustomerGUI
             expImgAppearAdvanced.IsExpanded = false;
 
             // Selecting "Current" raises comboAgcMode_SelectionChanged, which only reads the
-            // camera's AGC values and writes no defaults.
+            // camera's AGC values and writes no defaults. When "Current" is already selected no
+            // event fires, so the values are read here.
+            if (comboAgcMode.SelectedIndex == 0 && Globals.cameraConnected)
+            {
+                AgcRefresh();
+            }
             comboAgcMode.SelectedIndex = 0;
         }
 
@@ -865,8 +876,8 @@ namespace BosonCustomerGUI
 
 
             // Both sources are already stopped at this point. Resetting the selection raises
-            // SelectionChanged with -1, which starts nothing, and any IR16 frame still queued sees
-            // -1 and is dropped.
+            // SelectionChanged with -1, which starts nothing, and any frame still queued sees -1
+            // and is dropped.
             comboDeviceList.SelectedIndex = -1;
 
 
@@ -1021,6 +1032,7 @@ namespace BosonCustomerGUI
                 Boson.Camera.FLR_ENABLE_E fLR_ENABLE_E;
 
                 result = f(out fLR_ENABLE_E);
+                Globals.checkResultRaiseException(f.Method.Name, result);
 
                 if (fLR_ENABLE_E == Boson.Camera.FLR_ENABLE_E.FLR_ENABLE)
                 {
@@ -1141,6 +1153,7 @@ namespace BosonCustomerGUI
                 Double people;
 
                 result = f(out people);
+                Globals.checkResultRaiseException(f.Method.Name, result);
 
                 s.Value = Math.Round(people, 2);
             }
@@ -1180,6 +1193,7 @@ namespace BosonCustomerGUI
                 try
                 {
                     flr_result = Globals.camera0.agcGetUseEntropy(out fLR_ENABLE_E);
+                    Globals.checkResultRaiseException("agcGetUseEntropy", flr_result);
                     // Only an exception reaches the catch. A reading that is neither enable nor
                     // disable leaves the switch as it was.
                     if (fLR_ENABLE_E == Boson.Camera.FLR_ENABLE_E.FLR_ENABLE)
