@@ -85,14 +85,20 @@ namespace CustomerGUI.Tests
         [Fact]
         public void FloatTiffLoadsAsAGainMap()
         {
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tiff");
             TIFFfile<float> tiff = new TIFFfile<float>();
             tiff.Rows = 2;
             tiff.Columns = 3;
             tiff.Images.Add(new float[] { 8192, 4096, 16384, 1, 2, 65535 });
+
+            AssertLoadsAsTwoByThreeGainMap(tiff.SaveFile);
+        }
+
+        private static void AssertLoadsAsTwoByThreeGainMap(Action<string> write)
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tiff");
             try
             {
-                tiff.SaveFile(path);
+                write(path);
 
                 ushort[] read;
                 short rows = 0, cols = 0;
@@ -137,23 +143,8 @@ namespace CustomerGUI.Tests
             Put32(122, 12);
             float[] pixels = { 8192, 4096, 16384, 1, 2, 65535 };
             for (int i = 0; i < pixels.Length; i++) BinaryPrimitives.WriteSingleBigEndian(file.AsSpan(126 + 4 * i), pixels[i]);
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tiff");
-            try
-            {
-                File.WriteAllBytes(path, file);
 
-                ushort[] read;
-                short rows = 0, cols = 0;
-                Globals.ReadTiffFile(path, out read, ref rows, ref cols);
-
-                Assert.Equal(2, rows);
-                Assert.Equal(3, cols);
-                Assert.Equal(new ushort[] { 8192, 4096, 16384, 1, 2, 65535 }, read);
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+            AssertLoadsAsTwoByThreeGainMap(path => File.WriteAllBytes(path, file));
         }
     }
 }
