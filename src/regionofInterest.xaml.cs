@@ -41,23 +41,23 @@ namespace BosonCustomerGUI
         {
             // Populate the AGC ROI values that were previously selected 
             Boson.Camera.FLR_RESULT result = Boson.Camera.FLR_RESULT.NOT_INITIALIZED;
-            Boson.Camera.FLR_ROI_T agroRoi = new Boson.Camera.FLR_ROI_T();
+            Boson.Camera.FLR_ROI_T agcRoi = new Boson.Camera.FLR_ROI_T();
             try
             {
-                result = Globals.camera0.agcGetROI(ref agroRoi);
+                result = Globals.camera0.agcGetROI(ref agcRoi);
                 Globals.checkResultRaiseException("agcGetROI", result);
 
-                txtAgcColStart.Text = agroRoi.colStart.ToString();
-                txtAgcColEnd.Text = agroRoi.colStop.ToString();
-                txtAgcRowStart.Text = agroRoi.rowStart.ToString();
-                txtAgcRowEnd.Text = agroRoi.rowStop.ToString();
+                txtAgcColStart.Text = agcRoi.colStart.ToString();
+                txtAgcColEnd.Text = agcRoi.colStop.ToString();
+                txtAgcRowStart.Text = agcRoi.rowStart.ToString();
+                txtAgcRowEnd.Text = agcRoi.rowStop.ToString();
 
                 // The defaults are only set when the read and its check both succeed. Otherwise
                 // they stay 0, and the catch sets noChange so closing does not write them.
-                defaultColStart = agroRoi.colStart;
-                defaultColEnd = agroRoi.colStop;
-                defaultRowStart = agroRoi.rowStart;
-                defaultRowEnd = agroRoi.rowStop;
+                defaultColStart = agcRoi.colStart;
+                defaultColEnd = agcRoi.colStop;
+                defaultRowStart = agcRoi.rowStart;
+                defaultRowEnd = agcRoi.rowStop;
 
             }
             catch (Exception exc)
@@ -149,15 +149,15 @@ namespace BosonCustomerGUI
                 // Read the current ROI first so that only the column start changes and the other
                 // edges keep the camera's values.
                 Boson.Camera.FLR_RESULT result = Boson.Camera.FLR_RESULT.NOT_INITIALIZED;
-                Boson.Camera.FLR_ROI_T agroRoi = new Boson.Camera.FLR_ROI_T();
+                Boson.Camera.FLR_ROI_T agcRoi = new Boson.Camera.FLR_ROI_T();
                 try
                 {
-                    result = Globals.camera0.agcGetROI(ref agroRoi);
+                    result = Globals.camera0.agcGetROI(ref agcRoi);
                     Globals.checkResultRaiseException("agcGetROI", result);
                     // A fractional value such as "1.5" passes errorCheck but throws
                     // FormatException here, so nothing is written.
-                    agroRoi.colStart = Convert.ToUInt16(txtAgcColStart.Text);
-                    result = Globals.camera0.agcSetROI(agroRoi);
+                    agcRoi.colStart = Convert.ToUInt16(txtAgcColStart.Text);
+                    result = Globals.camera0.agcSetROI(agcRoi);
                     Globals.checkResultRaiseException("agcSetROI", result);
                 }
                 catch (Exception exc)
@@ -192,13 +192,13 @@ namespace BosonCustomerGUI
                 // Row start accepts 0 to 511. Limits are fixed per field and are not compared with
                 // the other edges.
                 Boson.Camera.FLR_RESULT result = Boson.Camera.FLR_RESULT.NOT_INITIALIZED;
-                Boson.Camera.FLR_ROI_T agroRoi = new Boson.Camera.FLR_ROI_T();
+                Boson.Camera.FLR_ROI_T agcRoi = new Boson.Camera.FLR_ROI_T();
                 try
                 {
-                    result = Globals.camera0.agcGetROI(ref agroRoi);
+                    result = Globals.camera0.agcGetROI(ref agcRoi);
                     Globals.checkResultRaiseException("agcGetROI", result);
-                    agroRoi.rowStart = Convert.ToUInt16(txtAgcRowStart.Text);
-                    result = Globals.camera0.agcSetROI(agroRoi);
+                    agcRoi.rowStart = Convert.ToUInt16(txtAgcRowStart.Text);
+                    result = Globals.camera0.agcSetROI(agcRoi);
                     Globals.checkResultRaiseException("agcSetROI", result);
                 }
                 catch (Exception exc)
@@ -231,13 +231,13 @@ namespace BosonCustomerGUI
             {
                 // Column end accepts 0 to 639.
                 Boson.Camera.FLR_RESULT result = Boson.Camera.FLR_RESULT.NOT_INITIALIZED;
-                Boson.Camera.FLR_ROI_T agroRoi = new Boson.Camera.FLR_ROI_T();
+                Boson.Camera.FLR_ROI_T agcRoi = new Boson.Camera.FLR_ROI_T();
                 try
                 {
-                    result = Globals.camera0.agcGetROI(ref agroRoi);
+                    result = Globals.camera0.agcGetROI(ref agcRoi);
                     Globals.checkResultRaiseException("agcGetROI", result);
-                    agroRoi.colStop = Convert.ToUInt16(txtAgcColEnd.Text);
-                    result = Globals.camera0.agcSetROI(agroRoi);
+                    agcRoi.colStop = Convert.ToUInt16(txtAgcColEnd.Text);
+                    result = Globals.camera0.agcSetROI(agcRoi);
                     Globals.checkResultRaiseException("agcSetROI", result);
                 }
                 catch (Exception exc)
@@ -260,13 +260,13 @@ namespace BosonCustomerGUI
             {
                 // Row end accepts 0 to 511.
                 Boson.Camera.FLR_RESULT result = Boson.Camera.FLR_RESULT.NOT_INITIALIZED;
-                Boson.Camera.FLR_ROI_T agroRoi = new Boson.Camera.FLR_ROI_T();
+                Boson.Camera.FLR_ROI_T agcRoi = new Boson.Camera.FLR_ROI_T();
                 try
                 {
-                    result = Globals.camera0.agcGetROI(ref agroRoi);
+                    result = Globals.camera0.agcGetROI(ref agcRoi);
                     Globals.checkResultRaiseException("agcGetROI", result);
-                    agroRoi.rowStop = Convert.ToUInt16(txtAgcRowEnd.Text);
-                    result = Globals.camera0.agcSetROI(agroRoi);
+                    agcRoi.rowStop = Convert.ToUInt16(txtAgcRowEnd.Text);
+                    result = Globals.camera0.agcSetROI(agcRoi);
                     Globals.checkResultRaiseException("agcSetROI", result);
                 }
                 catch (Exception exc)
@@ -349,17 +349,17 @@ namespace BosonCustomerGUI
                 // starting rectangle. A failure here is shown on the status bar and the window
                 // still closes.
                 Boson.Camera.FLR_RESULT result = Boson.Camera.FLR_RESULT.NOT_INITIALIZED;
-                Boson.Camera.FLR_ROI_T agroRoi = new Boson.Camera.FLR_ROI_T();
+                Boson.Camera.FLR_ROI_T agcRoi = new Boson.Camera.FLR_ROI_T();
                 try
                 {
                     // Read first so that fields other than the four edges keep their current
                     // camera values.
-                    result = Globals.camera0.agcGetROI(ref agroRoi);
-                    agroRoi.colStart = defaultColStart;
-                    agroRoi.colStop = defaultColEnd;
-                    agroRoi.rowStart = defaultRowStart;
-                    agroRoi.rowStop = defaultRowEnd;
-                    result = Globals.camera0.agcSetROI(agroRoi);
+                    result = Globals.camera0.agcGetROI(ref agcRoi);
+                    agcRoi.colStart = defaultColStart;
+                    agcRoi.colStop = defaultColEnd;
+                    agcRoi.rowStart = defaultRowStart;
+                    agcRoi.rowStop = defaultRowEnd;
+                    result = Globals.camera0.agcSetROI(agcRoi);
                     Globals.checkResultRaiseException("agcSetROI", result);
                 }
                 catch (Exception exc)
