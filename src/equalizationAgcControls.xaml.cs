@@ -373,7 +373,7 @@ namespace BosonCustomerGUI
                 result = Globals.camera0.agcSetGamma(sliderGamma.Value);
                 Globals.checkResultRaiseException("agcSetGamma", result);
                 //Change the value of the text to reflect the slider and round it to the second decimal place for the UI	
-                txtGamma.Text = (Math.Round(Convert.ToDouble(sliderGamma.Value), 2)).ToString(CultureInfo.InvariantCulture);
+                txtGamma.Text = (Math.Round(sliderGamma.Value, 2)).ToString(CultureInfo.InvariantCulture);
                 // Saved only after the camera accepted the value. If the call fails, the slider
                 // has moved but the text box and txtCurrGamma keep their old values.
                 txtCurrGamma = txtGamma.Text;
@@ -422,7 +422,7 @@ namespace BosonCustomerGUI
                 result = Globals.camera0.agcSetOutlierCut(sliderOutlierCut.Value);
                 Globals.checkResultRaiseException("agcSetOutlierCut", result);
                 //Change the value of the text to reflect the slider and round it to a whole number for the UI	
-                txtOutlierCut.Text = (Math.Round(Convert.ToDouble(sliderOutlierCut.Value), 0)).ToString(CultureInfo.InvariantCulture);
+                txtOutlierCut.Text = (Math.Round(sliderOutlierCut.Value, 0)).ToString(CultureInfo.InvariantCulture);
                 txtCurrOutlierCut = txtOutlierCut.Text;
             }
             catch (Exception error)
@@ -463,7 +463,7 @@ namespace BosonCustomerGUI
                 result = Globals.camera0.agcSetMaxGain(sliderMaxGain.Value);
                 Globals.checkResultRaiseException("agcSetMaxGain", result);
                 // Max gain, gamma and d2br are displayed to two decimal places.
-                txtMaxGain.Text = (Math.Round(Convert.ToDouble(sliderMaxGain.Value), 2)).ToString(CultureInfo.InvariantCulture);
+                txtMaxGain.Text = (Math.Round(sliderMaxGain.Value, 2)).ToString(CultureInfo.InvariantCulture);
                 txtCurrMaximumGain = txtMaxGain.Text;
             }
             catch (Exception error)
@@ -503,7 +503,7 @@ namespace BosonCustomerGUI
             {
                 result = Globals.camera0.agcSetdf(sliderDampingFactor.Value);
                 Globals.checkResultRaiseException("agcSetdf", result);
-                txtDampingFactor.Text = (Math.Round(Convert.ToDouble(sliderDampingFactor.Value), 0)).ToString(CultureInfo.InvariantCulture);
+                txtDampingFactor.Text = (Math.Round(sliderDampingFactor.Value, 0)).ToString(CultureInfo.InvariantCulture);
                 txtCurrDampingFactor = txtDampingFactor.Text;
             }
             catch (Exception error)
@@ -544,7 +544,7 @@ namespace BosonCustomerGUI
             {
                 result = Globals.camera0.agcSetPercentPerBin(sliderPercentPerBin.Value);
                 Globals.checkResultRaiseException("agcSetPercentPerBin", result);
-                txtPercentPerBin.Text = (Math.Round(Convert.ToDouble(sliderPercentPerBin.Value), 0)).ToString(CultureInfo.InvariantCulture);
+                txtPercentPerBin.Text = (Math.Round(sliderPercentPerBin.Value, 0)).ToString(CultureInfo.InvariantCulture);
                 txtCurrPercentPerBin = txtPercentPerBin.Text;
             }
             catch (Exception error)
@@ -583,7 +583,7 @@ namespace BosonCustomerGUI
             {
                 result = Globals.camera0.agcSetLinearPercent(sliderLinearPercent.Value);
                 Globals.checkResultRaiseException("agcSetLinearPercent", result);
-                txtLinearPercent.Text = (Math.Round(Convert.ToDouble(sliderLinearPercent.Value), 0)).ToString(CultureInfo.InvariantCulture);
+                txtLinearPercent.Text = (Math.Round(sliderLinearPercent.Value, 0)).ToString(CultureInfo.InvariantCulture);
                 txtCurrLinearPercentage = txtLinearPercent.Text;
             }
             catch (Exception error)
@@ -622,7 +622,7 @@ namespace BosonCustomerGUI
             {
                 result = Globals.camera0.agcSetDetailHeadroom(sliderDetailHeadroom.Value);
                 Globals.checkResultRaiseException("agcSetDetailHeadroom", result);
-                txtDetailHeadroom.Text = (Math.Round(Convert.ToDouble(sliderDetailHeadroom.Value), 0)).ToString(CultureInfo.InvariantCulture);
+                txtDetailHeadroom.Text = (Math.Round(sliderDetailHeadroom.Value, 0)).ToString(CultureInfo.InvariantCulture);
                 txtCurrDetailHeadRoom = txtDetailHeadroom.Text;
             }
             catch (Exception error)
@@ -662,7 +662,7 @@ namespace BosonCustomerGUI
             {
                 result = Globals.camera0.agcSetd2br(sliderD2br.Value);
                 Globals.checkResultRaiseException("agcSetd2br", result);
-                txtD2br.Text = (Math.Round(Convert.ToDouble(sliderD2br.Value), 2)).ToString(CultureInfo.InvariantCulture);
+                txtD2br.Text = (Math.Round(sliderD2br.Value, 2)).ToString(CultureInfo.InvariantCulture);
                 txtCurrD2br = txtD2br.Text;
             }
             catch (Exception error)
@@ -701,7 +701,7 @@ namespace BosonCustomerGUI
             {
                 result = Globals.camera0.agcSetSigmaR(sliderSigmaR.Value);
                 Globals.checkResultRaiseException("agcSetSigmaR", result);
-                txtSigmaR.Text = (Math.Round(Convert.ToDouble(sliderSigmaR.Value), 0)).ToString(CultureInfo.InvariantCulture);
+                txtSigmaR.Text = (Math.Round(sliderSigmaR.Value, 0)).ToString(CultureInfo.InvariantCulture);
                 txtCurrSigmaR = txtSigmaR.Text;
             }
             catch (Exception error)

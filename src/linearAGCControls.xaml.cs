@@ -416,7 +416,7 @@ namespace BosonCustomerGUI
             {
                 result = (Globals.camera0.agcSetGamma(sliderGamma.Value));
                 Globals.checkResultRaiseException("agcSetGamma", result);
-                txtGamma.Text = Math.Round(Convert.ToDouble(sliderGamma.Value), 2).ToString(CultureInfo.InvariantCulture);
+                txtGamma.Text = Math.Round(sliderGamma.Value, 2).ToString(CultureInfo.InvariantCulture);
                 txtCurrGamma = txtGamma.Text;
             }
             catch
@@ -463,7 +463,7 @@ namespace BosonCustomerGUI
             {
                 result = (Globals.camera0.agcSetOutlierCut(sliderOutlierCut.Value));
                 Globals.checkResultRaiseException("agcSetOutlierCut", result);
-                txtOutlierCut.Text = Math.Round(Convert.ToDouble(sliderOutlierCut.Value), 2).ToString(CultureInfo.InvariantCulture);
+                txtOutlierCut.Text = Math.Round(sliderOutlierCut.Value, 2).ToString(CultureInfo.InvariantCulture);
                 txtCurrOutlierCut = txtOutlierCut.Text;
             }
             catch
@@ -500,7 +500,7 @@ namespace BosonCustomerGUI
             {
                 result = (Globals.camera0.agcSetMaxGain(sliderMaxGain.Value));
                 Globals.checkResultRaiseException("agcSetMaxGain", result);
-                txtMaxGain.Text = Math.Round(Convert.ToDouble(sliderMaxGain.Value), 2).ToString(CultureInfo.InvariantCulture);
+                txtMaxGain.Text = Math.Round(sliderMaxGain.Value, 2).ToString(CultureInfo.InvariantCulture);
                 txtCurrMaximumGain = txtMaxGain.Text;
             }
             catch
@@ -536,7 +536,7 @@ namespace BosonCustomerGUI
             {
                 result = (Globals.camera0.agcSetdf(sliderDampingFactor.Value));
                 Globals.checkResultRaiseException("agcSetdf", result);
-                txtDampingFactor.Text = Math.Round(Convert.ToDouble(sliderDampingFactor.Value), 2).ToString(CultureInfo.InvariantCulture);
+                txtDampingFactor.Text = Math.Round(sliderDampingFactor.Value, 2).ToString(CultureInfo.InvariantCulture);
                 txtCurrDampingFactor = txtDampingFactor.Text;
             }
             catch
@@ -572,7 +572,7 @@ namespace BosonCustomerGUI
             {
                 result = (Globals.camera0.agcSetPercentPerBin(sliderPercentPerBin.Value));
                 Globals.checkResultRaiseException("agcSetPercentPerBin", result);
-                txtPercentPerBin.Text = Math.Round(Convert.ToDouble(sliderPercentPerBin.Value), 2).ToString(CultureInfo.InvariantCulture);
+                txtPercentPerBin.Text = Math.Round(sliderPercentPerBin.Value, 2).ToString(CultureInfo.InvariantCulture);
                 txtCurrPercentPerBin = txtPercentPerBin.Text;
             }
             catch
@@ -599,7 +599,7 @@ namespace BosonCustomerGUI
 
                 result = (Globals.camera0.agcSetLinearPercent(sliderLinearPercent.Value));
                 Globals.checkResultRaiseException("agcSetLinearPercent", result);
-                txtLinearPercent.Text = Math.Round(Convert.ToDouble(sliderLinearPercent.Value), 2).ToString(CultureInfo.InvariantCulture);
+                txtLinearPercent.Text = Math.Round(sliderLinearPercent.Value, 2).ToString(CultureInfo.InvariantCulture);
                 txtCurrLinearPercentage = txtLinearPercent.Text;
             }
             catch
@@ -625,7 +625,7 @@ namespace BosonCustomerGUI
             {
                 result = (Globals.camera0.agcSetDetailHeadroom(sliderDetailHeadroom.Value));
                 Globals.checkResultRaiseException("agcSetDetailHeadroom", result);
-                txtDetailHeadroom.Text = Math.Round(Convert.ToDouble(sliderDetailHeadroom.Value), 2).ToString(CultureInfo.InvariantCulture);
+                txtDetailHeadroom.Text = Math.Round(sliderDetailHeadroom.Value, 2).ToString(CultureInfo.InvariantCulture);
                 txtCurrDetailHeadRoom = txtDetailHeadroom.Text;
             }
             catch
@@ -651,7 +651,7 @@ namespace BosonCustomerGUI
             {
                 result = (Globals.camera0.agcSetd2br(sliderD2br.Value));
                 Globals.checkResultRaiseException("agcSetd2br", result);
-                txtD2br.Text = Math.Round(Convert.ToDouble(sliderD2br.Value), 2).ToString(CultureInfo.InvariantCulture);
+                txtD2br.Text = Math.Round(sliderD2br.Value, 2).ToString(CultureInfo.InvariantCulture);
                 txtCurrD2br = txtD2br.Text;
             }
             catch
@@ -678,7 +678,7 @@ namespace BosonCustomerGUI
             {
                 result = (Globals.camera0.agcSetSigmaR(sliderSigmaR.Value));
                 Globals.checkResultRaiseException("agcSetSigmaR", result);
-                txtSigmaR.Text = Math.Round(Convert.ToDouble(sliderSigmaR.Value), 2).ToString(CultureInfo.InvariantCulture);
+                txtSigmaR.Text = Math.Round(sliderSigmaR.Value, 2).ToString(CultureInfo.InvariantCulture);
                 txtCurrSigmaR = txtSigmaR.Text;
             }
             catch
