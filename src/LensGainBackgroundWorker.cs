@@ -16,7 +16,7 @@ namespace BosonCustomerGUI
         [DllImport(DllFilePath, EntryPoint = "CalculateLensGain", CallingConvention = CallingConvention.Cdecl)]
         static extern void CalculateLensGain([In] ushort[] hotFrame, [In] ushort[] coldFrame, double hotSceneTemp,
             double coldSceneTemp, ushort numActiveRows, ushort captureRows, ushort captureCols,
-            ushort[] filteredLensGain, double reponsivityMultiplier, bool useCenterROI);
+            ushort[] filteredLensGain, double responsivityMultiplier, bool useCenterROI);
 
         private const string DllFilePath = "LensGainCalDll.dll";
         private LensSettings lensSettings;
@@ -28,7 +28,7 @@ namespace BosonCustomerGUI
         public bool AbortGainCal = false;
         public uint maxBadPixels;
         public string localLensGainFilename = "";
-        double reponsivityMultiplier = 1.0;
+        double responsivityMultiplier = 1.0;
         double hotSceneTemp = 60.0;
         double coldSceneTemp = 30.0;
         private ushort captureRows = 0, captureCols = 0;
@@ -87,10 +87,10 @@ namespace BosonCustomerGUI
         {
             double SettleCriteria = 160.0;
             double SettlingWindowSeconds = 40.0;
-            double inertervalInSeconds = 2.0;
+            double intervalInSeconds = 2.0;
             double abortTimeInSeconds = 1000;
             // 40 s / 2 s gives a window of 20 readings, taken about 2 seconds apart.
-            int numPoints = (int)Math.Round(SettlingWindowSeconds / inertervalInSeconds);
+            int numPoints = (int)Math.Round(SettlingWindowSeconds / intervalInSeconds);
             // create list of FPA temperature and frame average
             List<ushort> fpaReadings = new List<ushort>();
             List<ushort> TArray = new List<ushort>();
@@ -138,7 +138,7 @@ namespace BosonCustomerGUI
                         tc = 0;
                     }
 
-                    Thread.Sleep(((int)inertervalInSeconds * 1000));
+                    Thread.Sleep(((int)intervalInSeconds * 1000));
                     
                     bool Cameraisstable = false;
                     // Settling is only judged once the window is full. The window then slides: on
@@ -468,7 +468,7 @@ namespace BosonCustomerGUI
             {
                 // numActiveRows is passed both as the active row count and as the capture row
                 // count.
-                LensGainUtils.CalculateLensGain(ref hotFrame, ref coldFrame, hotSceneTemp, coldSceneTemp, numActiveRows, numActiveRows, captureCols, out lensGain, reponsivityMultiplier, useCenterROI);
+                LensGainUtils.CalculateLensGain(ref hotFrame, ref coldFrame, hotSceneTemp, coldSceneTemp, numActiveRows, numActiveRows, captureCols, out lensGain, responsivityMultiplier, useCenterROI);
             }
             catch (Exception ex)
             {

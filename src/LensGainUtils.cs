@@ -733,7 +733,7 @@ namespace BosonCustomerGUI
         /// offsets with the median filter. The filter uses radius 5 in both directions, one pass
         /// and weight 1. captureRows and captureCols must match the layout of both frames.
         /// </summary>
-        public static void CalculateLensGain(ref ushort[] hotFrame, ref ushort[] coldFrame, double hotSceneTemp, double coldSceneTemp, ushort numActiveRows, ushort captureRows, ushort captureCols, out ushort[] filteredLensGain, double reponsivityMultiplier, bool useCenterROI)
+        public static void CalculateLensGain(ref ushort[] hotFrame, ref ushort[] coldFrame, double hotSceneTemp, double coldSceneTemp, ushort numActiveRows, ushort captureRows, ushort captureCols, out ushort[] filteredLensGain, double responsivityMultiplier, bool useCenterROI)
         {
             double respAvg = 0.0;
 
@@ -753,11 +753,11 @@ namespace BosonCustomerGUI
                 Globals.GetROI(ref hotFrame, ROIStartRow, ROIEndRow, ROIStartCol, ROIEndCol, captureCols, out hotFrameROI);
                 Globals.GetROI(ref coldFrame, ROIStartRow, ROIEndRow, ROIStartCol, ROIEndCol, captureCols, out coldFrameROI);
 
-                respAvg = LensGainUtils.ComputeLensGainResponsivityAverage(ref hotFrameROI, ref coldFrameROI, hotSceneTemp, coldSceneTemp, reponsivityMultiplier);
+                respAvg = LensGainUtils.ComputeLensGainResponsivityAverage(ref hotFrameROI, ref coldFrameROI, hotSceneTemp, coldSceneTemp, responsivityMultiplier);
             }
             else 
             {
-                respAvg = LensGainUtils.ComputeLensGainResponsivityAverage(ref hotFrame, ref coldFrame, hotSceneTemp, coldSceneTemp, reponsivityMultiplier);
+                respAvg = LensGainUtils.ComputeLensGainResponsivityAverage(ref hotFrame, ref coldFrame, hotSceneTemp, coldSceneTemp, responsivityMultiplier);
             }
             // The map always covers the whole frame; the window only changes respAvg.
             LensGainUtils.ComputeLensGainCorrectiveMap(ref hotFrame, ref coldFrame, hotSceneTemp, coldSceneTemp, respAvg, out lensGain);
