@@ -93,8 +93,8 @@ namespace BosonCustomerGUI
             int numPoints = (int)Math.Round(SettlingWindowSeconds / intervalInSeconds);
             // create list of FPA temperature and frame average
             List<ushort> fpaReadings = new List<ushort>();
-            List<ushort> TArray = new List<ushort>();
-            int tc = 0;
+            List<ushort> sampledFpaReadings = new List<ushort>();
+            int readingsSinceSample = 0;
             DateTime startTime = DateTime.Now;
             
             //This will check every X seconds and verify that the average has not moved more than Y degrees in Z seconds. 
@@ -130,12 +130,12 @@ namespace BosonCustomerGUI
                     fpaReadings.Add(fpaTemp);
                     lensSettings.UpdateLensGainStatusText("Waiting for camera to settle" + Environment.NewLine + "Initial FPA Temp = " + fpaTempBegin.ToString() + Environment.NewLine + "FPA Temp = " + fpaTemp.ToString());
 
-                    tc++;
-                    // TArray takes only every fifth reading, which is about one every 10 seconds.
-                    if (tc>= 5)
+                    readingsSinceSample++;
+                    // sampledFpaReadings takes only every fifth reading, which is about one every 10 seconds.
+                    if (readingsSinceSample>= 5)
                     {
-                        TArray.Add(fpaTemp);
-                        tc = 0;
+                        sampledFpaReadings.Add(fpaTemp);
+                        readingsSinceSample = 0;
                     }
 
                     Thread.Sleep(((int)intervalInSeconds * 1000));
