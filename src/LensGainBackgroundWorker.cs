@@ -351,8 +351,8 @@ namespace BosonCustomerGUI
             FLR_RESULT result = 0;
             // 8192 stands for 100 % gain here, so pixels below 4096 (50 %) or above 12288 (150 %)
             // count as bad.
-            short lowPixelThreshold = (short)(((double)percentGainInRed / 100.0) * 8192.0);
-            short highPixelThreshold = (short)(((double)percentGainInYellow / 100.0) * 8192.0);
+            short lowPixelThreshold = (short)((percentGainInRed / 100.0) * 8192.0);
+            short highPixelThreshold = (short)((percentGainInYellow / 100.0) * 8192.0);
             for (uint row = 0; row < captureRows; row++)
             {
                 for (uint col = 0; col < captureCols; col++)

@@ -186,7 +186,7 @@ namespace BosonCustomerGUI
                          // medianVector is indexed from 1 to make math.net select float vector implementation work
                         if (flag == true)
                         {
-                            medianVector[1] = (float)frameCopy[jj];
+                            medianVector[1] = frameCopy[jj];
                             jMedVec = 1;
                         }
                         else
@@ -209,7 +209,7 @@ namespace BosonCustomerGUI
                                         flag = false;
 
                                 if (flag == true)
-                                    medianVector[++jMedVec] = (float)frameCopy[jBackward];
+                                    medianVector[++jMedVec] = frameCopy[jBackward];
                             }
 
                             jForward = jj + (radialIndex * numOfCols);
@@ -222,7 +222,7 @@ namespace BosonCustomerGUI
                                         flag = false;
 
                                 if (flag == true)
-                                    medianVector[++jMedVec] = (float)frameCopy[jForward];
+                                    medianVector[++jMedVec] = frameCopy[jForward];
                             }
                         }
 
@@ -241,12 +241,12 @@ namespace BosonCustomerGUI
                         {
                             if (stat == false) // N is odd
                             {
-                                medianValue = (float)select((uint)(jMedVec / 2 + 1), (uint)jMedVec, medianVector);
+                                medianValue = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, medianVector);
                             }
                             else // N is even
                             {
-                                f1 = (float)select((uint)(jMedVec / 2), (uint)jMedVec, medianVector); // indexed 1 internally
-                                f2 = (float)select((uint)(jMedVec / 2 + 1), (uint)jMedVec, medianVector); // indexed 1 internally
+                                f1 = select((uint)(jMedVec / 2), (uint)jMedVec, medianVector); // indexed 1 internally
+                                f2 = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, medianVector); // indexed 1 internally
                                 medianValue = (float)((f1 + f2) / 2);
                             }
                         }
@@ -313,7 +313,7 @@ namespace BosonCustomerGUI
                 for (int j2 = 0; j2 < numOfCols; j2++)
                 {
                     j = (i * numOfCols) + j2;
-                    rowVector[j2 + 1] = (float)input[j];
+                    rowVector[j2 + 1] = input[j];
                 }
 
                 jMedVec = numOfCols;
@@ -325,12 +325,12 @@ namespace BosonCustomerGUI
 
                 if (stat == false) // N is odd
                 {
-                    medianValue = (float)select((uint)(jMedVec / 2 + 1), (uint)jMedVec, rowVector);
+                    medianValue = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, rowVector);
                 }
                 else // N is even
                 {
-                    f1 = (float)select((uint)(jMedVec / 2), (uint)jMedVec, rowVector); // indexed 1 internally
-                    f2 = (float)select((uint)(jMedVec / 2 + 1), (uint)jMedVec, rowVector); // indexed 1 internally
+                    f1 = select((uint)(jMedVec / 2), (uint)jMedVec, rowVector); // indexed 1 internally
+                    f2 = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, rowVector); // indexed 1 internally
                     medianValue = (float)((f1 + f2) / 2);
                 }
 
@@ -389,7 +389,7 @@ namespace BosonCustomerGUI
                         // medianVector is indexed from 1 to make math.net select float vector implementation work
                         if (flag == true)
                         {
-                            medianVector[1] = (float)frameCopy[jj];
+                            medianVector[1] = frameCopy[jj];
                             jMedVec = 1;
                         }
                         else
@@ -411,7 +411,7 @@ namespace BosonCustomerGUI
                                         flag = false;
                                 
                                 if (flag == true)
-                                    medianVector[++jMedVec] = (float)frameCopy[jBackward];
+                                    medianVector[++jMedVec] = frameCopy[jBackward];
                             }
                             jForward = jj + radialIndex;
 
@@ -424,7 +424,7 @@ namespace BosonCustomerGUI
                                         flag = false;
                                 
                                 if (flag == true)
-                                    medianVector[++jMedVec] = (float)frameCopy[jForward];
+                                    medianVector[++jMedVec] = frameCopy[jForward];
                             }
                         }
                         float medianValue = 0;
@@ -437,12 +437,12 @@ namespace BosonCustomerGUI
                         {
                             if (stat == false) // N is odd
                             {
-                                medianValue = (float)select((uint)(jMedVec / 2 + 1), (uint)jMedVec, medianVector);
+                                medianValue = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, medianVector);
                             }
                             else // N is even
                             {
-                                f1 = (float)select((uint)(jMedVec / 2), (uint)jMedVec, medianVector); // indexed 1 internally
-                                f2 = (float)select((uint)(jMedVec / 2 + 1), (uint)jMedVec, medianVector); // indexed 1 internally
+                                f1 = select((uint)(jMedVec / 2), (uint)jMedVec, medianVector); // indexed 1 internally
+                                f2 = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, medianVector); // indexed 1 internally
                                 medianValue = (float)((f1 + f2) / 2);
                             }
                         }
@@ -499,7 +499,7 @@ namespace BosonCustomerGUI
                 for (int i = 0; i < numOfRows; i++)
                 {
                     j = (i * numOfCols) + j2;
-                    columnVector[i + 1] = (float)input[j];
+                    columnVector[i + 1] = input[j];
                 }
 
                 jMedVec = numOfRows;
@@ -511,12 +511,12 @@ namespace BosonCustomerGUI
 
                 if (stat == false) // N is odd
                 {
-                    medianValue = (float)select((uint)(jMedVec / 2 + 1), (uint)jMedVec, columnVector);
+                    medianValue = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, columnVector);
                 }
                 else // N is even
                 {
-                    f1 = (float)select((uint)(jMedVec / 2), (uint)jMedVec, columnVector); // indexed 1 internally
-                    f2 = (float)select((uint)(jMedVec / 2 + 1), (uint)jMedVec, columnVector); // indexed 1 internally
+                    f1 = select((uint)(jMedVec / 2), (uint)jMedVec, columnVector); // indexed 1 internally
+                    f2 = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, columnVector); // indexed 1 internally
                     medianValue = (float)((f1 + f2) / 2);
                 }
 
@@ -764,13 +764,13 @@ namespace BosonCustomerGUI
 
             ushort kernelRadiusX = 5;
             ushort kernelRadiusY = 5;
-            ushort numPasses = (ushort)1;
+            ushort numPasses = 1;
             float xWeight = 1;
             float yWeight = 1;
 
             // With no bad-pixel map, every sample enters the medians.
             uint[] badPixelMap = null;
-            LensGainUtils.MetaMedianFilter(ref lensGain, ref badPixelMap, captureRows, captureCols, kernelRadiusX, kernelRadiusY, numPasses, (float)xWeight, (float)yWeight, out filteredLensGain);
+            LensGainUtils.MetaMedianFilter(ref lensGain, ref badPixelMap, captureRows, captureCols, kernelRadiusX, kernelRadiusY, numPasses, xWeight, yWeight, out filteredLensGain);
         }
     }
 }
