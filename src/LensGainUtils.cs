@@ -63,7 +63,7 @@ namespace BosonCustomerGUI
         /// </summary>
         public static float select(uint k, uint n, float[] arr) // arr has Range.Range(1,n)
         {
-            uint i, ll, r, j;
+            uint i, ll, r;
             uint left = 1;
             uint right;
             float x, r1;
@@ -293,7 +293,6 @@ namespace BosonCustomerGUI
        public static void GenerateRowVector(ref float[] input, ushort numOfRows, ushort numOfCols, out float[] correctiveVector)
         {
             int j, jMedVec;
-            int framePitchBytes = numOfRows * numOfCols;
             float medianValue = 0;
             float f1, f2;
             if (input == null || numOfRows == 0 || numOfCols == 0)
@@ -480,7 +479,6 @@ namespace BosonCustomerGUI
         public static void GenerateColumnVector(ref float[] input, ushort numOfRows, ushort numOfCols, out float[] correctiveVector)
         {
             int j, jMedVec;
-            int framePitchBytes = numOfRows * numOfCols;
             float medianValue = 0;
             float f1, f2;
             if (input == null || numOfRows == 0 || numOfCols == 0)
