@@ -141,7 +141,7 @@ namespace BosonCustomerGUI
         public static int Median1DHighPassFilterY(ref float[] frame, ref uint[] badPixelMap, ushort numOfRows, ushort numOfCols, ushort kernelRadius, ushort numOfPasses, float multiplier, out float[] filteredFrame)
         {
             int jj, jBackward, jForward, jMedVec;
-            int framePitchBytes = numOfRows * numOfCols;
+            int framePitch = numOfRows * numOfCols;
             float f1, f2;
             float[] medianVector;
             float[] frameCopy;
@@ -162,8 +162,8 @@ namespace BosonCustomerGUI
             // Slot 0 stays unused for the 1-based select. Slot 1 holds the centre and slots
             // 2..2r+1 the neighbours, so r = 5 gives 12 slots and at most 11 samples.
             medianVector = new float[(2 * kernelRadius) + 2];
-            frameCopy = new float[framePitchBytes];
-            for (int j = 0; j < framePitchBytes; j++)
+            frameCopy = new float[framePitch];
+            for (int j = 0; j < framePitch; j++)
                 frameCopy[j] = frame[j];
 
             for (int pass = 1; pass <= numOfPasses; pass++)
@@ -200,7 +200,7 @@ namespace BosonCustomerGUI
                             // the array are skipped, so pixels near the top and bottom use fewer
                             // samples.
                             jBackward = jj - (radialIndex * numOfCols);
-                            if (jBackward >= 0 && jBackward <= (framePitchBytes - 1))
+                            if (jBackward >= 0 && jBackward <= (framePitch - 1))
                             {
                                 if (badPixelMap != null)
                                     if (badPixelMap[jBackward] == 1)
@@ -213,7 +213,7 @@ namespace BosonCustomerGUI
                             }
 
                             jForward = jj + (radialIndex * numOfCols);
-                            if (jForward >= 0 && jForward <= (framePitchBytes - 1))
+                            if (jForward >= 0 && jForward <= (framePitch - 1))
                             {
                                 if (badPixelMap != null)
                                     if (badPixelMap[jForward] == 1)
@@ -262,7 +262,7 @@ namespace BosonCustomerGUI
                 // same data.
                 if (numOfPasses > 1 && pass < numOfPasses)
                 {
-                    for (int j = 0; j < framePitchBytes; j++)
+                    for (int j = 0; j < framePitch; j++)
                         frameCopy[j] = filteredFrame[j];
                 }
             }
@@ -349,7 +349,7 @@ namespace BosonCustomerGUI
         public static int Median1DHighPassFilterX(ref float[] frame, ref uint[] badPixelMap, ushort numOfRows, ushort numOfCols, ushort kernelRadius, ushort numOfPasses, float multiplier, out float[] filteredFrame)
         {
             int jj, jBackward, jForward, jMedVec;
-            int framePitchBytes = numOfRows * numOfCols;
+            int framePitch = numOfRows * numOfCols;
             float f1, f2;
             float[] medianVector;
             float[] frameCopy;
@@ -366,8 +366,8 @@ namespace BosonCustomerGUI
 
             filteredFrame = new float[frame.Length];
             medianVector = new float[(2 * kernelRadius) + 2];
-            frameCopy = new float[framePitchBytes];
-            for (int j = 0; j < framePitchBytes; j++)
+            frameCopy = new float[framePitch];
+            for (int j = 0; j < framePitch; j++)
                 frameCopy[j] = frame[j];
 
             for (int pass = 1; pass <= numOfPasses; pass++)
@@ -401,7 +401,7 @@ namespace BosonCustomerGUI
                             jBackward = jj - (radialIndex);
                             // The row bounds keep the window inside row i, so it never wraps onto
                             // the end of the previous row or the start of the next one.
-                            if (jBackward >= 0 && jBackward <= (framePitchBytes - 1) && jBackward >= i * numOfCols)
+                            if (jBackward >= 0 && jBackward <= (framePitch - 1) && jBackward >= i * numOfCols)
                             {
                                 if (badPixelMap != null)
                                     if (badPixelMap[jBackward] == 1)
@@ -414,7 +414,7 @@ namespace BosonCustomerGUI
                             }
                             jForward = jj + radialIndex;
 
-                            if (jForward >= 0 && jForward <= (framePitchBytes - 1) && jForward < (i + 1) * numOfCols)
+                            if (jForward >= 0 && jForward <= (framePitch - 1) && jForward < (i + 1) * numOfCols)
                             {
                                 if (badPixelMap != null)
                                     if (badPixelMap[jForward] == 1)
@@ -453,7 +453,7 @@ namespace BosonCustomerGUI
                 }
                 if (numOfPasses > 1 && pass < numOfPasses)
                 {
-                    for (int j = 0; j < framePitchBytes; j++)
+                    for (int j = 0; j < framePitch; j++)
                         frameCopy[j] = filteredFrame[j];
                 }
             }
