@@ -145,11 +145,11 @@ namespace BosonCustomerGUI
             float f1, f2;
             float[] medianVector;
             float[] frameCopy;
-            bool stat;
+            bool countIsEven;
 
             // Starting true means that with no map every sample is included. With a map, the flag
             // is set again for each sample.
-            bool flag = true; //access the j'th pixel
+            bool includePixel = true; //access the j'th pixel
 
             if (frame == null || numOfRows == 0 || numOfCols == 0 ||
                 kernelRadius > numOfRows || kernelRadius > numOfCols ||
@@ -179,12 +179,12 @@ namespace BosonCustomerGUI
                         // If current pixel is bad, don't include in median
                         if (badPixelMap != null)
                             if (badPixelMap[jj] == 1)
-                                flag = true;
+                                includePixel = true;
                             else
-                                flag = false;
+                                includePixel = false;
                             
                          // medianVector is indexed from 1 to make math.net select float vector implementation work
-                        if (flag == true)
+                        if (includePixel == true)
                         {
                             medianVector[1] = frameCopy[jj];
                             jMedVec = 1;
@@ -204,11 +204,11 @@ namespace BosonCustomerGUI
                             {
                                 if (badPixelMap != null)
                                     if (badPixelMap[jBackward] == 1)
-                                        flag = true;
+                                        includePixel = true;
                                     else
-                                        flag = false;
+                                        includePixel = false;
 
-                                if (flag == true)
+                                if (includePixel == true)
                                     medianVector[++jMedVec] = frameCopy[jBackward];
                             }
 
@@ -217,11 +217,11 @@ namespace BosonCustomerGUI
                             {
                                 if (badPixelMap != null)
                                     if (badPixelMap[jForward] == 1)
-                                        flag = true;
+                                        includePixel = true;
                                     else
-                                        flag = false;
+                                        includePixel = false;
 
-                                if (flag == true)
+                                if (includePixel == true)
                                     medianVector[++jMedVec] = frameCopy[jForward];
                             }
                         }
@@ -231,15 +231,15 @@ namespace BosonCustomerGUI
                         // 3rd smallest) / 2. The second select runs on the order left by the
                         // first, which still holds the same values.
                         if (jMedVec % 2 == 0)
-                            stat = true;
+                            countIsEven = true;
                         else
-                            stat = false;
+                            countIsEven = false;
 
                         // With no usable samples the median is 0, and the pixel is copied through
                         // unchanged.
                         if (jMedVec > 0)
                         {
-                            if (stat == false) // N is odd
+                            if (countIsEven == false) // N is odd
                             {
                                 medianValue = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, medianVector);
                             }
@@ -304,7 +304,7 @@ namespace BosonCustomerGUI
             // The length is numOfCols+1, with slot 0 unused for the 1-based select. It is
             // overwritten for each row.
             float[] rowVector = new float[numOfCols + 1];
-            bool stat;
+            bool countIsEven;
 
             for (int i = 0; i < numOfRows; i++)
             {
@@ -318,11 +318,11 @@ namespace BosonCustomerGUI
                 jMedVec = numOfCols;
 
                 if (jMedVec % 2 == 0)
-                    stat = true;
+                    countIsEven = true;
                 else
-                    stat = false;
+                    countIsEven = false;
 
-                if (stat == false) // N is odd
+                if (countIsEven == false) // N is odd
                 {
                     medianValue = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, rowVector);
                 }
@@ -353,9 +353,9 @@ namespace BosonCustomerGUI
             float f1, f2;
             float[] medianVector;
             float[] frameCopy;
-            bool stat;
+            bool countIsEven;
 
-            bool flag = true; //access the j'th pixel
+            bool includePixel = true; //access the j'th pixel
 
             if (frame == null || numOfRows == 0 || numOfCols == 0 ||
                 kernelRadius > numOfRows || kernelRadius > numOfCols ||
@@ -381,12 +381,12 @@ namespace BosonCustomerGUI
                         // If current pixel bad, don't include in median
                         if (badPixelMap != null)
                             if (badPixelMap[jj] == 1)
-                                flag = true;
+                                includePixel = true;
                             else
-                                flag = false;
+                                includePixel = false;
 
                         // medianVector is indexed from 1 to make math.net select float vector implementation work
-                        if (flag == true)
+                        if (includePixel == true)
                         {
                             medianVector[1] = frameCopy[jj];
                             jMedVec = 1;
@@ -405,11 +405,11 @@ namespace BosonCustomerGUI
                             {
                                 if (badPixelMap != null)
                                     if (badPixelMap[jBackward] == 1)
-                                        flag = true;
+                                        includePixel = true;
                                     else
-                                        flag = false;
+                                        includePixel = false;
                                 
-                                if (flag == true)
+                                if (includePixel == true)
                                     medianVector[++jMedVec] = frameCopy[jBackward];
                             }
                             jForward = jj + radialIndex;
@@ -418,23 +418,23 @@ namespace BosonCustomerGUI
                             {
                                 if (badPixelMap != null)
                                     if (badPixelMap[jForward] == 1)
-                                        flag = true;
+                                        includePixel = true;
                                     else
-                                        flag = false;
+                                        includePixel = false;
                                 
-                                if (flag == true)
+                                if (includePixel == true)
                                     medianVector[++jMedVec] = frameCopy[jForward];
                             }
                         }
                         float medianValue = 0;
                         if (jMedVec % 2 == 0)
-                            stat = true;
+                            countIsEven = true;
                         else
-                            stat = false;
+                            countIsEven = false;
 
                         if (jMedVec > 0)
                         {
-                            if (stat == false) // N is odd
+                            if (countIsEven == false) // N is odd
                             {
                                 medianValue = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, medianVector);
                             }
@@ -489,7 +489,7 @@ namespace BosonCustomerGUI
             correctiveVector = new float[input.Length];
             // The length is numOfRows+1, with slot 0 unused for the 1-based select.
             float[] columnVector = new float[numOfRows + 1];
-            bool stat;
+            bool countIsEven;
 
             for (int j2 = 0; j2 < numOfCols; j2++)
             {
@@ -503,11 +503,11 @@ namespace BosonCustomerGUI
                 jMedVec = numOfRows;
 
                 if (jMedVec % 2 == 0)
-                    stat = true;
+                    countIsEven = true;
                 else
-                    stat = false;
+                    countIsEven = false;
 
-                if (stat == false) // N is odd
+                if (countIsEven == false) // N is odd
                 {
                     medianValue = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, columnVector);
                 }
