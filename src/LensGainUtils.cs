@@ -142,7 +142,7 @@ namespace BosonCustomerGUI
         {
             int jj, jBackward, jForward, jMedVec;
             int framePitch = numOfRows * numOfCols;
-            float f1, f2;
+            float lowerMedian, upperMedian;
             float[] medianVector;
             float[] frameCopy;
             bool countIsEven;
@@ -245,9 +245,9 @@ namespace BosonCustomerGUI
                             }
                             else // N is even
                             {
-                                f1 = select((uint)(jMedVec / 2), (uint)jMedVec, medianVector); // indexed 1 internally
-                                f2 = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, medianVector); // indexed 1 internally
-                                medianValue = (float)((f1 + f2) / 2);
+                                lowerMedian = select((uint)(jMedVec / 2), (uint)jMedVec, medianVector); // indexed 1 internally
+                                upperMedian = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, medianVector); // indexed 1 internally
+                                medianValue = (float)((lowerMedian + upperMedian) / 2);
                             }
                         }
                         else
@@ -294,7 +294,7 @@ namespace BosonCustomerGUI
         {
             int j, jMedVec;
             float medianValue = 0;
-            float f1, f2;
+            float lowerMedian, upperMedian;
             if (input == null || numOfRows == 0 || numOfCols == 0)
             {
                 throw new ArgumentException("GenerateRowVector: One or more parameters is invalid.");
@@ -328,9 +328,9 @@ namespace BosonCustomerGUI
                 }
                 else // N is even
                 {
-                    f1 = select((uint)(jMedVec / 2), (uint)jMedVec, rowVector); // indexed 1 internally
-                    f2 = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, rowVector); // indexed 1 internally
-                    medianValue = (float)((f1 + f2) / 2);
+                    lowerMedian = select((uint)(jMedVec / 2), (uint)jMedVec, rowVector); // indexed 1 internally
+                    upperMedian = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, rowVector); // indexed 1 internally
+                    medianValue = (float)((lowerMedian + upperMedian) / 2);
                 }
 
                 // Go across the ith row and set the columns to the medianValue
@@ -350,7 +350,7 @@ namespace BosonCustomerGUI
         {
             int jj, jBackward, jForward, jMedVec;
             int framePitch = numOfRows * numOfCols;
-            float f1, f2;
+            float lowerMedian, upperMedian;
             float[] medianVector;
             float[] frameCopy;
             bool countIsEven;
@@ -440,9 +440,9 @@ namespace BosonCustomerGUI
                             }
                             else // N is even
                             {
-                                f1 = select((uint)(jMedVec / 2), (uint)jMedVec, medianVector); // indexed 1 internally
-                                f2 = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, medianVector); // indexed 1 internally
-                                medianValue = (float)((f1 + f2) / 2);
+                                lowerMedian = select((uint)(jMedVec / 2), (uint)jMedVec, medianVector); // indexed 1 internally
+                                upperMedian = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, medianVector); // indexed 1 internally
+                                medianValue = (float)((lowerMedian + upperMedian) / 2);
                             }
                         }
                         else
@@ -480,7 +480,7 @@ namespace BosonCustomerGUI
         {
             int j, jMedVec;
             float medianValue = 0;
-            float f1, f2;
+            float lowerMedian, upperMedian;
             if (input == null || numOfRows == 0 || numOfCols == 0)
             {
                 throw new ArgumentException("GenerateColumnVector: One or more parameters is invalid.");
@@ -513,9 +513,9 @@ namespace BosonCustomerGUI
                 }
                 else // N is even
                 {
-                    f1 = select((uint)(jMedVec / 2), (uint)jMedVec, columnVector); // indexed 1 internally
-                    f2 = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, columnVector); // indexed 1 internally
-                    medianValue = (float)((f1 + f2) / 2);
+                    lowerMedian = select((uint)(jMedVec / 2), (uint)jMedVec, columnVector); // indexed 1 internally
+                    upperMedian = select((uint)(jMedVec / 2 + 1), (uint)jMedVec, columnVector); // indexed 1 internally
+                    medianValue = (float)((lowerMedian + upperMedian) / 2);
                 }
 
                 // Go down the jth column and set the rows to the medianValue
