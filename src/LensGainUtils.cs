@@ -25,8 +25,8 @@ namespace BosonCustomerGUI
             {
                 for (int j = ROIStartCol; j <= ROIEndCol; j++)
                 {
-                    int currentElement2 = j + i * totalColumns;
-                    ROIMapData[currentElement] = input[currentElement2];
+                    int inputElement = j + i * totalColumns;
+                    ROIMapData[currentElement] = input[inputElement];
                     currentElement++;
                 }
             }
