@@ -448,8 +448,7 @@ namespace BosonCustomerGUI
                 // IsChecked can be null when the switch is in its indeterminate state;
                 // only an explicit true enables the center ROI.
                 bool? useCenterROIFlag = switchUseCenterROI.IsChecked;
-                bool useCenterROISetting = true;
-                if (useCenterROIFlag == useCenterROISetting)
+                if (useCenterROIFlag == true)
                     {
                     lensGainBackgroundWorker.useCenterROI = true;
                     }
@@ -714,8 +713,7 @@ namespace BosonCustomerGUI
             ret = Globals.camera0.bosonGetSensorSN(ref sn);
             Globals.checkResultRaiseException("bosonGetSensorSN", ret);
 
-            string toReturn = "C:\\temp\\" + model + "\\" + sn.ToString() + "\\";
-            return toReturn;
+            return "C:\\temp\\" + model + "\\" + sn.ToString() + "\\";
             }   
 
         private void btnAbortSFFCCal_Click(object sender, RoutedEventArgs e)
