@@ -51,8 +51,7 @@ namespace BosonCustomerGUI
                 Globals.ListDirectory(fileNamesList, "/jffs2");
 
                 // write new file to jffs
-                string xmlFN = "";
-                xmlFN = "persistentSymbology.xml"; 
+                string xmlFN = "persistentSymbology.xml"; 
 
                 // clean out the file first
                 if (fileNamesList.Contains(xmlFN))
@@ -61,38 +60,38 @@ namespace BosonCustomerGUI
                 }
 
                 // open file
-                var bTarget = Encoding.UTF8.GetBytes("/jffs2/" + xmlFN);
+                var pathBytes = Encoding.UTF8.GetBytes("/jffs2/" + xmlFN);
                 // The zero-filled buffer leaves the name NUL-terminated; a path of 128 bytes or
                 // more would run past the end in the copy loop.
                 byte[] fileNameBuffer = new byte[128]; // this file service function assumes a 128 byte buffer for file names
                 int count = 0;
 
-                foreach (byte b in bTarget)
+                foreach (byte b in pathBytes)
                 {
-                    fileNameBuffer[count] = bTarget[count];
+                    fileNameBuffer[count] = pathBytes[count];
                     count++;
                 }
 
-                var readBytes = Encoding.UTF8.GetBytes("wb");
-                byte[] fileNameArgBuffer = new byte[128]; // this file service function assumes a 128 byte buffer for file names
+                var modeBytes = Encoding.UTF8.GetBytes("wb");
+                byte[] modeBuffer = new byte[128]; // this file service function assumes a 128 byte buffer for file names
                 count = 0;
 
-                foreach (byte b in readBytes)
+                foreach (byte b in modeBytes)
                 {
-                    fileNameArgBuffer[count] = readBytes[count];
+                    modeBuffer[count] = modeBytes[count];
                     count++;
                 }
 
                 // open file for writing
-                UInt32 vol;
-                // vol is the handle that the write and close calls below must use.
-                res = Globals.camera0.fileOpsFopen(fileNameBuffer, fileNameArgBuffer, out vol);
+                UInt32 fileId;
+                // fileId is the handle that the write and close calls below must use.
+                res = Globals.camera0.fileOpsFopen(fileNameBuffer, modeBuffer, out fileId);
                 Globals.checkResultRaiseException("fileOpsFopen", res);
 
-                Globals.WriteFileBytes(ref dataBuff, numBytes, vol, ref cUpgradeWindow);
+                Globals.WriteFileBytes(ref dataBuff, numBytes, fileId, ref cUpgradeWindow);
 
                 // close file
-                res = Globals.camera0.fileOpsFclose(vol);
+                res = Globals.camera0.fileOpsFclose(fileId);
                 Globals.checkResultRaiseException("fileOpsFclose", res);
             }
             catch (Exception ex)
