@@ -461,11 +461,11 @@ namespace BosonCustomerGUI
                 lensSettings.UpdateSFFCStatusText("Reading out the frame after internal ffc ...");
                 Globals.internalCapture(Camera.FLR_CAPTURE_SRC_E.FLR_CAPTURE_SRC_PIPELINE_2, 0, 1);
 
-                UInt16 FrameWidth;
-                UInt16 FrameHeight;
+                UInt16 FrameRows;
+                UInt16 FrameCols;
 
                 // get the frame we just captured
-                Globals.getCaptureFrame(0, out frameAfterInternalFFC, out FrameWidth, out FrameHeight);
+                Globals.getCaptureFrame(0, out frameAfterInternalFFC, out FrameRows, out FrameCols);
 
                 // customize FFC behavior to require external FFC before we are allowed to capture the black body frame
                 retVal = Globals.camera0.bosonSetFFCMode(Camera.FLR_BOSON_FFCMODE_E.FLR_BOSON_EXTERNAL_FFC);
@@ -479,16 +479,16 @@ namespace BosonCustomerGUI
                 lensSettings.UpdateSFFCStatusText("Reading out the frame after external ffc ...");
                 Globals.internalCapture(Camera.FLR_CAPTURE_SRC_E.FLR_CAPTURE_SRC_PIPELINE_2, 1, 1);
 
-                Globals.getCaptureFrame(1, out frameAfterExternalFFC, out FrameWidth, out FrameHeight);
+                Globals.getCaptureFrame(1, out frameAfterExternalFFC, out FrameRows, out FrameCols);
 
-                // Two words per pixel; for example, 320 x 256 gives 163,840.
-                uint NumReadWords = (uint)FrameWidth * (uint)FrameHeight * 2;
+                // Two bytes per pixel; for example, 320 x 256 gives 163,840.
+                uint NumReadBytes = (uint)FrameRows * (uint)FrameCols * 2;
                 lensSettings.UpdateSFFCStatusText("Reading out the combined gain map ...");
-                Globals.ReadTotalGain(NumReadWords, out gainFrame);
+                Globals.ReadTotalGain(NumReadBytes, out gainFrame);
 
-                outputMap = new Int16[FrameWidth * FrameHeight];
+                outputMap = new Int16[FrameRows * FrameCols];
 
-                SFFCCal(FrameWidth, FrameHeight, frameAfterExternalFFC, frameAfterInternalFFC, gainFrame, outputMap);
+                SFFCCal(FrameRows, FrameCols, frameAfterExternalFFC, frameAfterInternalFFC, gainFrame, outputMap);
 
                 /*****Write calculated SFFC to the camera*****/
 
@@ -516,7 +516,7 @@ namespace BosonCustomerGUI
                 Globals.checkResultRaiseException("memEraseFlash", retVal);
 
                 // write SFFC
-                Globals.WriteData(memLocation, lensNumber, NumReadWords, ref outputMap);
+                Globals.WriteData(memLocation, lensNumber, NumReadBytes, ref outputMap);
 
                 lensSettings.UpdateSFFCStatusText("Writing calculated SFFC map to camera ...");
 
