@@ -223,11 +223,11 @@ namespace BosonCustomerGUI
 
             try
             {
-                UInt16 avgVal = 0;
                 UInt16 fpaTemp = 0;
+                UInt16 initialFpaTemp = 0;
                 // This first reading is only shown as the starting value. It is not part of the
                 // window.
-                Camera.FLR_RESULT retVal = Globals.camera0.roicGetFPATemp(ref fpaTemp);
+                Camera.FLR_RESULT retVal = Globals.camera0.roicGetFPATemp(ref initialFpaTemp);
                 Globals.checkResultRaiseException("roicGetFPATemp", retVal);
 
                 while (true)
@@ -241,12 +241,12 @@ namespace BosonCustomerGUI
                         return true;
                     }
 
-                    retVal = Globals.camera0.roicGetFPATemp(ref avgVal);
+                    retVal = Globals.camera0.roicGetFPATemp(ref fpaTemp);
                     Globals.checkResultRaiseException("roicGetFPATemp", retVal);
 
-                    TempFrameAverageList.Add(avgVal);
+                    TempFrameAverageList.Add(fpaTemp);
 
-                    lensSettings.UpdateSFFCStatusText("Waiting for camera to settle" + Environment.NewLine + "Initial FPA Temp = " + fpaTemp + Environment.NewLine + "FPA Temp = " + avgVal);
+                    lensSettings.UpdateSFFCStatusText("Waiting for camera to settle" + Environment.NewLine + "Initial FPA Temp = " + initialFpaTemp + Environment.NewLine + "FPA Temp = " + fpaTemp);
 
                     System.Threading.Thread.Sleep((int)settleDelay * 1000);
 
