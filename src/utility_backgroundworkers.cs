@@ -573,26 +573,26 @@ namespace BosonCustomerGUI
                 /******Delete existing splash file (if it exists) ******/
                 Globals.ListDirectory(fileNamesList, "/jffs2");
 
-                string imageFileNameTest = "";
+                string imageFileName = "";
                 // Any value other than 0 selects splash1.png.
                 if(splashNumber == 0)
                 {
-                    imageFileNameTest = "splash0.png";
+                    imageFileName = "splash0.png";
                 }
                 else
                 {
-                    imageFileNameTest = "splash1.png";
+                    imageFileName = "splash1.png";
                 }
 
                 // An existing file of the same name is deleted first, so the new image replaces it
                 // rather than being added beside it.
-                if (fileNamesList.Contains(imageFileNameTest))
+                if (fileNamesList.Contains(imageFileName))
                 {
-                    Globals.DeleteFile("/jffs2/" + imageFileNameTest);
+                    Globals.DeleteFile("/jffs2/" + imageFileName);
                 }
 
                 /******ADD NEW FILE TO CAMERA******/
-                byte[] fileNameArray = System.Text.Encoding.UTF8.GetBytes("/jffs2/" + imageFileNameTest);
+                byte[] fileNameArray = System.Text.Encoding.UTF8.GetBytes("/jffs2/" + imageFileName);
 
                 // The buffer is zero-filled, so the copied path ends in a NUL.
                 // "/jffs2/splash0.png" uses 18 of the 128 bytes; a path of 128 bytes or more would
@@ -601,7 +601,7 @@ namespace BosonCustomerGUI
                 int i = 0;
                 foreach (byte asciiChar in fileNameArray)
                 {
-                    destFileNameArray[i] = (byte)fileNameArray[i];
+                    destFileNameArray[i] = fileNameArray[i];
                     i += 1;
                 }
 
@@ -611,7 +611,7 @@ namespace BosonCustomerGUI
                 i = 0;
                 foreach (byte asciiChar in fopenModeArray)
                 {
-                    fopenMode[i] = (byte)fopenModeArray[i];
+                    fopenMode[i] = fopenModeArray[i];
                     i += 1;
                 }
 
