@@ -944,17 +944,17 @@ namespace BosonCustomerGUI
                     // The UTF-8 path is copied into a zero-filled 128-byte buffer, so a shorter
                     // path is followed by zero bytes. A path over 128 bytes fails with an index
                     // exception that is caught below and shown as status text.
-                    byte[] a = System.Text.Encoding.UTF8.GetBytes(filePathName);
-                    byte[] asterisk = new byte[128];
+                    byte[] pathBytes = System.Text.Encoding.UTF8.GetBytes(filePathName);
+                    byte[] pathBuffer = new byte[128];
 
                     int k = 0;
-                    foreach (byte b in a)
+                    foreach (byte b in pathBytes)
                     {
-                        asterisk[k] = (byte)(a[k]);
+                        pathBuffer[k] = pathBytes[k];
                         k++;
 
                     }
-                    resultVal = camera0.fileOpsRm(asterisk);
+                    resultVal = camera0.fileOpsRm(pathBuffer);
                     checkResultRaiseException("fileOpsRm", resultVal);             
                 }
                 catch (System.Exception ex)
@@ -988,20 +988,20 @@ namespace BosonCustomerGUI
             try
             {
                 resultVal = FLR_RESULT.FLR_OK;
-                byte[] a = System.Text.Encoding.UTF8.GetBytes(directoryPathName);
-                byte[] asterisk = new byte[128];
+                byte[] pathBytes = System.Text.Encoding.UTF8.GetBytes(directoryPathName);
+                byte[] pathBuffer = new byte[128];
 
                 int k = 0;
-                foreach (byte b in a)
+                foreach (byte b in pathBytes)
                 {
-                    asterisk[k] = (byte)(a[k]);
+                    pathBuffer[k] = pathBytes[k];
                     k++;
 
                 }
 
-                byte[] arrayLen = new byte[128];
+                byte[] workingDirectory = new byte[128];
 
-                resultVal = camera0.fileOpsCd(asterisk, ref arrayLen);
+                resultVal = camera0.fileOpsCd(pathBuffer, ref workingDirectory);
                 checkResultRaiseException("directoryPath", resultVal);
 
                 // checkResultRaiseException throws on any non-OK code, so this loop ends only at
