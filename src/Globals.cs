@@ -345,45 +345,45 @@ namespace BosonCustomerGUI
         {
             UInt32 i;
             UInt32 arrayIndex = 0;
-            byte[] upperMemoryData = new byte[1000];
+            byte[] readBuffer = new byte[1000];
 
             UInt16[] dataShortArray = new UInt16[500];
             TimeSpan waitTime = new TimeSpan(2, 55, 0);
 
             returnData = new UInt16[size / 2];
-            UInt32 blocknum = 0;
+            UInt32 readOffset = 0;
 
-            UInt16 local_64k_Count = 0;
+            UInt16 readLength = 0;
             UInt16 chunkSize = camera0.MaxMemoryChunk;
 
             DateTime thetime = DateTime.Now;
 
-            // blocknum is a byte offset into the flash location, and size is in bytes. returnData
+            // readOffset is a byte offset into the flash location, and size is in bytes. returnData
             // holds size / 2 words.
-            for (blocknum = 0; blocknum < size; blocknum += chunkSize)
+            for (readOffset = 0; readOffset < size; readOffset += chunkSize)
             {
                 TimeSpan elapsedTime = System.DateTime.Now - thetime;
                 // The 2 h 55 min limit is checked only between chunks, so one slow memReadFlash
                 // call is never cut short.
                 if (elapsedTime > waitTime) throw new TimeoutException("ReadData Times Out");
-                if (size - blocknum > chunkSize)
+                if (size - readOffset > chunkSize)
                 {
-                    local_64k_Count = chunkSize;
+                    readLength = chunkSize;
 
                 }
                 else
                 {
-                    local_64k_Count = (ushort)(size - blocknum);
+                    readLength = (ushort)(size - readOffset);
                 }
 
                 try
                 {
-                    FLR_RESULT resultVal = camera0.memReadFlash(location, locationIndex, blocknum, local_64k_Count, ref upperMemoryData);
+                    FLR_RESULT resultVal = camera0.memReadFlash(location, locationIndex, readOffset, readLength, ref readBuffer);
                     // A failed read is retried exactly once with the same arguments. A second
                     // failure throws.
                     if (resultVal != FLR_RESULT.FLR_OK)
                     {
-                        resultVal = camera0.memReadFlash(location, locationIndex, blocknum, local_64k_Count, ref upperMemoryData);
+                        resultVal = camera0.memReadFlash(location, locationIndex, readOffset, readLength, ref readBuffer);
 
                         if (resultVal != FLR_RESULT.FLR_OK)
                         {
@@ -398,11 +398,11 @@ namespace BosonCustomerGUI
                 }
                 finally
                 {
-                    ConvertByteArrayToushortArrayLittleEndian(upperMemoryData, dataShortArray);
-                    // Copies local_64k_Count / 2 words for an even count. For example, a count of
+                    ConvertByteArrayToushortArrayLittleEndian(readBuffer, dataShortArray);
+                    // Copies readLength / 2 words for an even count. For example, a count of
                     // 1000 gives i = 0..499, which is 500 words. The whole 1000-byte buffer is
                     // converted every time, but only this many words are used.
-                    for (i = 0; i <= (local_64k_Count - 2) / 2; i++)
+                    for (i = 0; i <= (readLength - 2) / 2; i++)
                     {
                         returnData[arrayIndex++] = dataShortArray[i];
                     }
@@ -417,38 +417,38 @@ namespace BosonCustomerGUI
         {
             UInt32 i;
             UInt32 arrayIndex = 0;
-            byte[] upperMemoryData = new byte[1000];
+            byte[] readBuffer = new byte[1000];
 
             UInt16[] dataShortArray = new UInt16[500];
             TimeSpan waitTime = new TimeSpan(2, 55, 0);
 
             returnData = new UInt16[size / 2];
-            UInt32 blocknum = 0;
+            UInt32 readOffset = 0;
 
-            UInt16 localcount = 0;
+            UInt16 readLength = 0;
             DateTime thetime = DateTime.Now;
             UInt16 chunkSize = camera0.MaxMemoryChunk;
 
-            for (blocknum = 0; blocknum < size; blocknum += chunkSize)
+            for (readOffset = 0; readOffset < size; readOffset += chunkSize)
             {
                 TimeSpan elapsedTime = System.DateTime.Now - thetime;
                 if (elapsedTime > waitTime) throw new TimeoutException("ReadData Times Out");
-                if (size - blocknum > chunkSize)
+                if (size - readOffset > chunkSize)
                 {
-                    localcount = chunkSize;
+                    readLength = chunkSize;
 
                 }
                 else
                 {
-                    localcount = (ushort)(size - blocknum);
+                    readLength = (ushort)(size - readOffset);
                 }
 
                 try
                 {
-                    FLR_RESULT resultVal = camera0.memReadCurrentGain(blocknum, localcount, ref upperMemoryData);
+                    FLR_RESULT resultVal = camera0.memReadCurrentGain(readOffset, readLength, ref readBuffer);
                     if (resultVal != FLR_RESULT.FLR_OK)
                     {
-                        resultVal = camera0.memReadCurrentGain(blocknum, localcount, ref upperMemoryData);
+                        resultVal = camera0.memReadCurrentGain(readOffset, readLength, ref readBuffer);
 
                         if (resultVal != FLR_RESULT.FLR_OK)
                         {
@@ -463,8 +463,8 @@ namespace BosonCustomerGUI
                 }
                 finally
                 {
-                    ConvertByteArrayToUShortArrayLittleEndian(upperMemoryData, dataShortArray);
-                    for (i = 0; i <= (localcount - 2) / 2; i++)
+                    ConvertByteArrayToUShortArrayLittleEndian(readBuffer, dataShortArray);
+                    for (i = 0; i <= (readLength - 2) / 2; i++)
                     {
                         returnData[arrayIndex++] = dataShortArray[i];
                     }
