@@ -914,12 +914,9 @@ namespace BosonCustomerGUI
             // PUT DATE IN FILENAME ============================  
 
             string date = FormattedDate();
-            string filename = "";
             // For example, SN 1234 with type "raw" gives "SN1234_raw_" followed by the date and
             // ".tiff".
-            filename = "SN" + SN + "_" + type + "_" + date + ".tiff";
-
-            return filename;
+            return "SN" + SN + "_" + type + "_" + date + ".tiff";
         }
 
 
