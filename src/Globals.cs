@@ -356,13 +356,13 @@ namespace BosonCustomerGUI
             UInt16 readLength = 0;
             UInt16 chunkSize = camera0.MaxMemoryChunk;
 
-            DateTime thetime = DateTime.Now;
+            DateTime startTime = DateTime.Now;
 
             // readOffset is a byte offset into the flash location, and size is in bytes. returnData
             // holds size / 2 words.
             for (readOffset = 0; readOffset < size; readOffset += chunkSize)
             {
-                TimeSpan elapsedTime = System.DateTime.Now - thetime;
+                TimeSpan elapsedTime = System.DateTime.Now - startTime;
                 // The 2 h 55 min limit is checked only between chunks, so one slow memReadFlash
                 // call is never cut short.
                 if (elapsedTime > waitTime) throw new TimeoutException("ReadData Times Out");
@@ -426,12 +426,12 @@ namespace BosonCustomerGUI
             UInt32 readOffset = 0;
 
             UInt16 readLength = 0;
-            DateTime thetime = DateTime.Now;
+            DateTime startTime = DateTime.Now;
             UInt16 chunkSize = camera0.MaxMemoryChunk;
 
             for (readOffset = 0; readOffset < size; readOffset += chunkSize)
             {
-                TimeSpan elapsedTime = System.DateTime.Now - thetime;
+                TimeSpan elapsedTime = System.DateTime.Now - startTime;
                 if (elapsedTime > waitTime) throw new TimeoutException("ReadData Times Out");
                 if (size - readOffset > chunkSize)
                 {
@@ -505,13 +505,13 @@ namespace BosonCustomerGUI
 
             try
             {
-                DateTime thetime = DateTime.Now;
+                DateTime startTime = DateTime.Now;
                 // do-while means a length of 0 still makes one memWriteFlash call with a zero-byte
                 // chunk. With an odd chunk, the last byte of byteData stays 0 because only
                 // byteChunk / 2 words are converted.
                 do
                 {
-                    TimeSpan elapsedTime = System.DateTime.Now - thetime;
+                    TimeSpan elapsedTime = System.DateTime.Now - startTime;
                     // The two-minute limit covers the whole write, not each chunk, and is checked
                     // only before a chunk starts.
                     if (elapsedTime > maxWaitTime) throw new TimeoutException("WriteData Timesout");
@@ -586,10 +586,10 @@ namespace BosonCustomerGUI
 
             try
             {
-                DateTime thetime = DateTime.Now;
+                DateTime startTime = DateTime.Now;
                 do
                 {
-                    TimeSpan elapsedTime = System.DateTime.Now - thetime;
+                    TimeSpan elapsedTime = System.DateTime.Now - startTime;
                     if (elapsedTime > maxWaitTime) throw new TimeoutException("WriteData Timesout");
 
                     if (remainingByteCount > chunkSize)
@@ -677,10 +677,10 @@ namespace BosonCustomerGUI
 
             try
             {
-                DateTime thetime = DateTime.Now;
+                DateTime startTime = DateTime.Now;
                 do
                 {
-                    TimeSpan elapsedTime = System.DateTime.Now - thetime;
+                    TimeSpan elapsedTime = System.DateTime.Now - startTime;
                     if (elapsedTime > maxWaitTime) throw new TimeoutException("WriteData Timeout");
 
                     if (remainingByteCount > chunkSize)
@@ -1077,10 +1077,10 @@ namespace BosonCustomerGUI
             try
             {
 
-                DateTime thetime = DateTime.Now;
+                DateTime startTime = DateTime.Now;
                 do
                 {
-                    TimeSpan elapsedTime = System.DateTime.Now - thetime;
+                    TimeSpan elapsedTime = System.DateTime.Now - startTime;
                     if (elapsedTime > maxWaitTime) throw new TimeoutException("WriteFileBytes Timed Out");
 
                     // Chunks are always at most 128 bytes here, independent of MaxMemoryChunk. For
