@@ -35,7 +35,7 @@ namespace BosonCustomerGUI
         //inside window function to update the progress
         private void UpdateProgress(int percent)
         {
-            progressBarUpdate.Value = (double)percent;
+            progressBarUpdate.Value = percent;
         }
 
         //outside function called to update progress
@@ -45,7 +45,7 @@ namespace BosonCustomerGUI
            // value. The bar's range is 0 to 100.
            if (progressBarUpdate.Dispatcher.CheckAccess())
            {
-               progressBarUpdate.Value = (double)percent;
+               progressBarUpdate.Value = percent;
            }
            else
            {
