@@ -62,7 +62,7 @@ namespace BosonCustomerGUI
 		
 		public static void enableUsbVideo()
 		{
-			((System.Windows.Controls.Primitives.ToggleButton)imgAppear.switchUSBVideoEnabled).IsChecked = true;
+			imgAppear.switchUSBVideoEnabled.IsChecked = true;
 		}
 
 		 public static void selectDefaultAgcMode()
