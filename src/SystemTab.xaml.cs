@@ -168,7 +168,7 @@ namespace BosonCustomerGUI
             // result is preset so the catch block has a value to log even if the camera call
             // throws before assigning it.
             FLR_RESULT result = (FLR_RESULT) 513;
-            FLR_ENABLE_E getManualFfc;
+            FLR_ENABLE_E sffcState;
             try
             {
                 if (Globals.cameraConnected)
@@ -183,19 +183,19 @@ namespace BosonCustomerGUI
                             break;
                         case 2:
                             //If EFFC is enabled when FFC mode is set to external, send a warning signal since connected sensor is not EFFC enabled
-                            result = Globals.camera0.gaoGetSffcState(out getManualFfc);
+                            result = Globals.camera0.gaoGetSffcState(out sffcState);
                             // The supplemental FFC state is read only to decide whether to warn.
                             // The external mode is set below either way.
-                            if (getManualFfc == FLR_ENABLE_E.FLR_ENABLE)
+                            if (sffcState == FLR_ENABLE_E.FLR_ENABLE)
                             {
-                                warningWindow warningChallengeWinow = new warningWindow();
-                                warningChallengeWinow.textBlock.Text = "Setting the FFC mode to external will cause the image to deteriorate as Supplemental FFC is turned on. "
+                                warningWindow warningSffc = new warningWindow();
+                                warningSffc.textBlock.Text = "Setting the FFC mode to external will cause the image to deteriorate as Supplemental FFC is turned on. "
                                     +"Turn off Supplemental FFC on the Image Apperance/Advanced panel.";
-                                    warningChallengeWinow.Left = (Application.Current.MainWindow).Left + 200;
-                                warningChallengeWinow.Top = (Application.Current.MainWindow).Top + 150;
+                                    warningSffc.Left = (Application.Current.MainWindow).Left + 200;
+                                warningSffc.Top = (Application.Current.MainWindow).Top + 150;
                                 // The warning is not modal, so it does not block the mode change
                                 // that follows.
-                                warningChallengeWinow.Show();
+                                warningSffc.Show();
                             }
                             result = Globals.camera0.bosonSetFFCMode(FLR_BOSON_FFCMODE_E.FLR_BOSON_EXTERNAL_FFC);
                             break;
