@@ -44,7 +44,7 @@ namespace BosonCustomerGUI
         public delegate FLR_RESULT MyFunctionForGainMode(out FLR_BOSON_GAINMODE_E mode);
         public delegate FLR_RESULT MyFunctionForLoadingGainMode(FLR_BOSON_GAINMODE_E mode);
         public delegate FLR_RESULT MyFunctionForTelemetry(out FLR_TELEMETRY_LOC_E teleLoc);
-        public delegate FLR_RESULT MyFunctionFoLoadingTelemetry(FLR_TELEMETRY_LOC_E teleLoc);
+        public delegate FLR_RESULT MyFunctionForLoadingTelemetry(FLR_TELEMETRY_LOC_E teleLoc);
         public delegate FLR_RESULT MyFunctionForShorts(out short d);
         public delegate FLR_RESULT MyFunctionForLoadingShorts(short d);
         public delegate FLR_RESULT MyFunctionForUShorts(out ushort d);
@@ -1839,7 +1839,7 @@ namespace BosonCustomerGUI
         /// </summary>
         /// <param name="f"></param>
         /// <param name="sr"></param>
-        public void loadCommandReturnTelemetry(MyFunctionFoLoadingTelemetry f, StreamReader sr)
+        public void loadCommandReturnTelemetry(MyFunctionForLoadingTelemetry f, StreamReader sr)
         {
             FLR_RESULT result = (FLR_RESULT) 513;
             try
@@ -2005,7 +2005,7 @@ namespace BosonCustomerGUI
             loadCommandReturnUShort(new MyFunctionForLoadingUShorts(Globals.camera0.gaoSetNumFFCFrames), sr);
             loadCommandReturnEnable(new MyFunctionForLoadingEnables(Globals.camera0.spnrSetEnableState), sr);
             loadCommandReturnEnable(new MyFunctionForLoadingEnables(Globals.camera0.sysctrlSetFreezeState), sr);
-            loadCommandReturnTelemetry(new MyFunctionFoLoadingTelemetry(Globals.camera0.telemetrySetLocation), sr);
+            loadCommandReturnTelemetry(new MyFunctionForLoadingTelemetry(Globals.camera0.telemetrySetLocation), sr);
             loadCommandReturnEnable(new MyFunctionForLoadingEnables(Globals.camera0.tfSetEnableState), sr);
             loadCommandReturnEnable(new MyFunctionForLoadingEnables(Globals.camera0.dvoSetAnalogVideoState), sr);
             loadCommandReturnEnable(new MyFunctionForLoadingEnables(Globals.camera0.bosonSetPermitThermalShutdownOverride),
