@@ -24,8 +24,7 @@ namespace BosonCustomerGUI
 
         /// <summary>
         /// There is one read shape and one write shape per value type, so a single helper can read
-        /// or write any camera setting of that type. MyFunctionForUshorts and MyFunctionForUShorts
-        /// have the same signature.
+        /// or write any camera setting of that type.
         /// </summary>
         public delegate FLR_RESULT MyFunctionForEnables(out FLR_ENABLE_E data);
         public delegate FLR_RESULT MyFunctionForLoadingEnables(FLR_ENABLE_E data);
@@ -39,7 +38,6 @@ namespace BosonCustomerGUI
         public delegate FLR_RESULT MyFunctionForLoadingGainSwitchParams(FLR_BOSON_GAIN_SWITCH_PARAMS_T gainSwitch);
         public delegate FLR_RESULT MyFunctionForUints(out uint d);
         public delegate FLR_RESULT MyFunctionForLoadingUints(uint d);
-        public delegate FLR_RESULT MyFunctionForUshorts(out ushort d);
         public delegate FLR_RESULT MyFunctionForLoadingUShorts(ushort d);
         public delegate FLR_RESULT MyFunctionForGainMode(out FLR_BOSON_GAINMODE_E mode);
         public delegate FLR_RESULT MyFunctionForLoadingGainMode(FLR_BOSON_GAINMODE_E mode);
@@ -1187,7 +1185,7 @@ namespace BosonCustomerGUI
         /// <param name="f"></param>
         /// <param name="name"></param>
         /// <param name="sw"></param>
-        public void writeCommandReturnUshort(MyFunctionForUshorts f, string name, StreamWriter sw)
+        public void writeCommandReturnUshort(MyFunctionForUShorts f, string name, StreamWriter sw)
         {
             FLR_RESULT result = (FLR_RESULT) 513;
             try
@@ -1411,7 +1409,7 @@ namespace BosonCustomerGUI
                     new MyFunctionForEnables(Globals.camera0.bosonGetPermitThermalShutdownOverride),
                     "OverTemp Override State", writer);
                 writeCommandReturnUshort(
-                    new MyFunctionForUshorts(Globals.camera0.bosonGetOverTempTimerInSec),
+                    new MyFunctionForUShorts(Globals.camera0.bosonGetOverTempTimerInSec),
                     "OverTemp Timer in Secs", writer);
                 writeCommandReturnDouble(new MyFunctionForDoubles(Globals.camera0.spnrGetSFMin), "SF Min", writer);
                 writeCommandReturnDouble(new MyFunctionForDoubles(Globals.camera0.spnrGetSFMax), "SF Max", writer);
