@@ -253,7 +253,7 @@ namespace BosonCustomerGUI
                 // unsigned integer never sees a fraction or a negative value.
                 result =
                     Globals.camera0.bosonSetFFCFrameThreshold(Convert.ToUInt32(sliderFFCPeriodMin.Value));
-                txtFFCPeriodMin.Text = Math.Round(Convert.ToDouble(sliderFFCPeriodMin.Value), 2).ToString();
+                txtFFCPeriodMin.Text = Math.Round(sliderFFCPeriodMin.Value, 2).ToString();
             }
             catch (Exception except)
             {
@@ -292,7 +292,7 @@ namespace BosonCustomerGUI
                 // 2.5 is sent as 25. refreshFfcControls divides by 10 to go back.
                 result =
                     Globals.camera0.bosonSetFFCTempThreshold(Convert.ToUInt16(sliderFFCTempDelta.Value*10));
-                txtFFCTempDelta.Text = Math.Round(Convert.ToDouble(sliderFFCTempDelta.Value), 1).ToString();
+                txtFFCTempDelta.Text = Math.Round(sliderFFCTempDelta.Value, 1).ToString();
             }
             catch (Exception except)
             {
@@ -741,7 +741,7 @@ namespace BosonCustomerGUI
                         Globals.checkResultRaiseException("bosonGetFFCTempThreshold", result);
                         // The camera holds the temperature threshold in tenths. A stored 25 is
                         // shown as 2.5.
-                        sliderFFCTempDelta.Value = Math.Round(Convert.ToDouble(ffcTempThreshold/10.0), 1);
+                        sliderFFCTempDelta.Value = Math.Round(ffcTempThreshold/10.0, 1);
                     }
                     catch (Exception except)
                     {
