@@ -386,7 +386,7 @@ namespace BosonCustomerGUI
             gainModeWorker.WorkerSupportsCancellation = true;
             gainModeWorker.WorkerReportsProgress = true;
             gainModeWorker.RunWorkerAsync();
-            gainModeWorker.ProgressChanged += Worker_ProgressChanged;
+            gainModeWorker.ProgressChanged += GainModeWorker_ProgressChanged;
         }
 
         /// <summary>
@@ -442,7 +442,7 @@ namespace BosonCustomerGUI
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void Worker_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        private void GainModeWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             // ProgressChanged runs on the thread that started the worker, which is why the label
             // can be touched here but not in pollGainMode.
