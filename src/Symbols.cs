@@ -495,14 +495,14 @@ namespace BosonCustomerGUI
             {
                 try
                 {
-                    uint splashBackgroundBlue;
+                    uint splashBackgroundColor;
                     FLR_SPLASHSCREEN_FILETYPE_E splashDataType = default(FLR_SPLASHSCREEN_FILETYPE_E);
-                    result = Globals.camera0.splashScreenGetBackground(0, out splashBackgroundBlue);
+                    result = Globals.camera0.splashScreenGetBackground(0, out splashBackgroundColor);
                     Globals.checkResultRaiseException("splashScreenGetBackground", result);
                     // "X6" pads to six hex digits: 0x80 becomes "000080" and 0xFF8000 becomes
                     // "FF8000". This is the format the color buttons write and
                     // btnSetSplashConfigs_Click parses back as hex.
-                    txtSplash1BackgroundColor.Text = splashBackgroundBlue.ToString("X6");
+                    txtSplash1BackgroundColor.Text = splashBackgroundColor.ToString("X6");
                     result = Globals.camera0.splashScreenGetDataType(0, ref splashDataType);
                     Globals.checkResultRaiseException("splashScreenGetDataType", result);
                     // The type is selected by its integer value as a string, e.g. enum value 1
@@ -513,9 +513,9 @@ namespace BosonCustomerGUI
                     Globals.checkResultRaiseException("splashScreenGetDuration", result);
                     txtSplash1Duration.Text = splashScreenDuration.ToString();
 
-                    result = Globals.camera0.splashScreenGetBackground(1, out splashBackgroundBlue);
+                    result = Globals.camera0.splashScreenGetBackground(1, out splashBackgroundColor);
                     Globals.checkResultRaiseException("splashScreenGetBackground", result);
-                    txtSplash2BackgroundColor.Text = splashBackgroundBlue.ToString("X6");
+                    txtSplash2BackgroundColor.Text = splashBackgroundColor.ToString("X6");
                     result = Globals.camera0.splashScreenGetDataType(1, ref splashDataType);
                     Globals.checkResultRaiseException("splashScreenGetDataType", result);
                     comboSplash2Type.SelectedValue = ((int)splashDataType).ToString();
