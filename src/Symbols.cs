@@ -839,8 +839,8 @@ namespace BosonCustomerGUI
                 {
                     // Splitting and recombining gives back the full path that was selected.
                     string dirpath = System.IO.Path.GetDirectoryName(openFileDialog.FileName);
-                    string dirname = System.IO.Path.GetFileName(openFileDialog.FileName);
-                    string path = System.IO.Path.Combine(dirpath, dirname);
+                    string filename = System.IO.Path.GetFileName(openFileDialog.FileName);
+                    string path = System.IO.Path.Combine(dirpath, filename);
 
                     // One worker instance holds the path, ID, position and show flag. All of them
                     // are set before the thread starts and reads them.
@@ -1365,8 +1365,8 @@ namespace BosonCustomerGUI
                     if (openFileDialog.FileName != "")
                     {
                         string dirpath = System.IO.Path.GetDirectoryName(openFileDialog.FileName);
-                        string dirname = System.IO.Path.GetFileName(openFileDialog.FileName);
-                        string filepath = System.IO.Path.Combine(dirpath, dirname);
+                        string filename = System.IO.Path.GetFileName(openFileDialog.FileName);
+                        string filepath = System.IO.Path.Combine(dirpath, filename);
 
                         // Image size checks
                         Bitmap tempBitmap = new Bitmap(filepath);
@@ -1482,8 +1482,8 @@ namespace BosonCustomerGUI
                     if (openFileDialog.FileName != "")
                     {
                         string dirpath = System.IO.Path.GetDirectoryName(openFileDialog.FileName);
-                        string dirname = System.IO.Path.GetFileName(openFileDialog.FileName);
-                        string filepath = System.IO.Path.Combine(dirpath, dirname);
+                        string filename = System.IO.Path.GetFileName(openFileDialog.FileName);
+                        string filepath = System.IO.Path.Combine(dirpath, filename);
 
 
                         currentlyUpgradingWindow curUpg = new currentlyUpgradingWindow();
