@@ -1389,8 +1389,8 @@ namespace BosonCustomerGUI
                         // The worker is configured before its thread starts, and the progress
                         // dialog is shown after the start.
                         splashBackgroundWorker.Setup(splashNumber, filepath, curUpg);
-                        Thread spashWorkThread = new Thread(splashBackgroundWorker.OpenAndSendSplashData);
-                        spashWorkThread.Start();
+                        Thread splashWorkThread = new Thread(splashBackgroundWorker.OpenAndSendSplashData);
+                        splashWorkThread.Start();
                         curUpg.ShowProgressDialog();
                         // FLR_OK means the upload thread started, not that the splash was written.
                         return FLR_RESULT.FLR_OK;
