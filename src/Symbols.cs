@@ -680,23 +680,22 @@ namespace BosonCustomerGUI
         /// </summary>
         private FLR_RESULT TextVerifyAndSend()
         {
-            byte len_of_ui = MAX_STRING_BYTES;
             // Length is counted in UTF-8 bytes, not characters: "é" takes 2 bytes, so the 127-byte
             // limit can hold fewer than 127 characters.
             byte[] symbolText_ba = Encoding.UTF8.GetBytes(this.symTextText.Text);
             int strLength = symbolText_ba.Length;
             // Example: 200 bytes of text keep 127 bytes with the zero at index 127; 5 bytes keep
             // all 5 with the zero at index 5.
-            if (strLength > (len_of_ui - 1))
+            if (strLength > (MAX_STRING_BYTES - 1))
             {
                 // The "TooLong:" prefix changes only the text box. The buffer was encoded before
                 // the prefix was added, so the prefix is not sent.
                 this.symTextText.Text = string.Format("TooLong:{0}", this.symTextText.Text);
-                strLength = len_of_ui - 1;
+                strLength = MAX_STRING_BYTES - 1;
             }
             // The buffer is always exactly 128 bytes. Growing pads with zeros, and shrinking drops
             // the bytes past 128.
-            Array.Resize<byte>(ref symbolText_ba, len_of_ui);//append a 0
+            Array.Resize<byte>(ref symbolText_ba, MAX_STRING_BYTES);//append a 0
             symbolText_ba[strLength] = 0;
 
 
