@@ -119,7 +119,6 @@ namespace BosonCustomerGUI
         /// </summary>
         public static void WriteBitmapData(byte ID, ref byte[] bitmapData, uint bitmapDataLength)
         {
-            UInt32 lengthCount = bitmapDataLength;
             UInt32 rem = bitmapDataLength;
             UInt16 writeDataLength;
             const UInt16 maxData = 128;
@@ -167,7 +166,7 @@ namespace BosonCustomerGUI
                             throw new Exception("Error returned from Camera.symbologySendData, Result:" + result);
                         }
                         ptrOffset = ptrOffset + writeDataLength;
-                        rem = Convert.ToUInt32(rem - writeDataLength);
+                        rem = rem - writeDataLength;
                     } while (rem != 0);
                 }
 
