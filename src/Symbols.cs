@@ -92,7 +92,7 @@ namespace BosonCustomerGUI
         /// Collapses the other two expanders and reloads both splash configurations from the
         /// camera.
         /// </summary>
-        private void expSplashScreenControls_Expanded(object sender, RoutedEventArgs e)
+        private void expSplashScreenSettings_Expanded(object sender, RoutedEventArgs e)
         {
             txtexpSplashScreenSettings.Foreground = new SolidColorBrush(Colors.White);
             expSymbologyControls.IsExpanded = false;
@@ -100,7 +100,7 @@ namespace BosonCustomerGUI
             refreshSplashScreenSettings();
         }
 
-        private void expSplashScreenControls_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
+        private void expSplashScreenSettings_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
         {
         }
         /// <summary>
