@@ -94,7 +94,7 @@ namespace BosonCustomerGUI
         /// </summary>
         private void expSplashScreenSettings_Expanded(object sender, RoutedEventArgs e)
         {
-            txtexpSplashScreenSettings.Foreground = new SolidColorBrush(Colors.White);
+            txtSplashScreenSettings.Foreground = new SolidColorBrush(Colors.White);
             expSymbologyControls.IsExpanded = false;
             expSystemSymbolControls.IsExpanded = false;
             refreshSplashScreenSettings();
