@@ -48,7 +48,7 @@ namespace BosonCustomerGUI
         public int fps = 0;
         public uint nominalFrameRate = 0;
         public int quality = -1;
-        public string vC = "wmv3";
+        public string videoCodec = "wmv3";
         public int bitRate = 2000000;
         AVIWriter writer;
         /// <summary>
@@ -434,7 +434,7 @@ namespace BosonCustomerGUI
                 if (!File.Exists(vidPath + "\\" + vidFileName + @".avi"))
                 {
                     savedVidString = vidFileName + @".avi";
-                    writer.Codec = vC;
+                    writer.Codec = videoCodec;
                     writer.FrameRate = fps;
                     writer.Quality = quality;
                     // The writer is opened at the fixed width and height fields, 640x512, with
@@ -449,7 +449,7 @@ namespace BosonCustomerGUI
                         vidNumStart++;
                     }
                     savedVidString = vidFileName + @"_" + vidNumStart.ToString() + @".avi";
-                    writer.Codec = vC;
+                    writer.Codec = videoCodec;
                     writer.FrameRate = fps;
                     writer.Quality = quality;
                     writer.Open(vidPath + @"\" + savedVidString, width, height);
