@@ -530,7 +530,7 @@ namespace BosonCustomerGUI
                 // Freezing lets this BitmapImage, built on the capture thread, be used on the UI
                 // thread by the delegate below.
                 bi.Freeze();
-                Bitmap bittyMappy = BitmapImage2Bitmap(bi);
+                Bitmap frameBitmap = BitmapImage2Bitmap(bi);
                 // The enqueue is marshalled to the UI thread, so frames enter frameQueue in
                 // dispatcher order.
                 Dispatcher.BeginInvoke((ThreadStart)delegate ()
@@ -539,7 +539,7 @@ namespace BosonCustomerGUI
                     {
                         lock (frameQueue)
                         {
-                            frameQueue.Enqueue(bittyMappy);
+                            frameQueue.Enqueue(frameBitmap);
                         }
                     }
                     catch (Exception ex)
@@ -677,14 +677,14 @@ namespace BosonCustomerGUI
                     return;
                 }
                 BitmapImage img2bmp = (BitmapImage)e.Argument;
-                Bitmap saveIMage = BitmapImage2Bitmap(img2bmp);
+                Bitmap saveImage = BitmapImage2Bitmap(img2bmp);
                 // First duplicate gets _2: shot.jpeg, then shot_2.jpeg, shot_3.jpeg.
                 int snapNumStart = 2;
                 string imgType = ".jpeg";
                 if (!File.Exists(snapPath + "\\" + snapFileName + imgType))
                 {
                     savedSnapshotFileName = snapFileName + imgType;
-                    saveIMage.Save(snapPath + "\\" + snapFileName + imgType, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    saveImage.Save(snapPath + "\\" + snapFileName + imgType, System.Drawing.Imaging.ImageFormat.Jpeg);
 
                     // Progress 1 tells SnapShotWorker_ProgressChanged that the file was written.
                     snapshotWorker.ReportProgress(1);
@@ -696,11 +696,11 @@ namespace BosonCustomerGUI
                         snapNumStart++;
                     }
                     savedSnapshotFileName = snapFileName + "_" + snapNumStart.ToString() + imgType;
-                    saveIMage.Save(snapPath + "\\" + savedSnapshotFileName, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    saveImage.Save(snapPath + "\\" + savedSnapshotFileName, System.Drawing.Imaging.ImageFormat.Jpeg);
 
                     snapshotWorker.ReportProgress(1);
                 }
-                saveIMage.Dispose();
+                saveImage.Dispose();
             }
             snapThreadFlag = 0;
         }
