@@ -118,7 +118,7 @@ namespace BosonCustomerGUI
         {
             Boson.Camera.FLR_RESULT res = Boson.Camera.FLR_RESULT.FLR_GENERIC_NOT_SUPPORTED;
             Boson.Camera.FLR_ENABLE_E state;
-            uint height = 0;
+            uint maxZoom = 0;
             if (comboPortNums.SelectedIndex != -1)
             {
                 try
@@ -172,7 +172,7 @@ namespace BosonCustomerGUI
                     else
                         checkBox.IsChecked = false;
 
-                    res = Globals.camera0.scalerGetMaxZoom(ref height);
+                    res = Globals.camera0.scalerGetMaxZoom(ref maxZoom);
                     try
                     {
                         Globals.checkResultRaiseException("scalerGetMaxZoom", res);
@@ -194,7 +194,7 @@ namespace BosonCustomerGUI
                     }
                     // The slider range comes from the camera's reported maximum zoom, not from the
                     // XAML.
-                    sliderZoom.Maximum = height;
+                    sliderZoom.Maximum = maxZoom;
                     res = Globals.camera0.scalerGetZoom(ref zoomParams);
                     try
                     {
