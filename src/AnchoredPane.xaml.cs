@@ -777,8 +777,8 @@ namespace BosonCustomerGUI
         {
             try
             {
-                bool letter = IsTextAllowed(regularText.Text);
-                if (letter)
+                bool textAllowed = IsTextAllowed(regularText.Text);
+                if (textAllowed)
                 {
                     currSlider.Value = Convert.ToDouble(regularText.Text);
                     currText = regularText.Text;

@@ -1622,9 +1622,9 @@ namespace BosonCustomerGUI
         {
             try
             {
-                bool isTextTrue = IsTextAllowed(regularText.Text);
+                bool textAllowed = IsTextAllowed(regularText.Text);
 
-                if (isTextTrue)
+                if (textAllowed)
                 {
                     currSlider.Value = Convert.ToDouble(regularText.Text);
                     currText = regularText.Text;
