@@ -1150,12 +1150,12 @@ namespace BosonCustomerGUI
 
             try
             {
-                Double people;
+                Double data;
 
-                result = f(out people);
+                result = f(out data);
                 Globals.checkResultRaiseException(f.Method.Name, result);
 
-                s.Value = Math.Round(people, 2);
+                s.Value = Math.Round(data, 2);
             }
             catch (Exception e)
             {
