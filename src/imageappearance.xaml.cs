@@ -2475,10 +2475,10 @@ namespace BosonCustomerGUI
             Boson.Camera.FLR_RESULT flr_result = Boson.Camera.FLR_RESULT.FLR_INITIALIZATION_ERROR;
              try
              {
-                Boson.Camera.FLR_BOSON_FFCMODE_E FffcMode;
-                flr_result = Globals.camera0.bosonGetFFCMode(out FffcMode);
+                Boson.Camera.FLR_BOSON_FFCMODE_E ffcMode;
+                flr_result = Globals.camera0.bosonGetFFCMode(out ffcMode);
                 Globals.checkResultRaiseException("bosonGetFFCMode", flr_result);
-                if (FffcMode == Boson.Camera.FLR_BOSON_FFCMODE_E.FLR_BOSON_EXTERNAL_FFC)
+                if (ffcMode == Boson.Camera.FLR_BOSON_FFCMODE_E.FLR_BOSON_EXTERNAL_FFC)
                 {
                     warningWindow warningSffc = new warningWindow();
                     warningSffc.textBlock.Text = "FFC mode is set to external. By turning on Supplemental FFC the image will deteriorate. You can change the FFC mode on the System/FFC Control panel";
