@@ -898,10 +898,10 @@ namespace BosonCustomerGUI
                 result = Globals.camera0.gaoSetAveragerState(Boson.Camera.FLR_ENABLE_E.FLR_DISABLE);
                 Globals.checkResultRaiseException("gaoSetAveragerState", result);
                 // nominalFrameRate is unsigned, so the check below covers 0 through 9.
-                uint fps = Globals.anchorPane.nominalFrameRate;
+                uint nomFps = Globals.anchorPane.nominalFrameRate;
                 // A nominal rate of 9 or less gets a fixed low display rate: 8 here and 7 in the
                 // 30 Hz handler. A nominal rate of 10 or more gives 60 here.
-                if (fps <= 9)
+                if (nomFps <= 9)
                 {
                     //very low frame rate
                     Globals.anchorPane.fps = 8;
@@ -926,10 +926,10 @@ namespace BosonCustomerGUI
             {
                 result = Globals.camera0.gaoSetAveragerState(Boson.Camera.FLR_ENABLE_E.FLR_ENABLE);
                 Globals.checkResultRaiseException("gaoSetAveragerState", result);
-                uint fps = Globals.anchorPane.nominalFrameRate;
+                uint nomFps = Globals.anchorPane.nominalFrameRate;
                 // Same rule as the 60 Hz handler. For example, nominal 9 gives fps 7 and nominal
                 // 60 gives fps 30.
-                if (fps <= 9)
+                if (nomFps <= 9)
                 {
                     //very low frame rate.
                     Globals.anchorPane.fps = 7;
