@@ -2330,7 +2330,7 @@ namespace BosonCustomerGUI
             }
         }
 
-        private void switchAdvancedDpr_Checked(object sender, RoutedEventArgs e)
+        private void switchAdvancedBpr_Checked(object sender, RoutedEventArgs e)
         {
             Boson.Camera.FLR_RESULT flr_result = Boson.Camera.FLR_RESULT.FLR_INITIALIZATION_ERROR;
              try
@@ -2348,7 +2348,7 @@ namespace BosonCustomerGUI
 
         }
 
-        private void switchAdvancedDpr_Unchecked(object sender, RoutedEventArgs e)
+        private void switchAdvancedBpr_Unchecked(object sender, RoutedEventArgs e)
         {
             Boson.Camera.FLR_RESULT flr_result = Boson.Camera.FLR_RESULT.FLR_INITIALIZATION_ERROR;
              try
