@@ -193,10 +193,10 @@ namespace BosonCustomerGUI
             }
 
             Camera.FLR_RESULT rc = Camera.FLR_RESULT.FLR_COMM_FAIL;
-            Camera.FLR_ENABLE_E EnableAvergerState = Camera.FLR_ENABLE_E.FLR_DISABLE;
+            Camera.FLR_ENABLE_E averagerState = Camera.FLR_ENABLE_E.FLR_DISABLE;
             try
             {
-                rc = Globals.camera0.gaoSetAveragerState(EnableAvergerState);
+                rc = Globals.camera0.gaoSetAveragerState(averagerState);
                 Globals.checkResultRaiseException("gaoSetAveragerState", rc);
             }
             catch
@@ -221,10 +221,10 @@ namespace BosonCustomerGUI
             }
 
             Camera.FLR_RESULT rc = Camera.FLR_RESULT.FLR_COMM_FAIL;
-            Camera.FLR_ENABLE_E EnableAvergerState = Camera.FLR_ENABLE_E.FLR_ENABLE;
+            Camera.FLR_ENABLE_E averagerState = Camera.FLR_ENABLE_E.FLR_ENABLE;
             try
             {
-                rc = Globals.camera0.gaoSetAveragerState(EnableAvergerState);
+                rc = Globals.camera0.gaoSetAveragerState(averagerState);
                 Globals.checkResultRaiseException("gaoSetAveragerState", rc);
             }
             catch
