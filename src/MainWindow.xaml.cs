@@ -416,32 +416,32 @@ namespace BosonCustomerGUI
         {
             // Preset so the error line prints a fixed code when the call throws before it returns
             // a result.
-            FLR_RESULT ZOOMRESULT = (FLR_RESULT)513;
+            FLR_RESULT zoomResult = (FLR_RESULT)513;
             if (Globals.cameraConnected)
             {
                 if (e.LeftButton == MouseButtonState.Pressed)
                 {
                     try
                     {
-                        ZOOMRESULT = Globals.camera0.scalerGetZoom(ref zoomParams);
+                        zoomResult = Globals.camera0.scalerGetZoom(ref zoomParams);
                     }
                     catch
                     {
-                        Console.WriteLine("Error: " + ZOOMRESULT);
+                        Console.WriteLine("Error: " + zoomResult);
                     }
                     point = e.GetPosition(imgVideo);
                     // writes two values into the X and Y center
                     zoomParams.xCenter = Convert.ToUInt32(point.X / 2);
                     zoomParams.yCenter = Convert.ToUInt32(point.Y / 2);
-                    ZOOMRESULT = (FLR_RESULT)513;
+                    zoomResult = (FLR_RESULT)513;
                     try
                     {
-                        ZOOMRESULT = Globals.camera0.scalerSetZoom(zoomParams);
-                        Globals.checkResultRaiseException("scalerSetZoom", ZOOMRESULT);
+                        zoomResult = Globals.camera0.scalerSetZoom(zoomParams);
+                        Globals.checkResultRaiseException("scalerSetZoom", zoomResult);
                     }
                     catch
                     {
-                        Console.WriteLine("Error: " + ZOOMRESULT);
+                        Console.WriteLine("Error: " + zoomResult);
                     }
                 }
             }
@@ -453,20 +453,20 @@ namespace BosonCustomerGUI
         /// </summary>
         private void imgVideo_MouseWheel(object sender, MouseWheelEventArgs e)
         {
-            FLR_RESULT ZOOMRESULT = (FLR_RESULT)513;
+            FLR_RESULT zoomResult = (FLR_RESULT)513;
             if (!Globals.cameraConnected)
             {
                 return;
             }
             try
             {
-                ZOOMRESULT = Globals.camera0.scalerGetZoom(ref zoomParams);
-                Globals.checkResultRaiseException("scalerGetZoom", ZOOMRESULT);
+                zoomResult = Globals.camera0.scalerGetZoom(ref zoomParams);
+                Globals.checkResultRaiseException("scalerGetZoom", zoomResult);
             }
             catch
             {
                 // Without the current zoom there is no level to step from, so nothing is sent.
-                Console.WriteLine("Error: " + ZOOMRESULT);
+                Console.WriteLine("Error: " + zoomResult);
                 return;
             }
             Point point = e.GetPosition(imgVideo);
@@ -491,12 +491,12 @@ namespace BosonCustomerGUI
                     Globals.anchorPane.sliderZoom.Value = zoomParams.zoom;
                     try
                     {
-                        ZOOMRESULT = Globals.camera0.scalerSetZoom(zoomParams);
-                        Globals.checkResultRaiseException("scalerSetZoom", ZOOMRESULT);
+                        zoomResult = Globals.camera0.scalerSetZoom(zoomParams);
+                        Globals.checkResultRaiseException("scalerSetZoom", zoomResult);
                     }
                     catch
                     {
-                        Console.WriteLine("Error: " + ZOOMRESULT);
+                        Console.WriteLine("Error: " + zoomResult);
                     }
                 }
             }
@@ -515,15 +515,15 @@ namespace BosonCustomerGUI
                         zoomParams.zoom = zoomParams.zoom - 1;
                     }
                     Globals.anchorPane.sliderZoom.Value = zoomParams.zoom;
-                    ZOOMRESULT = (FLR_RESULT)513;
+                    zoomResult = (FLR_RESULT)513;
                     try
                     {
-                        ZOOMRESULT = Globals.camera0.scalerSetZoom(zoomParams);
-                        Globals.checkResultRaiseException("scalerSetZoom", ZOOMRESULT);
+                        zoomResult = Globals.camera0.scalerSetZoom(zoomParams);
+                        Globals.checkResultRaiseException("scalerSetZoom", zoomResult);
                     }
                     catch
                     {
-                        Console.WriteLine("Error: " + ZOOMRESULT);
+                        Console.WriteLine("Error: " + zoomResult);
                     }
                 }
             }
