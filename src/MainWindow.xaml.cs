@@ -121,11 +121,11 @@ namespace BosonCustomerGUI
         /// </summary>
         private void pollCameraConnection(Object sender, DoWorkEventArgs e)
         {
-            BackgroundWorker backLooker = sender as BackgroundWorker;
+            BackgroundWorker pollWorker = sender as BackgroundWorker;
             bool portLive = false;
             bool fullyDisconnected = false;
 
-            while (!backLooker.CancellationPending)
+            while (!pollWorker.CancellationPending)
             {
                 Thread.Sleep(400);
 
@@ -150,7 +150,7 @@ namespace BosonCustomerGUI
                     Globals.disconnectCamera();
                     fullyDisconnected = true;
                     portLive = true;
-                    backLooker.ReportProgress(1);
+                    pollWorker.ReportProgress(1);
                 }
                 // Cleared on every pass, so each scan has to find the port again on its own.
                 portLive = false;
@@ -163,12 +163,12 @@ namespace BosonCustomerGUI
                         Globals.camera0.Initialize(Globals.connectedPort, 921600);
                         // On success, fullyDisconnected is cleared, so the next pass goes back to
                         // scanning for the port.
-                        backLooker.ReportProgress(3);
+                        pollWorker.ReportProgress(3);
                         fullyDisconnected = false;
                     }
                     catch
                     {
-                        backLooker.ReportProgress(2);
+                        pollWorker.ReportProgress(2);
                     }
                     
                 }
