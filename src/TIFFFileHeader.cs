@@ -8,7 +8,7 @@ namespace BosonCustomerGUI
         /// 0x4949 marks little-endian byte order, and 0x002a (42) identifies TIFF.
         /// </summary>
         public ushort tfByteOrder = 0x4949;
-        public ushort tfFortyTwo = 0x002a;
+        public ushort tfVersion = 0x002a;
         public UInt32 tfFirstIFDOffset = 0;
         }
 

@@ -203,7 +203,7 @@ namespace BosonCustomerGUI
             TiffHeader.tfByteOrder = reader.ReadUInt16();
             // Only 0x4949 selects little-endian; every other value is read as big-endian.
             bool little = (TiffHeader.tfByteOrder == 0x4949);
-            TiffHeader.tfFortyTwo = Read16(little, reader.ReadUInt16());    // must be 42
+            TiffHeader.tfVersion = Read16(little, reader.ReadUInt16());    // must be 42
             uint offset = TiffHeader.tfFirstIFDOffset = Read32(little, reader.ReadUInt32());    // first IFD offset
             long filePosition = 8;
             long lastFilePosition = 8;
@@ -576,12 +576,12 @@ namespace BosonCustomerGUI
             binwrt = new BinaryWriter(fs);
             // byte order
             TiffHeader.tfByteOrder = 0x4949;  // it means little endian order.
-            TiffHeader.tfFortyTwo = 42;
+            TiffHeader.tfVersion = 42;
             // The first IFD follows the first frame's 2-byte pixels: 640 x 512 gives 8 + 655,360 =
             // 655,368. This matches where PutTiffImage puts it when fileOffset is 8.
             TiffHeader.tfFirstIFDOffset = (uint)(4 + 4 + 2 * Rows * Columns);
             binwrt.Write(TiffHeader.tfByteOrder);
-            binwrt.Write(TiffHeader.tfFortyTwo);
+            binwrt.Write(TiffHeader.tfVersion);
             binwrt.Write(TiffHeader.tfFirstIFDOffset);
             fs.Close();
             binwrt.Close();
@@ -617,12 +617,12 @@ namespace BosonCustomerGUI
             binwrt = new BinaryWriter(fs);
             // byte order
             TiffHeader.tfByteOrder = 0x4949;  // it means little endian order.
-            TiffHeader.tfFortyTwo = 42;
+            TiffHeader.tfVersion = 42;
             // 640 x 512 gives 8 + 1,310,720 = 1,310,728, matching where PutTiffImage_float puts
             // the first IFD when fileOffset is 8.
             TiffHeader.tfFirstIFDOffset = (uint)(4 + 4 + 4 * Rows * Columns);
             binwrt.Write(TiffHeader.tfByteOrder);
-            binwrt.Write(TiffHeader.tfFortyTwo);
+            binwrt.Write(TiffHeader.tfVersion);
             binwrt.Write(TiffHeader.tfFirstIFDOffset);
             fs.Close();
             binwrt.Close();
