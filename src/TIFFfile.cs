@@ -202,7 +202,7 @@ namespace BosonCustomerGUI
             reader = new BinaryReader(fs);
             TiffHeader.tfByteOrder = reader.ReadUInt16();
             // Only 0x4949 selects little-endian; every other value is read as big-endian.
-            bool little = (TiffHeader.tfByteOrder == 0x4949);
+            bool little = (TiffHeader.tfByteOrder == (int)TiffByteOrder.tfboLittle);
             TiffHeader.tfVersion = Read16(little, reader.ReadUInt16());    // must be 42
             uint offset = TiffHeader.tfFirstIFDOffset = Read32(little, reader.ReadUInt32());    // first IFD offset
             long filePosition = 8;
@@ -231,7 +231,7 @@ namespace BosonCustomerGUI
                     Entry[ii].ifdValueOffset = Read32(little, reader.ReadUInt32());
                     // A single SHORT sits in the field's first two bytes, which a big-endian
                     // file puts in the high half once swapped.
-                    if (!little && Entry[ii].ifdFieldType == 3 && Entry[ii].ifdCount == 1)
+                    if (!little && (TiffFieldType)Entry[ii].ifdFieldType == TiffFieldType.tftShort && Entry[ii].ifdCount == 1)
                     {
                         Entry[ii].ifdValueOffset >>= 16;
                     }
@@ -336,7 +336,7 @@ namespace BosonCustomerGUI
                 bool notindicatedchunk = false;
                 for (int ii = 0; ii < tagNumber; ii++)
                 {
-                    if (Entry[ii].ifdTag == 273)
+                    if ((TiffTag)Entry[ii].ifdTag == TiffTag.ttStripOffsets)
                     {
                         if (Entry[ii].ifdCount == 1)
                         {
@@ -355,7 +355,7 @@ namespace BosonCustomerGUI
                 {
                     for (int ii = 0; ii < tagNumber; ii++)
                     {
-                        if (Entry[ii].ifdTag == 278)
+                        if ((TiffTag)Entry[ii].ifdTag == TiffTag.ttRowsPerStrip)
                         {
                             if (Entry[ii].ifdValueOffset == Rows)
                             {
@@ -372,7 +372,7 @@ namespace BosonCustomerGUI
 
                 for (int ii = 0; ii < tagNumber; ii++)
                 {
-                    if (Entry[ii].ifdTag == 273)
+                    if ((TiffTag)Entry[ii].ifdTag == TiffTag.ttStripOffsets)
                     {
                         uint numberOfChunks = Entry[ii].ifdCount;
                         // Each listed offset takes four bytes, so a count above file length / 4
@@ -403,7 +403,7 @@ namespace BosonCustomerGUI
                         }
                     }
 
-                    if (Entry[ii].ifdTag == 279)
+                    if ((TiffTag)Entry[ii].ifdTag == TiffTag.ttStripByteCounts)
                     {
                         uint numberOfChunks = Entry[ii].ifdCount;
                         // Same bound as for the offsets list, four bytes per listed count.
