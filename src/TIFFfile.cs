@@ -333,7 +333,7 @@ namespace BosonCustomerGUI
                 // list. If 273 is absent, RowsPerStrip decides below, and with neither tag the
                 // fields are read as inline values. The writers here always write one strip.
                 bool chunkIndicated = true;
-                bool notindicatedchunk = false;
+                bool stripOffsetsFound = false;
                 for (int ii = 0; ii < tagNumber; ii++)
                 {
                     if ((TiffTag)Entry[ii].ifdTag == TiffTag.ttStripOffsets)
@@ -346,12 +346,12 @@ namespace BosonCustomerGUI
                         {
                             chunkIndicated = false;
                         }
-                        notindicatedchunk = true;
+                        stripOffsetsFound = true;
                     }
                 }
                 // Must run after the tag switch, since it compares RowsPerStrip with the Rows just
                 // read. One strip covers the whole frame only when the two are equal.
-                if (!notindicatedchunk)
+                if (!stripOffsetsFound)
                 {
                     for (int ii = 0; ii < tagNumber; ii++)
                     {
