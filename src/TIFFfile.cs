@@ -434,9 +434,9 @@ namespace BosonCustomerGUI
                 {
                     throw new Exception("Invalid image dimensions in Tiff file.");
                 }
-                long numbers = (long)Columns * Rows;  // each frameCount pixels different frames are continuous
+                long pixelCount = (long)Columns * Rows;  // each frameCount pixels different frames are continuous
                 // Pixels not covered by any strip stay default(T), that is zero.
-                T[] Data = new T[numbers];
+                T[] Data = new T[pixelCount];
                 // cc runs on across strips, so strips are concatenated in order into one frame.
                 long cc = 0; // column pixel pointer. this data pointer is continuously increase, filling an entire frame by continued downloads.
                 for (int ii = 0; ii < stripOffset.Length; ii++)
@@ -453,7 +453,7 @@ namespace BosonCustomerGUI
                         // pixels. The cc check stops strip data longer than the frame.
                         for (int jj = 0; jj < stripByteCount[ii] / 2; jj++)
                         {
-                            if (cc >= numbers)
+                            if (cc >= pixelCount)
                             {
                                 throw new Exception("Pixel data exceeds the frame size.");
                             }
@@ -473,7 +473,7 @@ namespace BosonCustomerGUI
                     {
                         for (int jj = 0; jj < stripByteCount[ii] / 4; jj++)
                         {
-                            if (cc >= numbers)
+                            if (cc >= pixelCount)
                             {
                                 throw new Exception("Pixel data exceeds the frame size.");
                             }
@@ -489,7 +489,7 @@ namespace BosonCustomerGUI
                     {
                         for (int jj = 0; jj < stripByteCount[ii] / 4; jj++)
                         {
-                            if (cc >= numbers)
+                            if (cc >= pixelCount)
                             {
                                 throw new Exception("Pixel data exceeds the frame size.");
                             }
