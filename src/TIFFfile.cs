@@ -205,12 +205,9 @@ namespace BosonCustomerGUI
             bool little = (TiffHeader.tfByteOrder == (int)TiffByteOrder.tfboLittle);
             TiffHeader.tfVersion = Read16(little, reader.ReadUInt16());    // must be 42
             uint offset = TiffHeader.tfFirstIFDOffset = Read32(little, reader.ReadUInt32());    // first IFD offset
-            long filePosition = 8;
-            long lastFilePosition = 8;
             // An offset of 0 ends the chain. Each pass reads one IFD and the pixels it points to.
             while (offset != 0)
             {
-                filePosition = lastFilePosition;
                 fs.Position = offset;
 
                 // read tag number
@@ -663,7 +660,6 @@ namespace BosonCustomerGUI
 
             int FrameSize;
             string ImageDescString = "CTiff - VALVOBEX Systems, Indigo Operations                ";
-            int strlen = ImageDescString.Length;
             FileStream fs = null;
             BinaryWriter binwrt = null;
 
@@ -701,12 +697,12 @@ namespace BosonCustomerGUI
                 else if (ConvertType.Name == "Single")
                 {
                     var data = Convert.ToSingle(ob);
-                    binwrt.Write(Convert.ToSingle(ob));
+                    binwrt.Write(data);
                 }
                 else if (ConvertType.Name == "UInt32")
                 {
                     var data = Convert.ToUInt32(ob);
-                    binwrt.Write(Convert.ToUInt32(ob)); 
+                    binwrt.Write(data);
                 }
                 else
                 {
@@ -878,7 +874,6 @@ namespace BosonCustomerGUI
 
             int FrameSize;
             string ImageDescString = "CTiff - VALVOBEX Systems, Indigo Operations                ";
-            int strlen = ImageDescString.Length;
             FileStream fs = null;
             BinaryWriter binwrt = null;
 
