@@ -170,7 +170,7 @@ namespace BosonCustomerGUI
             if (little)
                 return x;
 
-            return (uint)(x >> 24 & 0xff | x >> 8 & 0xff00 | x << 8 & 0xff0000 | x << 24);
+            return x >> 24 & 0xff | x >> 8 & 0xff00 | x << 8 & 0xff0000 | x << 24;
         }
 
         /// <summary>
@@ -383,13 +383,13 @@ namespace BosonCustomerGUI
                         if (chunkIndicated)
                         {
                             // Only element 0 is filled; with a count of 1 that is the whole table.
-                            stripOffset[0] = (long)Entry[ii].ifdValueOffset;
+                            stripOffset[0] = Entry[ii].ifdValueOffset;
                         }
                         else
                         {
                             // TIFF says there's only one chunk, but PA reader authors didn't get the memo.
                             // list of chunk byte offsets for multi-chunk TIFF files
-                            long chunkOffsetList = (long)Entry[ii].ifdValueOffset;
+                            long chunkOffsetList = Entry[ii].ifdValueOffset;
                             // Moving the stream is harmless here, since all entries are already in
                             // Entry and the next IFD offset is already in offset.
                             fs.Position = chunkOffsetList;
@@ -411,12 +411,12 @@ namespace BosonCustomerGUI
                         stripByteCount = new long[numberOfChunks];
                         if (chunkIndicated)
                         {
-                            stripByteCount[0] = (long)Entry[ii].ifdValueOffset;  // stripByteCount = length of all frames 
+                            stripByteCount[0] = Entry[ii].ifdValueOffset;  // stripByteCount = length of all frames 
                         }
                         else
                         {
                             // list of chunk byte offsets for multi-chunk TIFF files
-                            long chunkLengthList = (long)Entry[ii].ifdValueOffset;
+                            long chunkLengthList = Entry[ii].ifdValueOffset;
                             fs.Position = chunkLengthList;
                             for (int jj = 0; jj < numberOfChunks; jj++)
                             {
@@ -838,7 +838,7 @@ namespace BosonCustomerGUI
             // string's length prefix, which stays one byte only while the string is under 128
             // characters. A longer or non-ASCII string changes the size and shifts every later
             // offset.
-            FrameSize = 4 * Rows * Columns + 2 + 18 * 12 + 4 + 8 + 8 + (int)ImageDescString.Length + 1;
+            FrameSize = 4 * Rows * Columns + 2 + 18 * 12 + 4 + 8 + 8 + ImageDescString.Length + 1;
 
             // The last page writes 0, which ends the reader's IFD chain.
             if (pageNum >= numPages - 1)
@@ -851,7 +851,7 @@ namespace BosonCustomerGUI
             // resolutions are 1.
             for (int i = 0; i < 4; i++) // TIFF resolution
             {
-                binwrt.Write((int)0x40000000);
+                binwrt.Write(0x40000000);
             }
 
             // BinaryWriter writes a length prefix and UTF-8 bytes with no terminating zero.
@@ -1028,7 +1028,7 @@ namespace BosonCustomerGUI
                 binwrt.Write(Ifd[jj].ifdValueOffset);
             }
             // For 640 x 512 this is 655,360 + 238 + Length + 1.
-            FrameSize = 2 * Rows * Columns + 2 + 18 * 12 + 4 + 8 + 8 + (int)ImageDescString.Length + 1;
+            FrameSize = 2 * Rows * Columns + 2 + 18 * 12 + 4 + 8 + 8 + ImageDescString.Length + 1;
 
             if (pageNum >= numPages - 1)
                 NextIFD = 0;
@@ -1038,7 +1038,7 @@ namespace BosonCustomerGUI
 
             for (int i = 0; i < 4; i++) // TIFF resolution
             {
-                binwrt.Write((int)0x40000000);
+                binwrt.Write(0x40000000);
             }
 
             binwrt.Write(ImageDescString);
