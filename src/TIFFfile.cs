@@ -1132,9 +1132,9 @@ namespace BosonCustomerGUI
             int columns, rows;
             columns = 640;
             rows = 512;
-            List<float[]> filei = new List<float[]>();
+            List<float[]> images = new List<float[]>();
             float[] pixels = new float[columns * rows];
-            filei.Add(pixels);
+            images.Add(pixels);
             int i, j;
             for (i = 0; i < rows; i ++)
             {
@@ -1145,7 +1145,7 @@ namespace BosonCustomerGUI
             TIFFfile<float> file = new TIFFfile<float>();
             file.Rows = rows;
             file.Columns = columns;
-            file.Images = filei;
+            file.Images = images;
             file.SaveFile(fileName);
 
             TIFFfile<float> file2 = new TIFFfile<float>();
