@@ -1672,7 +1672,7 @@ namespace BosonCustomerGUI
                 // The camera receives the unrounded slider value, and only the text is rounded;
                 // 1.23456 is sent and "1.23" is shown. txtCurrGamma keeps this text as the
                 // fallback for a rejected entry.
-                txtGamma.Text = Math.Round(Convert.ToDouble(sliderGamma.Value), 2).ToString();
+                txtGamma.Text = Math.Round(sliderGamma.Value, 2).ToString();
                 txtCurrGamma = txtGamma.Text;
             }
             catch (Exception ex)
@@ -1724,7 +1724,7 @@ namespace BosonCustomerGUI
                 Globals.checkResultRaiseException("agcSetOutlierCut", flr_result);
                 // Whole-number settings show no decimals. A drag to 12.6 sends 12.6 and shows
                 // "13".
-                txtOutlierCut.Text = Math.Round(Convert.ToDouble(sliderOutlierCut.Value), 0).ToString();
+                txtOutlierCut.Text = Math.Round(sliderOutlierCut.Value, 0).ToString();
                 txtCurrOutlierCut = txtOutlierCut.Text;
             }
             catch (Exception ex)
@@ -1765,7 +1765,7 @@ namespace BosonCustomerGUI
             {
                 flr_result = Globals.camera0.agcSetMaxGain(sliderMaxGain.Value);
                 Globals.checkResultRaiseException("agcSetMaxGain", flr_result);
-                txtMaxGain.Text = Math.Round(Convert.ToDouble(sliderMaxGain.Value), 2).ToString();
+                txtMaxGain.Text = Math.Round(sliderMaxGain.Value, 2).ToString();
                 txtCurrMaximumGain = txtMaxGain.Text;
             }
             catch (Exception ex)
@@ -1806,7 +1806,7 @@ namespace BosonCustomerGUI
             {
                 flr_result = Globals.camera0.agcSetdf(sliderDampingFactor.Value);
                 Globals.checkResultRaiseException("agcSetdf", flr_result);
-                txtDampingFactor.Text = Math.Round(Convert.ToDouble(sliderDampingFactor.Value), 0).ToString();
+                txtDampingFactor.Text = Math.Round(sliderDampingFactor.Value, 0).ToString();
                 txtCurrDampingFactor = txtDampingFactor.Text;
             }
             catch (Exception ex)
@@ -1847,7 +1847,7 @@ namespace BosonCustomerGUI
             {
                 flr_result = Globals.camera0.agcSetPercentPerBin(sliderPercentPerBin.Value);
                 Globals.checkResultRaiseException("agcSetPercentPerBin", flr_result);
-                txtPercentPerBin.Text = Math.Round(Convert.ToDouble(sliderPercentPerBin.Value), 0).ToString();
+                txtPercentPerBin.Text = Math.Round(sliderPercentPerBin.Value, 0).ToString();
                 txtCurrPercentPerBin = txtPercentPerBin.Text;
             }
             catch (Exception ex)
@@ -1888,7 +1888,7 @@ namespace BosonCustomerGUI
             {
                 flr_result = Globals.camera0.agcSetLinearPercent(sliderLinearPercent.Value);
                 Globals.checkResultRaiseException("agcSetLinearPercent", flr_result);
-                txtLinearPercent.Text = Math.Round(Convert.ToDouble(sliderLinearPercent.Value), 0).ToString();
+                txtLinearPercent.Text = Math.Round(sliderLinearPercent.Value, 0).ToString();
                 txtCurrLinearPercentage = txtLinearPercent.Text;
             }
             catch (Exception ex)
@@ -1929,7 +1929,7 @@ namespace BosonCustomerGUI
             {
                 flr_result = Globals.camera0.agcSetDetailHeadroom(sliderDetailHeadroom.Value);
                 Globals.checkResultRaiseException("agcSetDetailHeadroom", flr_result);
-                txtDetailHeadroom.Text = Math.Round(Convert.ToDouble(sliderDetailHeadroom.Value), 0).ToString();
+                txtDetailHeadroom.Text = Math.Round(sliderDetailHeadroom.Value, 0).ToString();
                 txtCurrDetailHeadRoom = txtDetailHeadroom.Text;
             }
             catch (Exception ex)
@@ -1969,7 +1969,7 @@ namespace BosonCustomerGUI
             {
                 flr_result = Globals.camera0.agcSetd2br(sliderD2br.Value);
                 Globals.checkResultRaiseException("agcSetd2br", flr_result);
-                txtD2br.Text = Math.Round(Convert.ToDouble(sliderD2br.Value), 2).ToString();
+                txtD2br.Text = Math.Round(sliderD2br.Value, 2).ToString();
                 txtCurrD2br = txtD2br.Text;
             }
             catch (Exception ex)
@@ -2014,7 +2014,7 @@ namespace BosonCustomerGUI
                 flr_result = Globals.camera0.agcSetSigmaR(sliderSigmaR.Value);
                 Globals.checkResultRaiseException("agcSetSigmaR", flr_result);
                 Console.WriteLine("SigmaR Result: {0:G}", flr_result);
-                txtSigmaR.Text = Math.Round(Convert.ToDouble(sliderSigmaR.Value), 0).ToString();
+                txtSigmaR.Text = Math.Round(sliderSigmaR.Value, 0).ToString();
                 txtCurrSigmaR = txtSigmaR.Text;
             }
             catch (Exception ex)
