@@ -165,7 +165,7 @@ namespace BosonCustomerGUI
         /// <param name="ushortArray">
         /// A reference to the source <see cref="UInt16"/> array.
         /// </param>
-        public static void ConvertushortArrayLittleEndianToByteArray(byte[] byteArray, UInt16[] ushortArray)
+        public static void ConvertUShortArrayLittleEndianToByteArray(byte[] byteArray, UInt16[] ushortArray)
         {
             // byteArray must hold at least twice as many bytes as ushortArray has values. For
             // example, 0x1234 is stored as 0x34 then 0x12.
@@ -204,7 +204,7 @@ namespace BosonCustomerGUI
         /// <param name="shortArray">
         /// A reference to the destination array of type <see cref="UInt16[]"/>.
         /// </param>
-        public static void ConvertByteArrayToushortArrayLittleEndian(byte[] byteArray, UInt16[] shortArray)
+        public static void ConvertByteArrayToUShortArrayLittleEndian(byte[] byteArray, UInt16[] shortArray)
         {
             UInt16 msb;
             UInt16 lsb;
@@ -212,20 +212,6 @@ namespace BosonCustomerGUI
 
             // Reads byte pairs, low byte first. byteArray needs an even length, and shortArray
             // needs at least half as many entries. For example, 0x34, 0x12 gives 0x1234.
-            for (; m < byteArray.Length; m += 2)
-            {
-                msb = (UInt16)(byteArray[m + 1] << 8);
-                lsb = byteArray[m];
-                shortArray[m / 2] = (UInt16)(msb | lsb);
-            }
-        }
-
-        public static void ConvertByteArrayToUShortArrayLittleEndian(byte[] byteArray, ushort[] shortArray)
-        {
-            UInt16 msb;
-            UInt16 lsb;
-            int m = 0;
-
             for (; m < byteArray.Length; m += 2)
             {
                 msb = (UInt16)(byteArray[m + 1] << 8);
@@ -398,7 +384,7 @@ namespace BosonCustomerGUI
                 }
                 finally
                 {
-                    ConvertByteArrayToushortArrayLittleEndian(readBuffer, dataShortArray);
+                    ConvertByteArrayToUShortArrayLittleEndian(readBuffer, dataShortArray);
                     // Copies readLength / 2 words for an even count. For example, a count of
                     // 1000 gives i = 0..499, which is 500 words. The whole 1000-byte buffer is
                     // converted every time, but only this many words are used.
@@ -549,7 +535,7 @@ namespace BosonCustomerGUI
 
 
 
-                    ConvertushortArrayLittleEndianToByteArray(byteData, shortData);
+                    ConvertUShortArrayLittleEndianToByteArray(byteData, shortData);
 
                     FLR_RESULT resultVal = camera0.memWriteFlash(location, locationIndex, offset, byteChunk, byteData);
                     if (resultVal != FLR_RESULT.FLR_OK)

@@ -17,11 +17,11 @@ namespace CustomerGUI.Tests
             ushort[] words = { 0x1234, 0xABCD };
             byte[] bytes = new byte[4];
 
-            Globals.ConvertushortArrayLittleEndianToByteArray(bytes, words);
+            Globals.ConvertUShortArrayLittleEndianToByteArray(bytes, words);
             Assert.Equal(new byte[] { 0x34, 0x12, 0xCD, 0xAB }, bytes);
 
             ushort[] back = new ushort[2];
-            Globals.ConvertByteArrayToushortArrayLittleEndian(bytes, back);
+            Globals.ConvertByteArrayToUShortArrayLittleEndian(bytes, back);
             Assert.Equal(words, back);
         }
 
