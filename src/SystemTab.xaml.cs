@@ -1180,30 +1180,6 @@ namespace BosonCustomerGUI
         }
 
         /// <summary>
-        /// Method used to initiate value read from camera then writing that value to configuration report 
-        /// </summary>
-        /// <param name="f"></param>
-        /// <param name="name"></param>
-        /// <param name="sw"></param>
-        public void writeCommandReturnUshort(MyFunctionForUShorts f, string name, StreamWriter sw)
-        {
-            FLR_RESULT result = (FLR_RESULT) 513;
-            try
-            {
-                ushort valueToRead;
-                result = f(out valueToRead);
-                sw.WriteLine(name + " : " + valueToRead);
-            }
-            catch (Exception except)
-            {
-                sw.WriteLine("Error retrieving value for " + name);
-                Console.WriteLine("Error: " + result);
-                Globals.DisplayStrings(except.Message);
-            }
-            
-        }
-
-        /// <summary>
         /// Method used to write camera command enumerated by FLR_BOSON_GAINMODE_E
         /// </summary>
         /// <param name="f"></param>
@@ -1408,7 +1384,7 @@ namespace BosonCustomerGUI
                 writeCommandReturnEnable(
                     new MyFunctionForEnables(Globals.camera0.bosonGetPermitThermalShutdownOverride),
                     "OverTemp Override State", writer);
-                writeCommandReturnUshort(
+                writeCommandReturnUShort(
                     new MyFunctionForUShorts(Globals.camera0.bosonGetOverTempTimerInSec),
                     "OverTemp Timer in Secs", writer);
                 writeCommandReturnDouble(new MyFunctionForDoubles(Globals.camera0.spnrGetSFMin), "SF Min", writer);
@@ -1753,28 +1729,6 @@ namespace BosonCustomerGUI
         /// </summary>
         /// <param name="f"></param>
         /// <param name="sr"></param>
-        public void loadCommandReturnUshort(MyFunctionForLoadingUShorts f, StreamReader sr)
-        {
-            FLR_RESULT result = (FLR_RESULT) 513;
-            try
-            {
-                string strTempLine = sr.ReadLine();
-                string[] spacedArray = strTempLine.Split(':');
-                ushort valueToWrite = Convert.ToUInt16(spacedArray[1]);
-                result = f(valueToWrite);
-            }
-            catch (Exception except)
-            {
-                Console.WriteLine("Error: " + result);
-                Globals.DisplayStrings(except.Message);
-            }
-        }
-
-        /// <summary>
-        /// Write a value that is read from the config report file
-        /// </summary>
-        /// <param name="f"></param>
-        /// <param name="sr"></param>
         public void loadCommandReturnDouble(MyFunctionForLoadingDoubles f, StreamReader sr)
         {
             FLR_RESULT result = (FLR_RESULT) 513;
@@ -2008,20 +1962,20 @@ namespace BosonCustomerGUI
             loadCommandReturnEnable(new MyFunctionForLoadingEnables(Globals.camera0.dvoSetAnalogVideoState), sr);
             loadCommandReturnEnable(new MyFunctionForLoadingEnables(Globals.camera0.bosonSetPermitThermalShutdownOverride),
                 sr);
-            loadCommandReturnUshort(new MyFunctionForLoadingUShorts(Globals.camera0.bosonSetOverTempTimerInSec), sr);
+            loadCommandReturnUShort(new MyFunctionForLoadingUShorts(Globals.camera0.bosonSetOverTempTimerInSec), sr);
             loadCommandReturnDouble(new MyFunctionForLoadingDoubles(Globals.camera0.spnrSetSFMin), sr);
             loadCommandReturnDouble(new MyFunctionForLoadingDoubles(Globals.camera0.spnrSetSFMax), sr);
             loadCommandReturnDouble(new MyFunctionForLoadingDoubles(Globals.camera0.spnrSetDFMin), sr);
             loadCommandReturnDouble(new MyFunctionForLoadingDoubles(Globals.camera0.spnrSetDFMax), sr);
             loadCommandReturnDouble(new MyFunctionForLoadingDoubles(Globals.camera0.spnrSetNormTarget), sr);
-            loadCommandReturnUshort(new MyFunctionForLoadingUShorts(Globals.camera0.tfSetDelta_nf), sr);
-            loadCommandReturnUshort(new MyFunctionForLoadingUShorts(Globals.camera0.tfSetTHDeltaMotion), sr);
-            loadCommandReturnUshort(new MyFunctionForLoadingUShorts(Globals.camera0.scnrSetThColSum), sr);
-            loadCommandReturnUshort(new MyFunctionForLoadingUShorts(Globals.camera0.scnrSetThPixel), sr);
-            loadCommandReturnUshort(new MyFunctionForLoadingUShorts(Globals.camera0.scnrSetMaxCorr), sr);
-            loadCommandReturnUshort(new MyFunctionForLoadingUShorts(Globals.camera0.scnrSetThColSumSafe), sr);
-            loadCommandReturnUshort(new MyFunctionForLoadingUShorts(Globals.camera0.scnrSetThPixelSafe), sr);
-            loadCommandReturnUshort(new MyFunctionForLoadingUShorts(Globals.camera0.scnrSetMaxCorrSafe), sr);
+            loadCommandReturnUShort(new MyFunctionForLoadingUShorts(Globals.camera0.tfSetDelta_nf), sr);
+            loadCommandReturnUShort(new MyFunctionForLoadingUShorts(Globals.camera0.tfSetTHDeltaMotion), sr);
+            loadCommandReturnUShort(new MyFunctionForLoadingUShorts(Globals.camera0.scnrSetThColSum), sr);
+            loadCommandReturnUShort(new MyFunctionForLoadingUShorts(Globals.camera0.scnrSetThPixel), sr);
+            loadCommandReturnUShort(new MyFunctionForLoadingUShorts(Globals.camera0.scnrSetMaxCorr), sr);
+            loadCommandReturnUShort(new MyFunctionForLoadingUShorts(Globals.camera0.scnrSetThColSumSafe), sr);
+            loadCommandReturnUShort(new MyFunctionForLoadingUShorts(Globals.camera0.scnrSetThPixelSafe), sr);
+            loadCommandReturnUShort(new MyFunctionForLoadingUShorts(Globals.camera0.scnrSetMaxCorrSafe), sr);
             sr.Close();
 
 
