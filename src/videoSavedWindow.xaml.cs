@@ -27,30 +27,4 @@ namespace BosonCustomerGUI
             this.Close();
         }
     }
-
-    public partial class writeComplete :MetroWindow
-    {
-        public writeComplete()
-        {
-            this.InitializeComponent();
-        }
-
-        private void button_Click(object sender, System.Windows.RoutedEventArgs e)
-        {
-            this.Close();
-        }
-    }
-
-    public partial class writeFailedWindow : MetroWindow
-    {
-        public writeFailedWindow()
-        {
-            this.InitializeComponent();
-        }
-
-        private void button_Click(object sender, System.Windows.RoutedEventArgs e)
-        {
-            this.Close();
-        }
-    }
 }
