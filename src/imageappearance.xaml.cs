@@ -535,14 +535,14 @@ namespace BosonCustomerGUI
             {
 
                 //GAO
-                Boson.Camera.FLR_ENABLE_E fLR_ENABLE_E;
+                Boson.Camera.FLR_ENABLE_E averagerState;
 
                 flr_result = Boson.Camera.FLR_RESULT.FLR_INITIALIZATION_ERROR;
                 try
                 {
-                    flr_result = Globals.camera0.gaoGetAveragerState(out fLR_ENABLE_E);
+                    flr_result = Globals.camera0.gaoGetAveragerState(out averagerState);
                     Globals.checkResultRaiseException("gaoGetAveragerState", flr_result);
-                    if (fLR_ENABLE_E == Boson.Camera.FLR_ENABLE_E.FLR_ENABLE)
+                    if (averagerState == Boson.Camera.FLR_ENABLE_E.FLR_ENABLE)
                     {
                         // Averager enabled is shown as 30 Hz, disabled as 60 Hz.
                         radioBtnXpFrameRate30.IsChecked = true;
@@ -559,23 +559,23 @@ namespace BosonCustomerGUI
                 }
 
                 //DVO
-                Boson.Camera.FLR_DVO_TYPE_E fLR_DVO_TYPE_E;
+                Boson.Camera.FLR_DVO_TYPE_E dvoType;
 
                 flr_result = Boson.Camera.FLR_RESULT.FLR_INITIALIZATION_ERROR;
                 try
                 {
-                    flr_result = Globals.camera0.dvoGetType(out fLR_DVO_TYPE_E);
+                    flr_result = Globals.camera0.dvoGetType(out dvoType);
                     Globals.checkResultRaiseException("dvoGetType", flr_result);
-                    if (fLR_DVO_TYPE_E == Boson.Camera.FLR_DVO_TYPE_E.FLR_DVO_ACTIVE_CONSOLE)
+                    if (dvoType == Boson.Camera.FLR_DVO_TYPE_E.FLR_DVO_ACTIVE_CONSOLE)
                     {
                         comboXPVideoTapPoint.SelectedIndex = 0;
 
                     }
-                    else if (fLR_DVO_TYPE_E == Boson.Camera.FLR_DVO_TYPE_E.FLR_DVO_COLOR4096)
+                    else if (dvoType == Boson.Camera.FLR_DVO_TYPE_E.FLR_DVO_COLOR4096)
                     {
                         comboXPVideoTapPoint.SelectedIndex = 1;
                     }
-                    else if (fLR_DVO_TYPE_E == Boson.Camera.FLR_DVO_TYPE_E.FLR_DVO_MOD4096)
+                    else if (dvoType == Boson.Camera.FLR_DVO_TYPE_E.FLR_DVO_MOD4096)
                     {
                         comboXPVideoTapPoint.SelectedIndex = 2;
                     }
@@ -587,18 +587,18 @@ namespace BosonCustomerGUI
                 }
 
                 //DVO SD
-                Boson.Camera.FLR_ENABLE_E fLR_ENABLE_E_DvoSd;
+                Boson.Camera.FLR_ENABLE_E analogVideoState;
 
                 flr_result = Boson.Camera.FLR_RESULT.FLR_INITIALIZATION_ERROR;
                 try
                 {
-                    flr_result = Globals.camera0.dvoGetAnalogVideoState(out fLR_ENABLE_E_DvoSd);
+                    flr_result = Globals.camera0.dvoGetAnalogVideoState(out analogVideoState);
                     Globals.checkResultRaiseException("dvoGetAnalogVideoState", flr_result);
-                    if (fLR_ENABLE_E_DvoSd == Boson.Camera.FLR_ENABLE_E.FLR_ENABLE)
+                    if (analogVideoState == Boson.Camera.FLR_ENABLE_E.FLR_ENABLE)
                     {
                         radioBtnXpVideoAnalogVideo.IsChecked = true;
                     }
-                    else if (fLR_ENABLE_E_DvoSd == Boson.Camera.FLR_ENABLE_E.FLR_DISABLE)
+                    else if (analogVideoState == Boson.Camera.FLR_ENABLE_E.FLR_DISABLE)
                     {
                         radioBtnXpVideoCmos.IsChecked = true;
                     }
@@ -610,25 +610,25 @@ namespace BosonCustomerGUI
                 }
 
                 //Telemetry            
-                Boson.Camera.FLR_ENABLE_E fLR_ENABLE_E_TelemetryState;
-                Boson.Camera.FLR_TELEMETRY_LOC_E fLR_TELEMETRY_LOC_E;
-                Boson.Camera.FLR_TELEMETRY_PACKING_E fLR_TELEMETRY_PACKING_E;
+                Boson.Camera.FLR_ENABLE_E telemetryState;
+                Boson.Camera.FLR_TELEMETRY_LOC_E telemetryLocation;
+                Boson.Camera.FLR_TELEMETRY_PACKING_E telemetryPacking;
 
                 try
                 {
-                    flr_result = Globals.camera0.telemetryGetState(out fLR_ENABLE_E_TelemetryState);
+                    flr_result = Globals.camera0.telemetryGetState(out telemetryState);
                     Globals.checkResultRaiseException("telemetryGetState", flr_result);
                     // The location is read only while telemetry is on, and off shows index 0. A
                     // location other than top or bottom leaves the combo as it was.
-                    if (fLR_ENABLE_E_TelemetryState == Boson.Camera.FLR_ENABLE_E.FLR_ENABLE)
+                    if (telemetryState == Boson.Camera.FLR_ENABLE_E.FLR_ENABLE)
                     {
-                        flr_result = Globals.camera0.telemetryGetLocation(out fLR_TELEMETRY_LOC_E);
+                        flr_result = Globals.camera0.telemetryGetLocation(out telemetryLocation);
                         Globals.checkResultRaiseException("telemetryGetLocation", flr_result);
-                        if (fLR_TELEMETRY_LOC_E == Boson.Camera.FLR_TELEMETRY_LOC_E.FLR_TELEMETRY_LOC_TOP)
+                        if (telemetryLocation == Boson.Camera.FLR_TELEMETRY_LOC_E.FLR_TELEMETRY_LOC_TOP)
                         {
                             comboXpTeleMode.SelectedIndex = 1;
                         }
-                        else if (fLR_TELEMETRY_LOC_E == Boson.Camera.FLR_TELEMETRY_LOC_E.FLR_TELEMETRY_LOC_BOTTOM)
+                        else if (telemetryLocation == Boson.Camera.FLR_TELEMETRY_LOC_E.FLR_TELEMETRY_LOC_BOTTOM)
                         {
                             comboXpTeleMode.SelectedIndex = 2;
                         }
@@ -646,17 +646,17 @@ namespace BosonCustomerGUI
 
                 try
                 {
-                    flr_result = Globals.camera0.telemetryGetPacking(out fLR_TELEMETRY_PACKING_E);
+                    flr_result = Globals.camera0.telemetryGetPacking(out telemetryPacking);
                     Globals.checkResultRaiseException("telemetryGetPacking", flr_result);
-                    if (fLR_TELEMETRY_PACKING_E == Boson.Camera.FLR_TELEMETRY_PACKING_E.FLR_TELEMETRY_UNPACKED)
+                    if (telemetryPacking == Boson.Camera.FLR_TELEMETRY_PACKING_E.FLR_TELEMETRY_UNPACKED)
                     {
                         comboXpTelePacking.SelectedIndex = 0;
                     }
-                    else if (fLR_TELEMETRY_PACKING_E == Boson.Camera.FLR_TELEMETRY_PACKING_E.FLR_TELEMETRY_PACKED)
+                    else if (telemetryPacking == Boson.Camera.FLR_TELEMETRY_PACKING_E.FLR_TELEMETRY_PACKED)
                     {
                         comboXpTelePacking.SelectedIndex = 1;
                     }
-                    else if (fLR_TELEMETRY_PACKING_E == Boson.Camera.FLR_TELEMETRY_PACKING_E.FLR_TELEMETRY_PACKED_7L)
+                    else if (telemetryPacking == Boson.Camera.FLR_TELEMETRY_PACKING_E.FLR_TELEMETRY_PACKED_7L)
                     {
                         comboXpTelePacking.SelectedIndex = 2;
                     }
@@ -683,13 +683,13 @@ namespace BosonCustomerGUI
             if (Globals.cameraConnected)
             {
 
-                Boson.Camera.FLR_ROI_T fLR_ROI_T = new Boson.Camera.FLR_ROI_T();
+                Boson.Camera.FLR_ROI_T agcRoi = new Boson.Camera.FLR_ROI_T();
 
 
                 flr_result = Boson.Camera.FLR_RESULT.FLR_INITIALIZATION_ERROR;
                 try
                 {
-                    flr_result = Globals.camera0.agcGetROI(ref fLR_ROI_T);
+                    flr_result = Globals.camera0.agcGetROI(ref agcRoi);
                     Globals.checkResultRaiseException("agcGetROI", flr_result);
                     // Nothing yet
                 }
@@ -714,7 +714,7 @@ namespace BosonCustomerGUI
             Globals.DisplayStrings("");
             Boson.Camera.FLR_RESULT result = Boson.Camera.FLR_RESULT.FLR_INITIALIZATION_ERROR;
 
-            Boson.Camera.FLR_ENABLE_E fLR_ENABLE_E;
+            Boson.Camera.FLR_ENABLE_E averagerState;
             // The constructor expands this panel, which raises Expanded and calls here during
             // construction. That first call only bumps startup, so the camera is queried only from
             // the second expansion on.
@@ -722,7 +722,7 @@ namespace BosonCustomerGUI
             {
 
                 // Color LUTS
-                Boson.Camera.FLR_COLORLUT_ID_E fLR_COLORLUT_ID_E;
+                Boson.Camera.FLR_COLORLUT_ID_E colorLutId;
 
                 if (Globals.cameraConnected)
                 {
@@ -731,9 +731,9 @@ namespace BosonCustomerGUI
                     {
                         // Shows the palette name in lblCurrentColor. An id not listed in the
                         // switch leaves the previous label text.
-                        result = Globals.camera0.colorLutGetId(out fLR_COLORLUT_ID_E);
+                        result = Globals.camera0.colorLutGetId(out colorLutId);
                         Globals.checkResultRaiseException("colorLutGetId", result);
-                        switch (fLR_COLORLUT_ID_E)
+                        switch (colorLutId)
                         {
                             case Boson.Camera.FLR_COLORLUT_ID_E.FLR_COLORLUT_ARCTIC:
                                 lblCurrentColor.Content = "Arctic";
@@ -785,9 +785,9 @@ namespace BosonCustomerGUI
                 result = Boson.Camera.FLR_RESULT.FLR_INITIALIZATION_ERROR;
                 try
                 {
-                    result = Globals.camera0.gaoGetAveragerState(out fLR_ENABLE_E);
+                    result = Globals.camera0.gaoGetAveragerState(out averagerState);
                     Globals.checkResultRaiseException("gaoGetAveragerState", result);
-                    if (fLR_ENABLE_E == Boson.Camera.FLR_ENABLE_E.FLR_ENABLE)
+                    if (averagerState == Boson.Camera.FLR_ENABLE_E.FLR_ENABLE)
                     {
                         // Checking the radio raises radioBtnUsbFrameRate30_Checked, which writes
                         // the averager state back and sets fps. The assignment below runs after
@@ -795,7 +795,7 @@ namespace BosonCustomerGUI
                         radioBtnUsbFrameRate30.IsChecked = true;
                         Globals.anchorPane.fps = 30;
                     }
-                    else if (fLR_ENABLE_E == Boson.Camera.FLR_ENABLE_E.FLR_DISABLE)
+                    else if (averagerState == Boson.Camera.FLR_ENABLE_E.FLR_DISABLE)
                     {
                         // Same order as above: the radio's handler runs first, and fps ends at 60.
                         radioBtnUsbFrameRate60.IsChecked = true;
@@ -1029,18 +1029,18 @@ namespace BosonCustomerGUI
 
             try
             {
-                Boson.Camera.FLR_ENABLE_E fLR_ENABLE_E;
+                Boson.Camera.FLR_ENABLE_E data;
 
-                result = f(out fLR_ENABLE_E);
+                result = f(out data);
                 Globals.checkResultRaiseException(f.Method.Name, result);
 
-                if (fLR_ENABLE_E == Boson.Camera.FLR_ENABLE_E.FLR_ENABLE)
+                if (data == Boson.Camera.FLR_ENABLE_E.FLR_ENABLE)
                 {
 
                     ts.IsChecked = true;
 
                 }
-                else if (fLR_ENABLE_E == Boson.Camera.FLR_ENABLE_E.FLR_DISABLE)
+                else if (data == Boson.Camera.FLR_ENABLE_E.FLR_DISABLE)
                 {
                     ts.IsChecked = false;
                 }
@@ -1189,18 +1189,18 @@ namespace BosonCustomerGUI
 
                 flr_result = Boson.Camera.FLR_RESULT.FLR_INITIALIZATION_ERROR;
 
-                Boson.Camera.FLR_ENABLE_E fLR_ENABLE_E;
+                Boson.Camera.FLR_ENABLE_E entropyState;
                 try
                 {
-                    flr_result = Globals.camera0.agcGetUseEntropy(out fLR_ENABLE_E);
+                    flr_result = Globals.camera0.agcGetUseEntropy(out entropyState);
                     Globals.checkResultRaiseException("agcGetUseEntropy", flr_result);
                     // Only an exception reaches the catch. A reading that is neither enable nor
                     // disable leaves the switch as it was.
-                    if (fLR_ENABLE_E == Boson.Camera.FLR_ENABLE_E.FLR_ENABLE)
+                    if (entropyState == Boson.Camera.FLR_ENABLE_E.FLR_ENABLE)
                     {
                         switchEntropy.IsChecked = true;
                     }
-                    if (fLR_ENABLE_E == Boson.Camera.FLR_ENABLE_E.FLR_DISABLE)
+                    if (entropyState == Boson.Camera.FLR_ENABLE_E.FLR_DISABLE)
                     {
                         switchEntropy.IsChecked = false;
                     }
